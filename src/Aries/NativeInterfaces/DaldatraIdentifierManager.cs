@@ -1,0 +1,151 @@
+using UnityEngine;
+using System;
+
+namespace Aries.NativeInterfaces
+{
+	/// <summary>
+	/// Caches the uuid and ttid after a successful fetch and reports results to a caller object by
+	/// SendMessage.
+	/// </summary>
+	public class DaldatraIdentifierManager : MonoBehaviour
+	{
+        private string uuid = null;
+        private string ttid = null;
+        private static DaldatraIdentifierManager instance;
+		private bool isFetching = false;
+        private MonoBehaviour callbackGameObject;
+
+		void Awake ()
+		{
+            // The most recently awakened component replaces any earlier one as the shared
+            // instance.
+            instance = this;
+		}
+
+		/// <summary>
+		///  Get Instance
+		/// </summary>
+		/// <returns>DaldatraIdentifierManager.</returns>
+		public static DaldatraIdentifierManager Instance()
+		{
+			if (instance != null) {
+				return instance;
+			}
+
+			instance = Aries.Common.AriesRootObject.Instance ().gameObject.AddComponent<DaldatraIdentifierManager> ();
+
+			return instance;
+		}
+
+		// Use this for initialization
+		void Start ()
+		{
+		}
+
+		// Update is called once per frame
+		void Update()
+		{
+		}
+
+        /// <summary>
+        /// Fetch ID from ID Manager Server
+        /// </summary>
+        public void FetchUUID()
+        {
+            this.FetchUUID(null);
+        }
+
+        /// <summary>
+        /// Fetch ID from ID Manager Server with callback function.
+        /// </summary>
+        public void FetchUUID(MonoBehaviour targetCallbackManager)
+        {
+            // Can get only to cached value.
+            if (this.uuid != null && this.ttid != null)
+            {
+                if (targetCallbackManager != null)
+                {
+                    targetCallbackManager.SendMessage("OnSuccessFetchUUID", this);
+                }
+                return;
+            }
+
+            // Duplicate access check.
+            if (this.isFetching) { return; }
+
+            // While a fetch is pending, later calls return before storing their callback, so only
+            // the first caller hears the result.
+            this.isFetching = true;
+
+            this.callbackGameObject = targetCallbackManager;
+
+            // A new bridge is created and initialised on every uncached fetch.
+            DaldatraIdentifierPluginAndroid bridge = new DaldatraIdentifierPluginAndroid();
+            bridge.Init();
+            bridge.FetchUUID(this);
+        }
+
+        /// <summary>
+        /// get uuid
+        /// </summary>
+        public string GetUUID()
+        {
+            return uuid;
+        }
+
+        /// <summary>
+        /// get ttid
+        /// </summary>
+        public string GetTTID()
+        {
+            return ttid;
+        }
+
+        /// <summary>
+        /// fetch success.
+        /// </summary>
+        public void OnSuccessFetchUUID(string resultString)
+        {
+            // Cleared first so a malformed result that throws below still lets a later fetch
+            // start.
+            this.isFetching = false;
+
+            // Expects "uuid,ttid"; a third part is ignored, and a string without a comma throws.
+            var resultPairs = resultString.Split(',');
+
+            this.uuid = resultPairs[0];
+            this.ttid = resultPairs[1];
+
+            if (this.callbackGameObject != null)
+            {
+                this.callbackGameObject.SendMessage("OnSuccessFetchUUID", this);
+            }
+        }
+
+        /// <summary>
+        /// fetch fail.
+        /// </summary>
+        public void OnFailFetchUUID(string errorResult)
+        {
+            this.isFetching = false;
+
+            // Splitting into at most two parts keeps commas in the message: "5,bad, retry" gives
+            // code 5 and "bad, retry".
+            var errorInfoPairs = errorResult.Split(new Char[]{','},2);
+            var errorInfo = new DaldatraIdentifierFetchErrorInfo ();
+            int errorCode = int.Parse (errorInfoPairs [0]);
+            if (Enum.IsDefined (typeof(DaldatraIdentifierFetchErrorInfo.ErrorCodeTypes), errorCode)) {
+                errorInfo.ErrorCode = (DaldatraIdentifierFetchErrorInfo.ErrorCodeTypes)errorCode;
+            } else {
+                errorInfo.ErrorCode = DaldatraIdentifierFetchErrorInfo.ErrorCodeTypes.UnKnownError;
+            }
+            errorInfo.ErrorMessage = errorInfoPairs [1];
+            Debug.Log ("OnFailFetchUUID : " + errorInfo.ErrorMessage);
+
+            if (this.callbackGameObject != null)
+            {
+                this.callbackGameObject.SendMessage("OnFailFetchUUID", errorInfo);
+            }
+        }
+	}
+}

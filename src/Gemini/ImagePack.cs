@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Gemini
+{
+    public class ImagePack : MonoBehaviour
+    {
+        public Sprite[] Images;
+    }
+}

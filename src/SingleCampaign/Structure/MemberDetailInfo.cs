@@ -1,0 +1,17 @@
+namespace SingleCampaign.Structure
+{
+	using Boomlagoon.JSON;
+	
+	public class MemberDetailInfo : JsonBasedModel
+	{
+		/// <summary>
+		/// Merged by the hp identity of MemberDetail.
+		/// </summary>
+		public MemberDetail[]     members;
+		
+		
+		public MemberDetailInfo(JSONObject json)
+		:	base(json)
+		{ }
+	}
+}
