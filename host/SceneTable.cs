@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The scenes the code loads: their root objects, by the names the code looks them up with,
+    /// and the game's classes on them. No layout and no art.
+    /// </summary>
+    public static class SceneTable
+    {
+        public static void Register()
+        {
+            Engine.Scenes["Title"] = () =>
+            {
+                new GameObject("TitleController").AddComponent<Gemini.TitleController>();
+                new GameObject("BlackScreenCover").AddComponent<Gemini.FadeSprite>();
+            };
+        }
+    }
+}

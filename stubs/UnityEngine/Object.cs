@@ -1,0 +1,270 @@
+// Stand-in of Unity's engine, not the engine: Object and GameObject, with Unity's null rules for
+// destroyed objects. The lifecycle itself runs in Engine.cs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public class Object
+    {
+        static int lastInstanceId;
+        internal int instanceId = --lastInstanceId;
+        internal bool destroyed;
+        string objectName = "";
+
+        public virtual string name { get { return objectName; } set { objectName = value; } }
+
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID() { return instanceId; }
+
+        internal static bool IsNull(Object obj) { return ReferenceEquals(obj, null) || obj.destroyed; }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+
+        public static implicit operator bool(Object obj) { return !IsNull(obj); }
+
+        public override bool Equals(object other)
+        {
+            if (other == null) return IsNull(this);
+            return other is Object && this == (Object)other;
+        }
+
+        public override int GetHashCode() { return instanceId; }
+
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+        internal Object CloneShallow()
+        {
+            var clone = (Object)MemberwiseClone();
+            clone.instanceId = --lastInstanceId;
+            return clone;
+        }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            Engine.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsNull(obj)) return;
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            if (IsNull(target)) return;
+            var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
+            if (go != null) go.transform.root.gameObject.keep = true;
+        }
+
+        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            var clone = Engine.Clone(original, null);
+            var go = clone as GameObject ?? (clone is Component ? ((Component)clone).gameObject : null);
+            if (go != null)
+            {
+                go.transform.position = position;
+                go.transform.rotation = rotation;
+            }
+            return clone;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+
+        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+
+        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = new List<Object>();
+            foreach (var go in Engine.LiveObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
+                found.AddRange(go.components.Where(c => type.IsInstanceOfType(c) && !(c is Behaviour && !((Behaviour)c).enabled)));
+            }
+            return found.ToArray();
+        }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeFlag = true;
+        // DontDestroyOnLoad: the root is kept when another scene loads.
+        internal bool keep;
+        // Unwritten scene content: asking it for an engine or plug-in component adds a blank one.
+        internal bool placeholder;
+        // A prefab or loaded asset: in no scene, and its components don't run.
+        internal bool asset;
+        Transform ownTransform;
+
+        public string tag = "Untagged";
+        public int layer;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            ownTransform = (Transform)Engine.AddComponent(this, typeof(Transform));
+            Engine.Register(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var type in components) AddComponent(type);
+        }
+
+        public Transform transform { get { return ownTransform; } }
+
+        public GameObject gameObject { get { return this; } }
+
+        public bool activeSelf { get { return activeFlag; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || asset) return false;
+                for (var t = ownTransform; t != null; t = t.parent)
+                {
+                    if (!t.gameObject.activeFlag) return false;
+                }
+                return true;
+            }
+        }
+
+        [Obsolete]
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+        public void SetActive(bool value)
+        {
+            if (activeFlag == value) return;
+            bool was = activeInHierarchy;
+            activeFlag = value;
+            if (was != activeInHierarchy) Engine.ActivationChanged(this, !was);
+        }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in components)
+            {
+                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            }
+            if (placeholder && !destroyed && Engine.IsBlankable(type)) return AddComponent(type);
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            return components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
+        }
+
+        public T[] GetComponents<T>() { return components.Where(c => c is T).Cast<T>().ToArray(); }
+
+        public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return Engine.Subtree(this, false).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return Engine.Subtree(this, includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = ownTransform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.components.OfType<T>().FirstOrDefault();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!Engine.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var go in Engine.Subtree(this, false).ToList()) received |= Engine.SendMessage(go, methodName, parameter);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            for (var t = ownTransform; t != null; t = t.parent) received |= Engine.SendMessage(t.gameObject, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
+        }
+
+        public static GameObject Find(string name) { return Engine.Find(name); }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+
+        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        }
+    }
+}

@@ -1,0 +1,240 @@
+// Stand-in of Unity's engine, not the engine: time, application, log, input, saved preferences and
+// device information of a desktop player without a renderer.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static float levelLoadTime;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            deltaTime = step * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void LevelLoaded() { levelLoadTime = time; }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
+        public static string temporaryCachePath { get { return Path.Combine(Engine.PersistentDataPath, "cache"); } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static int targetFrameRate { get; set; }
+        public static string loadedLevelName { get; internal set; } = "";
+
+        /// <summary>Takes effect at the end of the frame, as in Unity.</summary>
+        public static void LoadLevel(string name) { Engine.LoadLevel(name); }
+
+        public static void Quit()
+        {
+            Debug.Log("[Application.Quit]");
+            Engine.QuitRequested = true;
+        }
+
+        public static void OpenURL(string url) { Debug.Log("[Application.OpenURL] " + url); }
+    }
+
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return true; } }
+
+        static void Write(LogType type, object message)
+        {
+            var text = message == null ? "Null" : message.ToString();
+            switch (type)
+            {
+                case LogType.Warning: text = "Warning: " + text; break;
+                case LogType.Error: text = "Error: " + text; break;
+                case LogType.Exception: text = "Exception: " + text; break;
+            }
+            Console.Out.WriteLine(text);
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323, Mouse1, Mouse2,
+    }
+
+    /// <summary>Fed by the host: a key pressed lasts one frame.</summary>
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+
+        internal static void BeginFrame(IEnumerable<KeyCode> keys)
+        {
+            down.Clear();
+            foreach (var k in keys) down.Add(k);
+        }
+
+        internal static void EndFrame() { down.Clear(); }
+
+        public static bool anyKeyDown { get { return down.Count > 0; } }
+        public static bool anyKey { get { return down.Count > 0; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKey(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return false; }
+    }
+
+    /// <summary>Kept in a file under the persistent data folder, written on every change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+        static string loadedFrom;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null || loadedFrom != FilePath) Reload();
+                return values;
+            }
+        }
+
+        internal static void Reload()
+        {
+            values = new Dictionary<string, object>();
+            loadedFrom = FilePath;
+            if (!File.Exists(loadedFrom)) return;
+            foreach (var line in File.ReadAllLines(loadedFrom, Encoding.UTF8))
+            {
+                var parts = line.Split('\t');
+                if (parts.Length != 3) continue;
+                var key = Unescape(parts[1]);
+                var text = Unescape(parts[2]);
+                if (parts[0] == "i") values[key] = int.Parse(text);
+                else if (parts[0] == "f") values[key] = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                else values[key] = text;
+            }
+        }
+
+        static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+
+        static string Unescape(string s)
+        {
+            var text = new StringBuilder();
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (s[i] != '\\' || i + 1 == s.Length) { text.Append(s[i]); continue; }
+                char c = s[++i];
+                text.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+            }
+            return text.ToString();
+        }
+
+        static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            var lines = Values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
+                + Escape(p.Value is float ? ((float)p.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString()));
+            File.WriteAllLines(FilePath, lines, Encoding.UTF8);
+        }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+
+        public static void DeleteKey(string key)
+        {
+            if (Values.Remove(key)) Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static void SetString(string key, string value) { Set(key, value); }
+
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+    }
+
+    public static class Resources
+    {
+        /// <summary>A prefab from the host's table, else a placeholder prefab or a blank asset.</summary>
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return Engine.LoadPrefab(path);
+            if (systemTypeInstance.IsAbstract) return null;
+            var blank = (Object)Activator.CreateInstance(systemTypeInstance, true);
+            blank.name = Path.GetFileName(path);
+            return blank;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+    }
+}
