@@ -13,20 +13,28 @@ namespace Host
     /// </summary>
     public static class Program
     {
-        const string Usage = "usage: Host [--data DIR] [--server URL] [SCRIPT]\n"
+        const string Usage = "usage: Host [--data DIR] [--server URL | --server-data DIR] [SCRIPT]\n"
             + "commands: click NAME | tap URL | key NAME | send OBJECT METHOD [ARG] | wait SECONDS | show | quit";
 
         public static int Main(string[] args)
         {
             string data = Path.GetFullPath("playerdata");
-            string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:5080/";
+            string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            string serverData = Path.Combine("stubs", "GameServer", "data");
             string script = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
                 else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--server-data" && i + 1 < args.Length) serverData = args[++i];
                 else if (args[i].StartsWith("-")) { Console.Error.WriteLine(Usage); return 2; }
                 else script = args[i];
+            }
+            if (server == null)
+            {
+                var app = GameServer.Program.Build(serverData, "http://127.0.0.1:5080");
+                app.StartAsync().Wait();
+                server = GameServer.Program.Address(app);
             }
             Directory.CreateDirectory(data);
             Engine.PersistentDataPath = data;

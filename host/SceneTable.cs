@@ -15,6 +15,15 @@ namespace Host
                 new GameObject("TitleController").AddComponent<Gemini.TitleController>();
                 new GameObject("BlackScreenCover").AddComponent<Gemini.FadeSprite>();
             };
+            Engine.Scenes["Login"] = () =>
+            {
+                new GameObject("LoginController").AddComponent<Gemini.LoginController>();
+                new GameObject("ResourceUIController").AddComponent<ResourceUIController>();
+            };
+            Engine.Scenes["Webview"] = () =>
+            {
+                new GameObject("WebviewController").AddComponent<Gemini.WebviewController>();
+            };
         }
     }
 }

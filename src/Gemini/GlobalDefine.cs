@@ -17,6 +17,17 @@ namespace Gemini
             Omikuji,
         }
 
+        public static readonly string HockeyAppID = "YOUR_HOCKEYAPP_ID";
+
+        public static readonly bool IsAuSmartPass = false;
+
+        public static readonly int LtvConvID = 0;
+
+        /// <summary>
+        /// Links of these schemes leave the web view for the app that opens them.
+        /// </summary>
+        public static readonly string[] UrlSchemesToOpen = { "market", "mailto", "tel" };
+
         static string ServerUrl
         {
             get
@@ -24,6 +35,31 @@ namespace Gemini
                 var url = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? string.Empty;
                 return url.EndsWith("/") ? url : url + "/";
             }
+        }
+
+        public static string GetApiServerUrl()
+        {
+            return ServerUrl;
+        }
+
+        public static string GetApiServerDomain()
+        {
+            return new Uri(ServerUrl).Host;
+        }
+
+        public static string CreateConnectionUrl(string path)
+        {
+            return ServerUrl + path;
+        }
+
+        public static string CreateResourceDownloadUrl(string source)
+        {
+            return ServerUrl + source.TrimStart('/');
+        }
+
+        public static bool IsDebugMode()
+        {
+            return UnityEngine.Debug.isDebugBuild;
         }
     }
 }

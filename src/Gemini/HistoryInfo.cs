@@ -6,7 +6,9 @@ namespace Gemini{
     public enum EHistoryType
     {
         DEFAULT,
-        NOT_RECORD
+        NOT_RECORD,
+        UnityScene,
+        Webview
     }
 
     public abstract class HistoryInfo

@@ -160,7 +160,7 @@ namespace Gemini
 			LoginManager.Instance().RequestLoginRegister(
 				() => LoginAPI.CreateConnection<LoginRequest, GeminiLoginResponse>(
 					GlobalDefine.CreateConnectionUrl("login/register"),
-					LoginRequest.CreateLoginReqeust("login/register", Aries.Http.APIConfigManager.GetConfig().GetCryptKey()),
+					LoginRequest.CreateDefaultLoginRequest("login/register", Aries.Http.APIConfigManager.GetConfig().GetCryptKey()),
 					LoginSuccessCallback,
 					LoginErrorCallback),
 				LoginErrorCallback);

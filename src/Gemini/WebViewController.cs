@@ -129,7 +129,7 @@ public class WebviewController : MonoBehaviour
     {
         if (loadingUrl.Equals(GlobalDefine.CreateConnectionUrl("login/relogin")) || loadingUrl.Equals(GlobalDefine.CreateConnectionUrl("login/relogin") + "/"))
         {
-            LoginRequest paramater = LoginRequest.CreateLoginReqeust("login/login", APIConfigManager.GetConfig().GetCryptKey());
+            LoginRequest paramater = LoginRequest.CreateDefaultLoginRequest("login/login", APIConfigManager.GetConfig().GetCryptKey());
 
 			webview.Stop();
             webview.Hide();

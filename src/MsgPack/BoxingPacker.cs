@@ -102,6 +102,16 @@ public class BoxingPacker
             return;
         }
         
+        if (o is string) {
+            writer.Write((string)o);
+            return;
+        }
+
+        if (o is byte[]) {
+            writer.Write((byte[])o);
+            return;
+        }
+
 		var dict = o as IDictionary;
         if (dict != null) {
             writer.WriteMapHeader(dict.Count);

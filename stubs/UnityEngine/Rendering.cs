@@ -45,3 +45,14 @@ namespace UnityEngine
         public Texture2D texture { get; internal set; }
     }
 }
+
+namespace UnityEngine
+{
+    public class GUIText : Behaviour
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = Color.white;
+
+        protected internal override string StandInView() { return "\"" + text + "\""; }
+    }
+}

@@ -238,3 +238,31 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>A desktop player without a renderer or sensors.</summary>
+    public sealed class SystemInfo
+    {
+        public static string deviceModel { get { return "Desktop"; } }
+        public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
+        public static int graphicsDeviceID { get { return 0; } }
+        public static int graphicsDeviceVendorID { get { return 0; } }
+        public static int processorCount { get { return System.Environment.ProcessorCount; } }
+        public static string processorType { get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString(); } }
+        public static int supportedRenderTargetCount { get { return 0; } }
+        public static bool supports3DTextures { get { return false; } }
+        public static bool supportsAccelerometer { get { return false; } }
+        public static bool supportsComputeShaders { get { return false; } }
+        public static bool supportsGyroscope { get { return false; } }
+        public static bool supportsImageEffects { get { return false; } }
+        public static bool supportsInstancing { get { return false; } }
+        public static bool supportsLocationService { get { return false; } }
+        public static bool supportsRenderTextures { get { return false; } }
+        public static bool supportsRenderToCubemap { get { return false; } }
+        public static bool supportsShadows { get { return false; } }
+        public static bool supportsSparseTextures { get { return false; } }
+        public static int supportsStencil { get { return 0; } }
+        public static bool supportsVibration { get { return false; } }
+    }
+}

@@ -120,6 +120,14 @@ namespace UnityEngine
 
         public Dictionary<string, string> responseHeaders { get { return headersReceived; } }
 
+        public AssetBundle assetBundle
+        {
+            get { return done && failure == null ? new AssetBundle { name = Path.GetFileName(url) } : null; }
+        }
+
+        /// <summary>A blank clip named after the file.</summary>
+        public AudioClip GetAudioClipCompressed() { return new AudioClip { name = Path.GetFileName(url) }; }
+
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return System.Web.HttpUtility.UrlEncode(s, Encoding.UTF8); }

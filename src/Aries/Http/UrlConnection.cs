@@ -38,7 +38,7 @@ namespace Aries.Http
 
         /// <summary>
         /// This container is never read here; the session travels only through the Cookie header
-        /// built from sessionId.
+        /// built from the LoginManager's session id.
         /// </summary>
         static System.Net.CookieContainer cookie = new System.Net.CookieContainer();
 
@@ -73,7 +73,7 @@ namespace Aries.Http
                 {
                     // Copies the form's own headers, such as the content type, so they are kept
                     // when custom headers go out.
-                    headers = form.headers.Cast<DictionaryEntry>().ToDictionary(t => t.Key.ToString(), t => t.Value.ToString());
+                    headers = form.headers.ToDictionary(t => t.Key, t => t.Value);
                 }
                 else
                 {
@@ -82,6 +82,7 @@ namespace Aries.Http
             }
 
             //ここでcookieを追加
+            sessionId = Aries.Login.LoginManager.Instance().GetSessionId();
 			if(!string.IsNullOrEmpty(sessionId)){
 				Debug.Log("URLConnection Start SessionID set");
 				// Replaces any Cookie header the caller supplied.

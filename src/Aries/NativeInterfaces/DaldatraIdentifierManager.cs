@@ -79,10 +79,20 @@ namespace Aries.NativeInterfaces
 
             this.callbackGameObject = targetCallbackManager;
 
-            // A new bridge is created and initialised on every uncached fetch.
-            DaldatraIdentifierPluginAndroid bridge = new DaldatraIdentifierPluginAndroid();
-            bridge.Init();
-            bridge.FetchUUID(this);
+            // A new bridge is created and initialised on every uncached fetch; off an Android device
+            // the default plugin answers with the debug ids.
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                DaldatraIdentifierPluginAndroid bridge = new DaldatraIdentifierPluginAndroid();
+                bridge.Init();
+                bridge.FetchUUID(this);
+            }
+            else
+            {
+                DaldatraIdentifierPluginDefault bridge = new DaldatraIdentifierPluginDefault();
+                bridge.Init();
+                bridge.FetchUUID(this);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace Aries.FileManager
+{
+    public interface IFileManagerConfig
+    {
+        bool GetAndroidUseForceInternalStorage();
+    }
+}

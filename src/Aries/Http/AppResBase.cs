@@ -1,0 +1,6 @@
+namespace Aries.Http
+{
+    public class AppResBase : ResBase
+    {
+    }
+}

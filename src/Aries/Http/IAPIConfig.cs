@@ -1,0 +1,9 @@
+namespace Aries.Http
+{
+    public interface IAPIConfig
+    {
+        string GetCryptKey();
+
+        string GetUserAgent();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Aries.Http
+{
+    public interface IAPIRequest
+    {
+        void StartConnection();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Aries.Login
+{
+    public enum BanType
+    {
+        None,
+    }
+}

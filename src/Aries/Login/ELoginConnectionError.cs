@@ -1,0 +1,8 @@
+namespace Aries.Login
+{
+    public enum ELoginConnectionError
+    {
+        NetworkConnectionError,
+        UuidFetchError,
+    }
+}

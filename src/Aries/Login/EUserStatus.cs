@@ -1,0 +1,9 @@
+namespace Aries.Login
+{
+    public enum EUserStatus
+    {
+        NewUserStatus,
+        NormalUserStatus,
+        BannedUserStatus,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gemini
+{
+    public interface IDataStore
+    {
+    }
+}
