@@ -131,7 +131,9 @@ namespace Host
                     Send(rest);
                     break;
                 case "tap":
-                    Console.WriteLine("tap: no web view is open");
+                    var webView = UnityEngine.Object.FindObjectOfType<UniWebView>();
+                    if (webView != null) webView.Tap(rest);
+                    else Console.WriteLine("tap: no web view is open");
                     break;
                 default:
                     Console.WriteLine(Usage);

@@ -24,6 +24,15 @@ namespace Host
             {
                 new GameObject("WebviewController").AddComponent<Gemini.WebviewController>();
             };
+            Engine.Scenes["HostSelect"] = () =>
+            {
+                new GameObject("HostSelectLoader").AddComponent<Gemini.HostSelectLoader>();
+            };
+            Engine.Scenes["IdManagerExample"] = () =>
+            {
+                new GameObject("IdManagerExampleScene").AddComponent<Aries.NativeInterfaces.IdExample.IdManagerExampleScene>();
+                new GameObject("TextUUID").AddComponent<GUIText>();
+            };
         }
     }
 }

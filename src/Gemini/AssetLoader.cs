@@ -39,6 +39,7 @@ namespace Gemini
             if (this.loadedAssets.ContainsKey(sceneBundleName))
             {
                 Application.LoadLevel(sceneName);
+                return;
             }
 
             Instance.LoadAndCacheBundles(

@@ -37,6 +37,9 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         static List<Component> building;
         static string pendingLevel;
+        internal static readonly List<string> guiDrawn = new List<string>();
+        static readonly List<string> guiShown = new List<string>();
+        internal static string guiClick;
 
         class InvokeTimer
         {
@@ -67,7 +70,11 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(false);
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "LateUpdate");
+            guiDrawn.Clear();
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "OnGUI");
+            guiClick = null;
+            guiShown.Clear();
+            guiShown.AddRange(guiDrawn);
             RunCoroutines(true);
 
             DestroyPending();
@@ -88,6 +95,11 @@ namespace UnityEngine
         public static bool Click(string name)
         {
             var go = objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            if (go == null && guiShown.Contains("button \"" + name + "\""))
+            {
+                guiClick = name;
+                return true;
+            }
             if (go == null)
             {
                 Debug.LogWarning("click: no active object named " + name);
@@ -128,6 +140,7 @@ namespace UnityEngine
             var text = new StringBuilder();
             text.AppendLine("scene " + Application.loadedLevelName + ", t=" + Time.time.ToString("0.00") + "s");
             foreach (var root in Roots()) ShowTree(root, 1, text);
+            foreach (var drawn in guiShown) text.AppendLine("  gui " + drawn);
             return text.ToString();
         }
 
@@ -157,6 +170,9 @@ namespace UnityEngine
             prefabAssets.Clear();
             pressed.Clear();
             pendingLevel = null;
+            guiDrawn.Clear();
+            guiShown.Clear();
+            guiClick = null;
             QuitRequested = false;
             Application.loadedLevelName = "";
             Input.EndFrame();
@@ -327,7 +343,9 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(path)) return null;
             var matches = objects.Where(g => !g.destroyed && !g.asset && PathMatches(g, path)).ToList();
             if (matches.Count > 0) return matches.FirstOrDefault(g => g.activeInHierarchy);
-            return Placeholder(path.TrimStart('/'), null).gameObject;
+            var blank = Placeholder(path.TrimStart('/'), null);
+            blank.root.gameObject.foundBlank = true;
+            return blank.gameObject;
         }
 
         static bool PathMatches(GameObject go, string path)
@@ -414,7 +432,7 @@ namespace UnityEngine
                 Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            foreach (var root in Roots().Where(g => !g.keep).ToList()) DestroyNow(root);
+            foreach (var root in Roots().Where(g => !g.keep && !HoldsGameObjects(g)).ToList()) DestroyNow(root);
             Application.loadedLevelName = name;
             Time.LevelLoaded();
             Debug.Log("[scene] " + name + " loaded");
@@ -434,6 +452,16 @@ namespace UnityEngine
             foreach (var g in sceneObjects) g.placeholder = true;
             foreach (var c in placed) FillSerializedFields(c, sceneObjects);
             foreach (var c in placed) if (!c.destroyed && c.owner.activeInHierarchy) Awake(c);
+        }
+
+        /// <summary>
+        /// Where Unity's Find gives null, the game makes the object itself and keeps it with
+        /// DontDestroyOnLoad (PersistentDataManager's SceneSharedData); here Find gave a blank, so a
+        /// blank from Find that the game has put its own components under is kept at a load.
+        /// </summary>
+        static bool HoldsGameObjects(GameObject root)
+        {
+            return root.foundBlank && Subtree(root, true).Any(g => g.components.Any(c => !IsStandIn(c.GetType())));
         }
 
         /// <summary>

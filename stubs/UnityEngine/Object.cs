@@ -123,6 +123,8 @@ namespace UnityEngine
         internal bool placeholder;
         // A prefab or loaded asset: in no scene, and its components don't run.
         internal bool asset;
+        // A blank root that GameObject.Find gave for a name that was absent.
+        internal bool foundBlank;
         Transform ownTransform;
 
         public string tag = "Untagged";

@@ -58,9 +58,9 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the server stand-in on the sample data and points the game at it.</summary>
-        protected string StartServer(string address = "http://127.0.0.1:0")
+        protected string StartServer(string address = "http://127.0.0.1:0", string data = null)
         {
-            server = GameServer.Program.Build(SampleData, address);
+            server = GameServer.Program.Build(data ?? SampleData, address);
             server.StartAsync().Wait();
             var url = GameServer.Program.Address(server);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
@@ -71,6 +71,21 @@ namespace Game.Tests
         {
             server.StopAsync().Wait();
             server = null;
+        }
+
+        /// <summary>From the Login scene to the web view's top page, as the program starts.</summary>
+        protected void LogIn()
+        {
+            if (server == null) StartServer();
+            Engine.LoadFirstScene("Login");
+            Assert.True(RunUntil(() => Log.Contains("[webview] loaded"), 10f));
+        }
+
+        /// <summary>The page in the web view follows a link.</summary>
+        protected void Tap(string link)
+        {
+            UnityEngine.Object.FindObjectOfType<UniWebView>().Tap(link);
+            Engine.Frame();
         }
 
         /// <summary>Runs frames until the condition holds, at most the given game time.</summary>

@@ -1,0 +1,9 @@
+namespace Aries.DebugUtilities
+{
+    public interface IHostGroupRes
+    {
+        string GetEnvName();
+
+        string[] GetHosts();
+    }
+}
