@@ -9,7 +9,7 @@ namespace MsgPack
 {
 
 /// <summary>
-/// Packs nulls, boxed primitives, dictionaries and arrays; unpacks into boxed numbers, byte arrays,
+/// Packs nulls, boxed primitives, strings, byte arrays, dictionaries and arrays; unpacks into boxed numbers, byte arrays,
 /// object arrays and Dictionary&lt;object, object&gt;.
 /// </summary>
 public class BoxingPacker

@@ -79,20 +79,19 @@ namespace Aries.NativeInterfaces
 
             this.callbackGameObject = targetCallbackManager;
 
-            // A new bridge is created and initialised on every uncached fetch; off an Android device
-            // the default plugin answers with the debug ids.
-            if (Application.platform == RuntimePlatform.Android)
+            // Off an Android device the default plugin answers with the debug ids.
+            if (Application.platform != RuntimePlatform.Android)
             {
-                DaldatraIdentifierPluginAndroid bridge = new DaldatraIdentifierPluginAndroid();
-                bridge.Init();
-                bridge.FetchUUID(this);
+                DaldatraIdentifierPluginDefault plugin = new DaldatraIdentifierPluginDefault();
+                plugin.Init();
+                plugin.FetchUUID(this);
+                return;
             }
-            else
-            {
-                DaldatraIdentifierPluginDefault bridge = new DaldatraIdentifierPluginDefault();
-                bridge.Init();
-                bridge.FetchUUID(this);
-            }
+
+            // A new bridge is created and initialised on every uncached fetch.
+            DaldatraIdentifierPluginAndroid bridge = new DaldatraIdentifierPluginAndroid();
+            bridge.Init();
+            bridge.FetchUUID(this);
         }
 
         /// <summary>
