@@ -9,7 +9,6 @@ namespace Gemini
     {
         public enum ESceneNames
         {
-            Title,
             Login,
             Webview,
             GVG,
