@@ -78,8 +78,7 @@ public class UniWebView : MonoBehaviour
 
     public string url { get; set; }
 
-    /// <summary>The links of the page shown, as the player could tap them.</summary>
-    public List<string> Links { get; private set; } = new List<string>();
+    List<string> links = new List<string>();
 
     public void AddUrlScheme(string scheme)
     {
@@ -112,10 +111,10 @@ public class UniWebView : MonoBehaviour
 
     void ShowPage(string html)
     {
-        Links = Regex.Matches(html, "href\\s*=\\s*[\"']([^\"']*)[\"']").Cast<Match>().Select(m => m.Groups[1].Value.Replace("&amp;", "&")).ToList();
+        links = Regex.Matches(html, "href\\s*=\\s*[\"']([^\"']*)[\"']").Cast<Match>().Select(m => m.Groups[1].Value.Replace("&amp;", "&")).ToList();
     }
 
-    string PageLinks() { return string.Concat(Links.Select(link => "\n  link " + link)); }
+    string PageLinks() { return string.Concat(links.Select(link => "\n  link " + link)); }
 
     public void Stop() { Debug.Log("[webview] stop"); }
 

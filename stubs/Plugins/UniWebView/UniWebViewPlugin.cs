@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class UniWebViewPlugin
 {
-    public static string SessionId { get; private set; }
+    internal static string SessionId { get; private set; }
 
     public static void InitPlugin(string apiUrl, string webUrl, string domain, bool isDebug, bool disableHardwareAcceleration, string uuid, string notifications, bool isAuSmartPass)
     {
