@@ -6,10 +6,18 @@ namespace Host
     /// The scenes the code loads: their root objects, by the names the code looks them up with,
     /// and the game's classes on them. No layout and no art.
     /// </summary>
-    public static class SceneTable
+    public static partial class SceneTable
     {
         public static void Register()
         {
+            RegisterGvg();
+            RegisterPv();
+            RegisterSolo();
+            RegisterGvc();
+            RegisterOmikuji();
+            RegisterTutorial();
+            RegisterSingleCampaign();
+            RegisterSamples();
             Engine.Scenes["Title"] = () =>
             {
                 new GameObject("TitleController").AddComponent<Gemini.TitleController>();
@@ -34,5 +42,15 @@ namespace Host
                 new GameObject("TextUUID").AddComponent<GUIText>();
             };
         }
+
+        // Each scene's part of the table, in host/Scenes/.
+        static partial void RegisterGvg();
+        static partial void RegisterPv();
+        static partial void RegisterSolo();
+        static partial void RegisterGvc();
+        static partial void RegisterOmikuji();
+        static partial void RegisterTutorial();
+        static partial void RegisterSingleCampaign();
+        static partial void RegisterSamples();
     }
 }

@@ -27,7 +27,7 @@ public static class StringUtil
 		return builder.ToString();
 	}
 
-	public static string StripJsonMetaChars(string jsonString)
+	public static string StripJsonMetaChars(this string jsonString)
 	{
 		string output = jsonString;
 		if (!string.IsNullOrEmpty(output))
@@ -47,7 +47,7 @@ public static class StringUtil
 		return jsonString.Replace("\\\"", "\"");
 	}
 
-	public static string HtmlToNative(string html)
+	public static string HtmlToNative(this string html)
 	{
 		string text = html;
 		text = text.Replace("<br>", "\n");
@@ -146,7 +146,7 @@ public static class StringUtil
 	/// <summary>
 	/// Converts only the other separator to the platform one. Any other separator is left as is.
 	/// </summary>
-	public static string CorrectDirectorySeparator(string path)
+	public static string CorrectDirectorySeparator(this string path)
 	{
 		if(string.IsNullOrEmpty(path))
 		{
@@ -165,7 +165,7 @@ public static class StringUtil
 		return path;
 	}
 
-	public static string CombinePath(string[] parts)
+	public static string CombinePath(params string[] parts)
 	{
 		if(parts == null)
 		{

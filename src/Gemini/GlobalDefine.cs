@@ -43,7 +43,7 @@ namespace Gemini
 
         public static string GetApiServerDomain()
         {
-            return new Uri(ServerUrl).Host;
+            return new Uri(ServerUrl).Authority;
         }
 
         public static string CreateConnectionUrl(string path)

@@ -1,5 +1,5 @@
 // Stand-in of Unity's engine, not the engine: scriptable objects and asset bundles. A bundle is any
-// file; what it holds is a blank placeholder.
+// file; what it holds comes from the host's prefab table or is a blank placeholder.
 using System;
 using System.IO;
 
@@ -7,6 +7,9 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
     }
 
     public class AssetBundle : Object
@@ -17,14 +20,9 @@ namespace UnityEngine
             return new AssetBundle { name = Path.GetFileName(path) };
         }
 
-        /// <summary>A placeholder prefab, or a blank asset, of that name.</summary>
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            if (typeof(T) == typeof(GameObject)) return (T)(Object)Engine.PlaceholderAsset(name);
-            var blank = (T)Activator.CreateInstance(typeof(T), true);
-            blank.name = name;
-            return blank;
-        }
+        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+
+        public Object LoadAsset(string name, Type type) { return Resources.Load(name, type); }
 
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }

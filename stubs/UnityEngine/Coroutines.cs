@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
+        internal string methodName;
         internal bool done;
         internal object wait;
         internal float resumeAt = -1;
@@ -29,8 +30,21 @@ namespace UnityEngine
     {
     }
 
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext() { return keepWaiting; }
+
+        public void Reset() { }
+    }
+
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
+
+        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

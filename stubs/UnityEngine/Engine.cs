@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -17,6 +18,9 @@ namespace UnityEngine
 
         /// <summary>The scene table: builds each scene's root objects with the classes on them.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+
+        /// <summary>Prefab paths (for Resources.Load) that carry classes of the game.</summary>
+        public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>();
 
         public static string PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
 
@@ -29,6 +33,7 @@ namespace UnityEngine
         static readonly List<InvokeTimer> invokes = new List<InvokeTimer>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<string, GameObject> prefabAssets = new Dictionary<string, GameObject>();
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         static List<Component> building;
         static string pendingLevel;
@@ -86,7 +91,7 @@ namespace UnityEngine
 
         public static void Press(KeyCode key) { pressed.Add(key); }
 
-        /// <summary>Taps the active object by name with NGUI's OnPress and OnClick messages, or an OnGUI button by its label.</summary>
+        /// <summary>Taps the active object by name: pointer handlers, then NGUI's OnPress/OnClick messages.</summary>
         public static bool Click(string name)
         {
             var go = objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -100,9 +105,19 @@ namespace UnityEngine
                 Debug.LogWarning("click: no active object named " + name);
                 return false;
             }
+            var data = new PointerEventData(null);
+            bool handled = false;
+            foreach (var c in go.components.ToList())
+            {
+                if (c is Behaviour && !((Behaviour)c).enabled) continue;
+                if (c is IPointerDownHandler) { ((IPointerDownHandler)c).OnPointerDown(data); handled = true; }
+                if (c is IPointerUpHandler) { ((IPointerUpHandler)c).OnPointerUp(data); handled = true; }
+                if (c is IPointerClickHandler) { ((IPointerClickHandler)c).OnPointerClick(data); handled = true; }
+            }
             SendMessage(go, "OnPress", true);
             SendMessage(go, "OnPress", false);
-            return SendMessage(go, "OnClick", null);
+            handled |= SendMessage(go, "OnClick", null);
+            return handled;
         }
 
         /// <summary>What Unity or a device sends by object name, as UnitySendMessage does.</summary>
@@ -152,6 +167,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             pendingDestroys.Clear();
+            prefabAssets.Clear();
             pressed.Clear();
             pendingLevel = null;
             guiDrawn.Clear();
@@ -384,12 +400,20 @@ namespace UnityEngine
             return t;
         }
 
-        /// <summary>A placeholder prefab: in no scene, its components don't run.</summary>
-        internal static GameObject PlaceholderAsset(string name)
+        internal static GameObject LoadPrefab(string path)
         {
-            var prefab = new GameObject(name);
+            GameObject prefab;
+            if (prefabAssets.TryGetValue(path, out prefab) && prefab != null) return prefab;
+            prefab = new GameObject(System.IO.Path.GetFileName(path));
             prefab.asset = true;
             prefab.placeholder = true;
+            Action<GameObject> build;
+            if (Prefabs.TryGetValue(path, out build))
+            {
+                build(prefab);
+                foreach (var c in prefab.components.ToList()) FillSerializedFields(c, new List<GameObject> { prefab });
+            }
+            prefabAssets[path] = prefab;
             return prefab;
         }
 
@@ -410,6 +434,7 @@ namespace UnityEngine
             }
             foreach (var root in Roots().Where(g => !g.keep && !HoldsGameObjects(g)).ToList()) DestroyNow(root);
             Application.loadedLevelName = name;
+            Time.LevelLoaded();
             Debug.Log("[scene] " + name + " loaded");
 
             var placed = new List<Component>();
@@ -475,6 +500,75 @@ namespace UnityEngine
             }
         }
 
+        // ---- instantiating ----
+
+        internal static Object Clone(Object original, Transform parent)
+        {
+            var sourceObject = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
+            if (sourceObject == null) return original.CloneShallow();
+            var map = new Dictionary<Object, Object>();
+            var clones = new List<Component>();
+            var root = CloneTree(sourceObject, parent, map, clones);
+            root.name = sourceObject.name + "(Clone)";
+            foreach (var c in clones) Remap(c, map);
+            foreach (var c in clones) if (!c.destroyed && c.owner.activeInHierarchy) Awake(c);
+            Object result;
+            return map.TryGetValue(original, out result) ? result : root;
+        }
+
+        static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> clones)
+        {
+            var copy = new GameObject(source.name);
+            copy.activeFlag = source.activeFlag;
+            copy.tag = source.tag;
+            copy.layer = source.layer;
+            copy.placeholder = source.placeholder;
+            copy.transform.parentTransform = parent;
+            if (parent != null) parent.children.Add(copy.transform);
+            copy.transform.localPosition = source.transform.localPosition;
+            copy.transform.localRotation = source.transform.localRotation;
+            copy.transform.localScale = source.transform.localScale;
+            map[source] = copy;
+            map[source.transform] = copy.transform;
+            foreach (var c in source.components)
+            {
+                if (c is Transform) continue;
+                var clone = (Component)c.CloneShallow();
+                clone.owner = copy;
+                clone.awoken = false;
+                clone.started = false;
+                copy.components.Add(clone);
+                map[c] = clone;
+                clones.Add(clone);
+            }
+            foreach (var child in source.transform.children.ToList()) CloneTree(child.gameObject, copy.transform, map, clones);
+            return copy;
+        }
+
+        static void Remap(Component c, Dictionary<Object, Object> map)
+        {
+            for (var type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (field.IsInitOnly) continue;
+                    var value = field.GetValue(c);
+                    Object mapped;
+                    if (value is Object && map.TryGetValue((Object)value, out mapped)) field.SetValue(c, mapped);
+                    else if (value is Array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
+                    {
+                        var array = (Array)((Array)value).Clone();
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            var item = array.GetValue(i) as Object;
+                            if (item != null && map.TryGetValue(item, out mapped)) array.SetValue(mapped, i);
+                        }
+                        field.SetValue(c, array);
+                    }
+                }
+            }
+        }
+
         // ---- messages ----
 
         static List<MonoBehaviour> Behaviours()
@@ -495,7 +589,7 @@ namespace UnityEngine
                     if (b.started || !Runs(b)) continue;
                     b.started = true;
                     var routine = Call(b, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(b, routine);
+                    if (routine != null) StartCoroutine(b, routine, "Start");
                 }
             }
         }
@@ -570,6 +664,11 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
+        }
+
         static void RunInvokes()
         {
             foreach (var timer in invokes.ToList())
@@ -583,7 +682,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             if (routine == null) return null;
             if (!owner.owner.activeInHierarchy)
@@ -591,7 +690,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
             coroutines.Add(c);
             Step(c);
             return c;
@@ -631,7 +730,7 @@ namespace UnityEngine
             var current = c.routine.Current;
             if (current is WaitForSeconds) c.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
             else if (current is WaitForEndOfFrame) c.endOfFrame = true;
-            else if (current is IEnumerator) c.wait = StartCoroutine(c.owner, (IEnumerator)current);
+            else if (current is IEnumerator && !(current is CustomYieldInstruction)) c.wait = StartCoroutine(c.owner, (IEnumerator)current, null);
             else c.wait = current;
         }
 
@@ -643,6 +742,7 @@ namespace UnityEngine
             if (w == null) return true;
             if (w is Coroutine) return ((Coroutine)w).done;
             if (w is WWW) return ((WWW)w).isDone;
+            if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
             if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
             return true;
         }

@@ -6,6 +6,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
     public class Object
     {
         static int lastInstanceId;
@@ -14,6 +18,8 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
+
+        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return instanceId; }
 
@@ -40,6 +46,13 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
+        internal Object CloneShallow()
+        {
+            var clone = (Object)MemberwiseClone();
+            clone.instanceId = --lastInstanceId;
+            return clone;
+        }
+
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
         public static void Destroy(Object obj, float t)
@@ -54,12 +67,32 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+
         public static void DontDestroyOnLoad(Object target)
         {
             if (IsNull(target)) return;
             var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
             if (go != null) go.transform.root.gameObject.keep = true;
         }
+
+        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            var clone = Engine.Clone(original, null);
+            var go = clone as GameObject ?? (clone is Component ? ((Component)clone).gameObject : null);
+            if (go != null)
+            {
+                go.transform.position = position;
+                go.transform.rotation = rotation;
+            }
+            return clone;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
@@ -94,6 +127,9 @@ namespace UnityEngine
         internal bool foundBlank;
         Transform ownTransform;
 
+        public string tag = "Untagged";
+        public int layer;
+
         public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
@@ -101,6 +137,11 @@ namespace UnityEngine
             this.name = name;
             ownTransform = (Transform)Engine.AddComponent(this, typeof(Transform));
             Engine.Register(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (var type in components) AddComponent(type);
         }
 
         public Transform transform { get { return ownTransform; } }
@@ -122,6 +163,9 @@ namespace UnityEngine
             }
         }
 
+        [Obsolete]
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
         public void SetActive(bool value)
         {
             if (activeFlag == value) return;
@@ -129,6 +173,8 @@ namespace UnityEngine
             activeFlag = value;
             if (was != activeInHierarchy) Engine.ActivationChanged(this, !was);
         }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -146,11 +192,81 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value)
+        public Component GetComponent(string type)
         {
-            if (!Engine.SendMessage(this, methodName, value)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            return components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
+        }
+
+        public T[] GetComponents<T>() { return components.Where(c => c is T).Cast<T>().ToArray(); }
+
+        public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return Engine.Subtree(this, false).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return Engine.Subtree(this, includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = ownTransform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.components.OfType<T>().FirstOrDefault();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            if (!Engine.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var go in Engine.Subtree(this, false).ToList()) received |= Engine.SendMessage(go, methodName, parameter);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            for (var t = ownTransform; t != null; t = t.parent) received |= Engine.SendMessage(t.gameObject, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
         }
 
         public static GameObject Find(string name) { return Engine.Find(name); }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+
+        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        }
     }
 }

@@ -4,15 +4,40 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public class SpriteRenderer : Component
+    public class Renderer : Component
     {
-        public Color color { get; set; } = Color.white;
-
-        protected internal override string StandInView() { return "alpha " + color.a.ToString("0.00", CultureInfo.InvariantCulture); }
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
     }
 
-    public class Texture2D : Object
+    public class SpriteRenderer : Renderer
     {
+        public Color color { get; set; } = Color.white;
+        public Sprite sprite { get; set; }
+
+        protected internal override string StandInView()
+        {
+            if (!enabled) return null;
+            return "sprite " + (sprite == null ? "none" : "\"" + sprite.name + "\"") + " alpha " + color.a.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Texture2D() { }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
     }
 
     public class Sprite : Object

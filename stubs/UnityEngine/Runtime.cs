@@ -10,21 +10,33 @@ namespace UnityEngine
 {
     public static class Time
     {
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static float levelLoadTime;
+
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
         internal static void Advance(float step)
         {
             frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
         }
 
+        internal static void LevelLoaded() { levelLoadTime = time; }
+
         internal static void Reset()
         {
-            time = deltaTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -35,7 +47,11 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
+        public static string temporaryCachePath { get { return Path.Combine(Engine.PersistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; } = "";
 
@@ -70,9 +86,16 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
     }
 
     public enum KeyCode
@@ -98,7 +121,15 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); }
 
         public static bool anyKeyDown { get { return down.Count > 0; } }
+        public static bool anyKey { get { return down.Count > 0; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKey(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return false; }
     }
 
     /// <summary>Kept in a file under the persistent data folder, written on every change.</summary>
@@ -130,6 +161,7 @@ namespace UnityEngine
                 var key = Unescape(parts[1]);
                 var text = Unescape(parts[2]);
                 if (parts[0] == "i") values[key] = int.Parse(text);
+                else if (parts[0] == "f") values[key] = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
                 else values[key] = text;
             }
         }
@@ -157,7 +189,8 @@ namespace UnityEngine
         public static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            var lines = Values.Select(p => (p.Value is int ? "i" : "s") + "\t" + Escape(p.Key) + "\t" + Escape(p.Value.ToString()));
+            var lines = Values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
+                + Escape(p.Value is float ? ((float)p.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString()));
             File.WriteAllLines(FilePath, lines, Encoding.UTF8);
         }
 
@@ -175,16 +208,33 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
     }
 
     public static class Resources
     {
+        /// <summary>A prefab from the host's table, else a placeholder prefab or a blank asset.</summary>
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return Engine.LoadPrefab(path);
+            if (systemTypeInstance.IsAbstract) return null;
+            var blank = (Object)Activator.CreateInstance(systemTypeInstance, true);
+            blank.name = Path.GetFileName(path);
+            return blank;
+        }
+
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 }

@@ -18,6 +18,7 @@ namespace UnityEngine
         volatile bool done;
         byte[] data = new byte[0];
         string failure;
+        Dictionary<string, string> headersReceived = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, (byte[])null, null) { }
 
@@ -69,6 +70,10 @@ namespace UnityEngine
                 using (var response = await client.SendAsync(request))
                 {
                     data = await response.Content.ReadAsByteArrayAsync();
+                    var received = new Dictionary<string, string>();
+                    received["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    foreach (var h in response.Headers.Concat(response.Content.Headers)) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    headersReceived = received;
                     if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -113,6 +118,8 @@ namespace UnityEngine
             }
         }
 
+        public Dictionary<string, string> responseHeaders { get { return headersReceived; } }
+
         public AssetBundle assetBundle
         {
             get { return done && failure == null ? new AssetBundle { name = Path.GetFileName(url) } : null; }
@@ -133,6 +140,8 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
+
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         public Dictionary<string, string> headers
         {
