@@ -9,12 +9,12 @@ namespace Host
 {
     /// <summary>
     /// Plays Unity's part: sets the persistent data folder and the game server setting, registers
-    /// the scene table, loads Title and runs frames, reading one command a line between them.
+    /// the scene table, loads Title (or the --scene one) and runs frames, reading one command a line between them.
     /// </summary>
     public static class Program
     {
-        const string Usage = "usage: Host [--data DIR] [--server URL | --server-data DIR] [SCRIPT]\n"
-            + "commands: click NAME | tap URL | key NAME | send OBJECT METHOD [ARG] | wait SECONDS | show | quit";
+        const string Usage = "usage: Host [--data DIR] [--server URL | --server-data DIR] [--scene NAME] [SCRIPT]\n"
+            + "commands: click NAME | tap URL | key NAME | swipe left|right|up|down | send OBJECT METHOD [ARG] | wait SECONDS | show | quit";
 
         public static int Main(string[] args)
         {
@@ -22,11 +22,13 @@ namespace Host
             string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
             string serverData = Path.Combine("stubs", "GameServer", "data");
             string script = null;
+            string scene = "Title";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
                 else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
                 else if (args[i] == "--server-data" && i + 1 < args.Length) serverData = args[++i];
+                else if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
                 else if (args[i].StartsWith("-")) { Console.Error.WriteLine(Usage); return 2; }
                 else script = args[i];
             }
@@ -39,8 +41,9 @@ namespace Host
             Directory.CreateDirectory(data);
             Engine.PersistentDataPath = data;
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+            Environment.SetEnvironmentVariable("EXAMPLE_HOSTS_URL", server);
             SceneTable.Register();
-            Engine.LoadFirstScene("Title");
+            Engine.LoadFirstScene(scene);
 
             bool watched = script == null && !Console.IsInputRedirected;
             if (watched) RunWatched();
@@ -127,6 +130,9 @@ namespace Host
                 case "click":
                     Engine.Click(rest);
                     break;
+                case "swipe":
+                    Swipe(rest);
+                    break;
                 case "send":
                     Send(rest);
                     break;
@@ -140,6 +146,20 @@ namespace Host
                     break;
             }
             return true;
+        }
+
+        /// <summary>A finger dragged 200 pixels from the screen's centre, the way it names.</summary>
+        static void Swipe(string direction)
+        {
+            var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+            switch (direction)
+            {
+                case "left": Engine.Swipe(centre, centre + new Vector2(-200f, 0f)); break;
+                case "right": Engine.Swipe(centre, centre + new Vector2(200f, 0f)); break;
+                case "up": Engine.Swipe(centre, centre + new Vector2(0f, 200f)); break;
+                case "down": Engine.Swipe(centre, centre + new Vector2(0f, -200f)); break;
+                default: Console.WriteLine(Usage); break;
+            }
         }
 
         /// <summary>The object's name may hold spaces: the longest name that exists is taken.</summary>

@@ -949,7 +949,7 @@ public class GvcUIBtnObjects : MonoBehaviour
   {
     // The reload button stays locked for connector.updateDelay seconds after a press.
     ReloadBtn.interactable = false;
-    BtnEnable ();
+    StartCoroutine (BtnEnable ());
 		connector.ForceReload (); // リロード機能って変数がないと動かないよ！
 		StartCoroutine (canReload ());
 	}

@@ -8,7 +8,7 @@ using Aries.FileManager;
 using Gemini;
 using Aries.Common;
 
-public class JsonHolder : MonoBehaviour, IJsonHolder
+public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 {
 	private string jsonString;
 	private JSONObject context;

@@ -174,6 +174,7 @@ public class Main : MonoBehaviour
             if (this.receivedParameter.ContainsKey("battle_status"))
             {
                 this.battleStatus = this.receivedParameter["battle_status"];
+                JsonDataHolder.GetComponent<JsonHolder>().battleStatus = this.battleStatus;
             }
             else
             {

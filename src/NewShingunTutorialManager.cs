@@ -122,7 +122,7 @@ public class NewShingunTutorialManager : MonoBehaviour
         tutorialCtr.NextTutorial();
         samkinAtkManager.jobImgSetting();
 
-        SoundManager.Instance.PlayBGM(SoundMapper.Solve("BGM_SC_BATTLE_MAP_1"), true);
+        Gemini.SoundManager.Instance.PlayBGM(SoundMapper.Solve("BGM_SC_BATTLE_MAP_1"), true);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ public class NewShingunTutorialManager : MonoBehaviour
             this.enemyBossUnit.GetComponent<NewShingunTutorialEnemyCtr>().BossAppearAnimeStart();
 
             menuCtr.HeaderWaveRenew(2, 2);
-            SoundManager.Instance.PlayBGM(SoundMapper.Solve("BGM_SC_BATTLE_MAP_BOSS"), true);
+            Gemini.SoundManager.Instance.PlayBGM(SoundMapper.Solve("BGM_SC_BATTLE_MAP_BOSS"), true);
         }
     }
 
@@ -444,7 +444,7 @@ public class NewShingunTutorialManager : MonoBehaviour
         playerCtr.FirstStatusSet();
         samkinAtkManager.gaugeRenew(playerCtr.power);
 
-        SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_GVG_SKILL_01"));
+        Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_GVG_SKILL_01"));
     }
 
     /// <summary>
@@ -453,7 +453,7 @@ public class NewShingunTutorialManager : MonoBehaviour
     public void SamkinAttackReady()
     {
         samkinAtkManager.gaugeAnimeRenew("SamkinAttackReadyShowButtonAnim");
-        SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_PowerGueageWrapper"));
+        Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_PowerGueageWrapper"));
         samkinAtkManager.DiamondDispCtr(true);
     }
 
@@ -465,7 +465,7 @@ public class NewShingunTutorialManager : MonoBehaviour
         samkinAtkManager.gaugeAnimeRenew("SamkinAttackReadyShowGeneralsAnim");
         samkinAtkManager.cardAuraA.SetActive(true);
         samkinAtkManager.cardAuraB.SetActive(true);
-        SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_SamkinAttackReadyShowGeneralsAnim"));
+        Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_SamkinAttackReadyShowGeneralsAnim"));
 
         StartCoroutine(
             waitAnimation(0.3f, () =>
@@ -488,12 +488,12 @@ public class NewShingunTutorialManager : MonoBehaviour
     /// </summary>
     public void StopBGM()
     {
-        var bgmName = SoundManager.Instance.LastPlayedBackNameOfBGM;
+        var bgmName = Gemini.SoundManager.Instance.LastPlayedBackNameOfBGM;
         // Stops the last BGM played, and does nothing if none has been recorded.
         if (string.IsNullOrEmpty(bgmName))
         {
             return;
         }
-        SoundManager.Instance.StopBGM(bgmName);
+        Gemini.SoundManager.Instance.StopBGM(bgmName);
     }
 }

@@ -570,7 +570,7 @@ public class NewShingunTutorialTalkCtr : MonoBehaviour
 			case 39:
 				animeWin.SetActive(true);
 				manager.StopBGM();
-				SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_QuestClearAnim"));
+				Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_QuestClearAnim"));
                 StartCoroutine(
                     waitAnimation(4.5f,
                                   () => {
@@ -616,7 +616,7 @@ public class NewShingunTutorialTalkCtr : MonoBehaviour
 			// just finished.
 			skillBtRecastAnime();
 			focusReplaceReleaseWork();
-			SoundManager.Instance.PlaySE(SoundMapper.Solve ("SE_CS_tap_001") );
+			Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve ("SE_CS_tap_001") );
 			// The line counter moves only on a tap, so it counts finished comment steps only.
 			nowTalkCnt++;//会話カウントアップ
 			isTapNext = false;
@@ -737,13 +737,13 @@ public class NewShingunTutorialTalkCtr : MonoBehaviour
 			case 30:
 				break;
 			case 4:
-				SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
+				Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
 				break;
 			case 10:
-				SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
+				Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
 				break;
 			case 17:
-				SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
+				Gemini.SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_CS_tap_001") );
 				break;
 		}
 	}

@@ -226,9 +226,9 @@ public class OmikujiCollect : MonoBehaviour
 	//初回通信
 	void initFact(JSONObject responseData)
 	{
-		// A count already above zero resumes a run in progress, but curPosition is not set from it
-		// here.
+		// A count already above zero resumes a run in progress from that slip.
 		omikujiNum = (int)responseData.GetNumber ("gvg_fortune_num");
+		curPosition = omikujiNum;
 		touchWaitTime = (float)responseData.GetNumber ("tap_interval");
 
 		startTime = DateTime.Now;

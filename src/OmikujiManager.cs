@@ -26,7 +26,7 @@ public class OmikujiManager : MonoBehaviour
 	private GameObject omikujiCard;
 	private GameObject omikujiImg;
 
-	private JsonHolder Connector;
+	private IOmikujiHolder Connector;
 	private bool hasUsedOmikuji = false;		//おみくじを使用したか否か
 
 	// Use this for initialization
@@ -43,7 +43,7 @@ public class OmikujiManager : MonoBehaviour
 		omikujiImg = omikujiCard.transform.FindChild ("omikuji_img").gameObject;
 
 		// 専用Connectorを取得＋コンポーネント取得
-		Connector = GameObject.Find ("JsonDataHolder").GetComponent<JsonHolder> ();
+		Connector = GameObject.Find ("JsonDataHolder").GetComponent<IOmikujiHolder> ();
 
 
 	}

@@ -169,6 +169,8 @@ public class PVActionSpliter : MonoBehaviour {
         this.artNameAnimation = GameObject.Find("art_name_on_screen").GetComponent<Animator>();
         this.artScreen = GameObject.Find("art_screen_wrapper").GetComponent<Animator>();
         this.artNameText = GameObject.Find("art_name_on_screen_text").GetComponent<Text>();
+        this.castleAction = GameObject.Find("Castle_mode").GetComponent<CastleActionSpliter>();
+        this._CastleActionSpliter = this.castleAction;
 
         // This start position is where AppearBeam returns the fighter after the ranged attack
         // moves it.

@@ -821,10 +821,6 @@ public class PVBtnReceiver : MonoBehaviour {
 		StartCoroutine (btnEnable ());
 	}
 
-	/// <summary>
-	/// When called without StartCoroutine, the returned enumerator is not run, so the buttons are
-	/// not re-enabled by that call.
-	/// </summary>
 	IEnumerator btnEnable () {
 		yield return new WaitForSeconds (waitingTime);
 		FrontAttackBtnGroup.BtnEnable ();
@@ -1852,7 +1848,7 @@ public class PVBtnReceiver : MonoBehaviour {
 	/// </summary>
 	void setReload(){
 		ReloadBtn.isEnabled = false;
-		btnEnable ();
+		StartCoroutine (btnEnable ());
 		Connector.ForceReload ();
 		StartCoroutine (canReload());
 	}

@@ -8,7 +8,7 @@ using Aries.FileManager;
 using Boomlagoon.JSON;
 using Gemini;
 
-public class PVJsonHolder : MonoBehaviour, IJsonHolder {
+public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 
 	private string jsonString;
 	private JSONObject context;
@@ -749,6 +749,7 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder {
 
 	private void toInitialize() {
 		PVMain prv = GameManager.GetComponent<PVMain>();
+		battleStatus = prv.battleStatus;
 		prv.Initialize();
 	}
 

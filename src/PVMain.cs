@@ -1201,8 +1201,8 @@ public class PVMain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// All back-line members share one drawn character. Each member gets only an empty object named
-	/// by uid and carrying a BackActionSpliter. Nothing is created for an empty side.
+	/// All back-line members share one drawn character. Each member also gets a fighter named by uid,
+	/// whose PVActionSpliter plays that member's actions. Nothing is created for an empty side.
 	/// </summary>
 	private void backSet()
 	{
@@ -1259,10 +1259,9 @@ public class PVMain : MonoBehaviour
 
 		for (var i = 0; i < lhs_back.Count; i ++) {
 
-            obj = new GameObject();
+            obj = (GameObject)Instantiate(Resources.Load("Sprites/job/JobPV"));
             obj.name = lhs_back[i].GetObject("user_data").GetNumber("uid").ToString();
-            obj.AddComponent<BackActionSpliter>();
-            obj.GetComponent<BackActionSpliter>().AttackSide = "lhs";			
+            obj.GetComponent<PVActionSpliter>().AttackSide = "lhs";			
 			obj.transform.parent = lhs_target_back.transform;
 
 			lhsBackObjs.Add (obj);
@@ -1307,10 +1306,9 @@ public class PVMain : MonoBehaviour
 
 		for (var i = 0; i < rhs_back.Count; i ++) {
 
-			obj = new GameObject();
+			obj = (GameObject)Instantiate(Resources.Load("Sprites/job/JobPVR"));
 			obj.name = rhs_back[i].GetObject("user_data").GetNumber("uid").ToString();
-			obj.AddComponent<BackActionSpliter>();
-			obj.GetComponent<BackActionSpliter>().AttackSide = "rhs";
+			obj.GetComponent<PVActionSpliter>().AttackSide = "rhs";
 			obj.transform.parent = rhs_target_back.transform;
 
 			rhsBackObjs.Add (obj);

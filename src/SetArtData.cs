@@ -46,7 +46,7 @@ public class SetArtData : MonoBehaviour
 			return;
 		}
         // Initialize appends to the list, so calling it twice duplicates entries; DataUpdate
-        // replaces the list instead.
+        // clears the list first.
         setList(data_arts);
         isArtFinished = data.GetObject("status").GetBoolean("is_art_already_use");
     }
@@ -90,9 +90,7 @@ public class SetArtData : MonoBehaviour
 		if (data_arts == null) {
 			return;
 		}
-		// A new list is made, so references held to the old list keep the old entries.
-		this.ArtList = null;
-		this.ArtList = new List<ArtData> ();
+		this.ArtList.Clear ();
 		setList (data_arts);
 		this.isArtFinished = data.GetObject ("status").GetBoolean ("is_art_already_use");
 	}

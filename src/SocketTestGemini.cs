@@ -21,11 +21,14 @@ public class SocketTestGemini : MonoBehaviour
 	void Start ()
   {
     LogText.text = string.Empty;
+    DaldatraIdentifierConfigManager.SetConfig(new Aries.NativeInterfaces.IdExample.ExampleDaldatraIdConfig());
+    DaldatraIdentifierManager.Instance().FetchUUID();
     var socketManager = Aries.Common.SingletonMonoBehaviour<SocketManager>.Instance;
     // Creates connection "1" with a 30-second timeout before the "/march" client is fetched and
     // opened.
     socketManager.CreateConnection("1", TimeSpan.FromSeconds(30));
     marchClient = socketManager.GetSocketClient("/march");
+    marchClient.GetUniqueUserIdFunc = DaldatraIdentifierManager.Instance().GetUUID;
     marchClient.Open();
 
     // Handlers are attached after Open; anything that arrives before this point is not logged

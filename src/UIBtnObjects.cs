@@ -827,7 +827,7 @@ public class UIBtnObjects : MonoBehaviour {
 		// The reload button stays disabled for connector.updateDelay seconds, which limits how
 		// often a forced reload can be sent.
 		ReloadBtn.interactable = false;
-		BtnEnable();
+		StartCoroutine(BtnEnable());
 		connector.ForceReload();
 		StartCoroutine(canReload());
 	}

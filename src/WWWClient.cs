@@ -20,6 +20,10 @@ public class WWWClient
 	public WWWClient(string host , string path , string account)
 	{
 	}
+
+	public WWWClient()
+	{
+	}
 		
 	private WWW getWWW(string url)
 	{

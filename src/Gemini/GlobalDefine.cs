@@ -16,6 +16,11 @@ namespace Gemini
             Omikuji,
         }
 
+        public enum EAssetBundleSceneNames
+        {
+            SingleCampaign,
+        }
+
         public static readonly string HockeyAppID = "YOUR_HOCKEYAPP_ID";
 
         public static readonly bool IsAuSmartPass = false;
@@ -47,6 +52,16 @@ namespace Gemini
         }
 
         public static string CreateConnectionUrl(string path)
+        {
+            return ServerUrl + path;
+        }
+
+        public static string GetReflectorServerUrl(string roomId)
+        {
+            return ServerUrl + "socket.io/";
+        }
+
+        public static string CreateConnectionReflectorAppLoadBalancer(string path)
         {
             return ServerUrl + path;
         }

@@ -46,7 +46,7 @@ namespace Gemini
 
         static DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
-        public SocketClient(string nameSpace, SocketManager manager)
+        public SocketClient(string nameSpace, BestHTTP.SocketIO.SocketManager manager)
         {
             // ログは自前で実装する
             BestHTTP.HTTPManager.Logger = new SocketLogger();

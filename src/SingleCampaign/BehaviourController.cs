@@ -630,7 +630,7 @@ namespace SingleCampaign
             // automatic chat messages.
             var currentPlayersStates = new Dictionary<double, MemberInfo>();
             foreach (var i in UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().full_players.Values) {
-                var state = new MemberInfo(null);
+                var state = new MemberInfo((JSONObject)null);
                 state.hp = i.hp;
                 state.uattack_gage = i.uattack_gage;
                 currentPlayersStates.Add(i.usolo_battle_user_data_id, state);
@@ -723,7 +723,7 @@ namespace SingleCampaign
         {
             var currentPlayersStates = new Dictionary<double, MemberInfo>();
             foreach (var i in UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().full_players.Values) {
-                var state = new MemberInfo(null);
+                var state = new MemberInfo((JSONObject)null);
                 state.hp = i.hp;
                 state.uattack_gage = i.uattack_gage;
                 currentPlayersStates.Add(i.usolo_battle_user_data_id, state);

@@ -56,7 +56,7 @@ namespace SingleCampaign
 
         private void slideInfoPanel()
         {
-            MemberInfo my_info = UsoloDataStore.Instance.GetModel<MainViewInfo>().user;
+            MyUserInfo my_info = UsoloDataStore.Instance.GetModel<MainViewInfo>().user;
             int menu_side = (int)my_info.usolo_config.usolo_menu_position;
 
             // Menu positions 1 and 3 shift the panel column to x = 135.
@@ -73,9 +73,9 @@ namespace SingleCampaign
             // Panels from the previous build are destroyed first so rebuilds do not pile up.
             if (panels != null)
             {
-                foreach (var panel in panels)
+                foreach (var oldPanel in panels)
                 {
-                    Destroy(panel);
+                    Destroy(oldPanel);
                 }
             }
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using SingleCampaign.Structure;
 using UnityEngine.UI;
 using System.Text;
-using StringUtil = Aries.Utility.StringUtil;
 using DateTime = System.DateTime;
 using FileManager = Aries.FileManager.FileManager;
 using Gemini;
@@ -970,7 +969,7 @@ namespace SingleCampaign
                     clone.SetActive(false);
                     clone.transform.parent = parent.transform;
                     clone.name = "enemy_" + temp.usolo_battle_enemy_data_id;
-                    clone.transform.localPosition = new Vector3(pos.RectX, pos.RectY, 0f);
+                    clone.transform.localPosition = new Vector3((float)pos.RectX, (float)pos.RectY, 0f);
                     clone.AddComponent<BossCleaner>();
                     bUI.transform.SetParent(clone.transform);
                     bUI.transform.localPosition = Vector3.zero;
@@ -1029,7 +1028,7 @@ namespace SingleCampaign
                 clone.GetComponent<EnemyImageLoader>().Initialize(temp.img);
                 clone.transform.parent = parent.transform;
                 clone.name = "enemy_" + temp.usolo_battle_enemy_data_id;
-                clone.transform.localPosition = new Vector3(pos.RectX, pos.RectY, 0f);
+                clone.transform.localPosition = new Vector3((float)pos.RectX, (float)pos.RectY, 0f);
                 // The attribute is 1-based. Example: attribute 1 uses AttributeIcons[0].
                 clone.transform.FindChild("AttrIcon").GetComponent<Image>().sprite = AttributeIcons[attribute - 1];
                 action_player = clone.GetComponent<EnemyActionPlayer>();
@@ -1451,7 +1450,7 @@ namespace SingleCampaign
                             GameObject.Destroy(obj);
                         });
                     // Sound is disabled before the clear sound effect plays.
-                    Gemini.SoundManager.Instance.Enabled = false;
+                    SoundManager.Instance.Enabled = false;
                     Gemini.SoundManager.Instance.PlaySE(Gemini.SoundMapper.Solve("SE_CS_QuestClearAnim"));
 
                     notifyBattleIsOverByVibration();
@@ -1558,7 +1557,7 @@ namespace SingleCampaign
             });
             this.StopBGM();
             // Sound is turned off before the failure sound effect plays.
-            Gemini.SoundManager.Instance.Enabled = false;
+            SoundManager.Instance.Enabled = false;
             this.controller.SetIsResigned(true);
             Gemini.SoundManager.Instance.PlaySE(Gemini.SoundMapper.Solve("SE_CS_QuestFailureAnim"));
         }

@@ -1,8 +1,10 @@
 // Stand-in of the game's server, not the server: it answers each request from a data folder. The
 // path names a file (`/a/b?…` → `a/b.json`, `a/b.html` or `a/b` itself, `/` → `index.html`); an
-// image with no file is a blank PNG; anything else is a 404. A POST in the log-in protocol (a
-// msgpack map with `args`) is answered in msgpack: the file's members, an object member as its JSON
-// text. Every request is printed: method, path and query, cookie, body.
+// image with no file is a blank PNG; anything else is a 404. A file named by the path and query pairs
+// (`a/b.key=value.json`) answers first, and `"{now+S}"` in a JSON answer is a time from now. A JSON
+// POST to a path with no file is answered with its own body (a chat post comes back). A POST in
+// the log-in protocol (a msgpack map with `args`) is answered in msgpack: the file's members, an object
+// member as its JSON text. Every request is printed: method, path and query, cookie, body.
 using System;
 using System.IO;
 using System.Linq;
@@ -39,6 +41,7 @@ namespace GameServer
             builder.WebHost.UseUrls(url);
             var app = builder.Build();
             var root = Path.GetFullPath(dataFolder);
+            Reflector.Map(app);
             app.Run(context => Answer(context, root));
             return app;
         }
@@ -61,7 +64,13 @@ namespace GameServer
             if (bytes.Length > 0) line.Append(" body " + (loginRequest ?? Encoding.UTF8.GetString(bytes)));
             Console.WriteLine(line);
 
-            var file = Resolve(root, request.Path.Value ?? "/");
+            var file = ResolveQuery(root, request) ?? Resolve(root, request.Path.Value ?? "/");
+            if (file == null && request.Method == "POST" && loginRequest == null && bytes.Length > 0 && bytes[0] == '{')
+            {
+                context.Response.ContentType = "application/json; charset=utf-8";
+                await context.Response.Body.WriteAsync(bytes);
+                return;
+            }
             if (file == null)
             {
                 if (IsImage(request.Path.Value))
@@ -80,7 +89,38 @@ namespace GameServer
                 return;
             }
             context.Response.ContentType = ContentType(file);
+            if (Path.GetExtension(file) == ".json")
+            {
+                await context.Response.WriteAsync(WithNow(File.ReadAllText(file)));
+                return;
+            }
             await context.Response.SendFileAsync(file);
+        }
+
+        /// <summary>
+        /// Of the files beside the path's one named by query pairs (`a/b.key=value[.key=value…].json`), the one
+        /// naming the most pairs, all of them in the request, then the one naming a later pair: a sample's
+        /// answer that depends on the query.
+        /// </summary>
+        static string ResolveQuery(string root, HttpRequest request)
+        {
+            var path = Path.GetFullPath(Path.Combine(root, (request.Path.Value ?? "/").Trim('/')));
+            var dir = Path.GetDirectoryName(path);
+            if (request.Query.Count == 0 || !path.StartsWith(root, StringComparison.Ordinal) || !Directory.Exists(dir)) return null;
+            var pairs = request.Query.SelectMany(q => q.Value.Select(v => q.Key + "=" + v)).ToList();
+            var name = Path.GetFileName(path);
+            return Directory.GetFiles(dir, name + ".*=*.json")
+                .Select(f => new { file = f, named = Path.GetFileNameWithoutExtension(f).Substring(name.Length + 1).Split('.') })
+                .Where(c => c.named.All(pairs.Contains))
+                .OrderByDescending(c => c.named.Length).ThenByDescending(c => c.named.Max(n => pairs.IndexOf(n)))
+                .Select(c => c.file).FirstOrDefault();
+        }
+
+        /// <summary>A JSON answer's `"{now+S}"` (or `-S`) is the time S seconds from now, in epoch milliseconds (`"{now_s+S}"`: in epoch seconds).</summary>
+        static string WithNow(string json)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            return System.Text.RegularExpressions.Regex.Replace(json, "\"\\{now(_s)?([+-]\\d+)\\}\"", m => m.Groups[1].Success ? (now / 1000 + long.Parse(m.Groups[2].Value)).ToString() : (now + long.Parse(m.Groups[2].Value) * 1000).ToString());
         }
 
         static string Resolve(string root, string path)

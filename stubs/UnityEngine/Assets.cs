@@ -22,6 +22,8 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 
+        public Object LoadAsset(string name) { return LoadAsset(name, typeof(GameObject)); }
+
         public Object LoadAsset(string name, Type type) { return Resources.Load(name, type); }
 
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }

@@ -91,7 +91,20 @@ namespace UnityEngine
 
         public static void Press(KeyCode key) { pressed.Add(key); }
 
-        /// <summary>Taps the active object by name: pointer handlers, then NGUI's OnPress/OnClick messages.</summary>
+        /// <summary>A finger goes down at one point, is dragged to another and comes up: a frame each.</summary>
+        public static void Swipe(Vector2 from, Vector2 to)
+        {
+            Input.Finger(from, true, true, false);
+            Frame();
+            Input.Finger(to, false, true, false);
+            Frame();
+            Input.Finger(to, false, false, true);
+            Frame();
+            Input.Finger(to, false, false, false);
+        }
+
+        /// <summary>Taps the active object by name: pointer handlers (a uGUI Button, an EventTrigger), then NGUI's OnPress/OnClick messages;
+        /// an object with only a 2D collider gets the mouse button pressed at its place for the next frame.</summary>
         public static bool Click(string name)
         {
             var go = objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -110,9 +123,23 @@ namespace UnityEngine
             foreach (var c in go.components.ToList())
             {
                 if (c is Behaviour && !((Behaviour)c).enabled) continue;
-                if (c is IPointerDownHandler) { ((IPointerDownHandler)c).OnPointerDown(data); handled = true; }
-                if (c is IPointerUpHandler) { ((IPointerUpHandler)c).OnPointerUp(data); handled = true; }
-                if (c is IPointerClickHandler) { ((IPointerClickHandler)c).OnPointerClick(data); handled = true; }
+                try
+                {
+                    if (c is IPointerDownHandler) { ((IPointerDownHandler)c).OnPointerDown(data); handled = true; }
+                    if (c is IPointerUpHandler) { ((IPointerUpHandler)c).OnPointerUp(data); handled = true; }
+                    if (c is IPointerClickHandler) { ((IPointerClickHandler)c).OnPointerClick(data); handled = true; }
+                }
+                catch (Exception e)
+                {
+                    // Unity logs an exception of an event handler and goes on.
+                    Debug.LogException(e);
+                }
+            }
+            if (!handled && go.components.Any(c => c is Collider2D && ((Collider2D)c).enabled))
+            {
+                Input.Finger(Camera.main.WorldToScreenPoint(go.transform.position), false, false, false);
+                Press(KeyCode.Mouse0);
+                handled = true;
             }
             SendMessage(go, "OnPress", true);
             SendMessage(go, "OnPress", false);
@@ -130,6 +157,13 @@ namespace UnityEngine
                 return false;
             }
             return SendMessage(go, method, arg);
+        }
+
+        /// <summary>For the scene table: the object is written out in full, so asking it for an absent child or component gives null, as in Unity.</summary>
+        public static void Written(GameObject go)
+        {
+            go.written = true;
+            go.placeholder = false;
         }
 
         public static bool HasObject(string name) { return objects.Any(g => g.name == name && !g.asset); }
@@ -216,6 +250,7 @@ namespace UnityEngine
                 Debug.LogError("AddComponent asking for invalid type " + type);
                 return null;
             }
+            if (typeof(Transform).IsAssignableFrom(type)) return ToRectTransform(go);
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
@@ -245,6 +280,35 @@ namespace UnityEngine
             if (building != null) building.Add(c);
             else if (go.activeInHierarchy) Awake(c);
             return c;
+        }
+
+        /// <summary>Gives a new object its Transform; a uGUI object gets a RectTransform in its place, keeping parent, children and position.</summary>
+        static Transform ToRectTransform(GameObject go)
+        {
+            var old = go.ownTransform;
+            if (old is RectTransform) return old;
+            var outer = constructingOwner;
+            constructingOwner = go;
+            var made = old == null ? new Transform() : new RectTransform();
+            constructingOwner = outer;
+            made.owner = go;
+            if (old == null)
+            {
+                go.components.Add(made);
+                go.ownTransform = made;
+                return made;
+            }
+            var rect = (RectTransform)made;
+            rect.parentTransform = old.parentTransform;
+            if (old.parentTransform != null) old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = rect;
+            rect.children.AddRange(old.children);
+            foreach (var child in rect.children) child.parentTransform = rect;
+            rect.localPosition = old.localPosition;
+            rect.localRotation = old.localRotation;
+            rect.localScale = old.localScale;
+            go.components[go.components.IndexOf(old)] = rect;
+            go.ownTransform = rect;
+            return rect;
         }
 
         static void Awake(Component c)
@@ -449,7 +513,7 @@ namespace UnityEngine
                 building = null;
             }
             var sceneObjects = objects.Where(g => !before.Contains(g)).ToList();
-            foreach (var g in sceneObjects) g.placeholder = true;
+            foreach (var g in sceneObjects) g.placeholder = !g.written;
             foreach (var c in placed) FillSerializedFields(c, sceneObjects);
             foreach (var c in placed) if (!c.destroyed && c.owner.activeInHierarchy) Awake(c);
         }
@@ -519,6 +583,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> clones)
         {
             var copy = new GameObject(source.name);
+            if (source.transform is RectTransform) ((RectTransform)ToRectTransform(copy)).CopyRect((RectTransform)source.transform);
             copy.activeFlag = source.activeFlag;
             copy.tag = source.tag;
             copy.layer = source.layer;
@@ -555,6 +620,7 @@ namespace UnityEngine
                     var value = field.GetValue(c);
                     Object mapped;
                     if (value is Object && map.TryGetValue((Object)value, out mapped)) field.SetValue(c, mapped);
+                    else if (value is Events.UnityEventBase) field.SetValue(c, ((Events.UnityEventBase)value).Copy());
                     else if (value is Array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
                     {
                         var array = (Array)((Array)value).Clone();

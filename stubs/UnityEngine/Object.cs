@@ -50,6 +50,13 @@ namespace UnityEngine
         {
             var clone = (Object)MemberwiseClone();
             clone.instanceId = --lastInstanceId;
+            for (var type = GetType(); type != null; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.DeclaredOnly | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                {
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType) && field.GetValue(this) != null && !field.FieldType.IsAbstract) field.SetValue(clone, System.Activator.CreateInstance(field.FieldType));
+                }
+            }
             return clone;
         }
 
@@ -121,11 +128,13 @@ namespace UnityEngine
         internal bool keep;
         // Unwritten scene content: asking it for an engine or plug-in component adds a blank one.
         internal bool placeholder;
+        // Scene content the host's table writes out in full: it keeps Unity's strict rules.
+        internal bool written;
         // A prefab or loaded asset: in no scene, and its components don't run.
         internal bool asset;
         // A blank root that GameObject.Find gave for a name that was absent.
         internal bool foundBlank;
-        Transform ownTransform;
+        internal Transform ownTransform;
 
         public string tag = "Untagged";
         public int layer;

@@ -47,6 +47,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string temporaryCachePath { get { return Path.Combine(Engine.PersistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
@@ -120,16 +121,29 @@ namespace UnityEngine
 
         internal static void EndFrame() { down.Clear(); }
 
+        static Vector3 finger;
+        static bool fingerPressed, fingerHeld, fingerLifted;
+
+        /// <summary>The left button (a finger) in the next frames: where it is, and whether it goes down, stays down or comes up.</summary>
+        internal static void Finger(Vector3 position, bool pressed, bool held, bool lifted)
+        {
+            finger = position;
+            fingerPressed = pressed;
+            fingerHeld = held;
+            fingerLifted = lifted;
+        }
+
         public static bool anyKeyDown { get { return down.Count > 0; } }
         public static bool anyKey { get { return down.Count > 0; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector3 mousePosition { get { return finger; } }
         public static int touchCount { get { return 0; } }
+        public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button) || button == 0 && fingerPressed; }
+        public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button) || button == 0 && fingerHeld; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && fingerLifted; }
     }
 
     /// <summary>Kept in a file under the persistent data folder, written on every change.</summary>
@@ -233,6 +247,18 @@ namespace UnityEngine
             var blank = (Object)Activator.CreateInstance(systemTypeInstance, true);
             blank.name = Path.GetFileName(path);
             return blank;
+        }
+
+        /// <summary>A blank sheet: ten sprites named as Unity names the parts of a sliced file, file_0 to file_9.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var sheet = new T[typeof(T).IsAbstract ? 0 : 10];
+            for (int i = 0; i < sheet.Length; i++)
+            {
+                sheet[i] = (T)Activator.CreateInstance(typeof(T), true);
+                sheet[i].name = Path.GetFileName(path) + "_" + i;
+            }
+            return sheet;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }

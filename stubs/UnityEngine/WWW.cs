@@ -1,5 +1,6 @@
-// Stand-in of Unity's engine, not the engine: WWW does real HTTP (and reads file:// URLs) in the
-// background; a frame waits for the requests in flight, so game time doesn't pass while they run.
+// Stand-in of Unity's engine, not the engine: WWW does real HTTP (and reads file:// URLs and local
+// paths) in the background; a frame waits for the requests in flight, so game time doesn't pass while
+// they run. A `*.example` host goes to the server that EXAMPLE_HOSTS_URL names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +17,7 @@ namespace UnityEngine
         static readonly List<Task> inFlight = new List<Task>();
 
         volatile bool done;
-        byte[] data = new byte[0];
+        byte[] body = new byte[0];
         string failure;
         Dictionary<string, string> headersReceived = new Dictionary<string, string>();
 
@@ -29,16 +30,25 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            if (url.StartsWith("file://", StringComparison.Ordinal))
+            if (url.StartsWith("file://", StringComparison.Ordinal) || Path.IsPathRooted(url))
             {
-                var path = Uri.UnescapeDataString(url.Substring("file://".Length));
-                if (File.Exists(path)) data = File.ReadAllBytes(path);
+                var path = Path.IsPathRooted(url) ? url : Uri.UnescapeDataString(url.Substring("file://".Length));
+                if (File.Exists(path)) body = File.ReadAllBytes(path);
                 else failure = "Couldn't open file " + path;
                 done = true;
                 return;
             }
-            var task = Task.Run(() => Send(url, postData, headers));
+            var task = Task.Run(() => Send(ToExampleServer(url), postData, headers));
             lock (inFlight) inFlight.Add(task);
+        }
+
+        /// <summary>The samples' fixed `*.example` hosts go to the server that EXAMPLE_HOSTS_URL names, when it is set.</summary>
+        static string ToExampleServer(string url)
+        {
+            var server = Environment.GetEnvironmentVariable("EXAMPLE_HOSTS_URL");
+            Uri uri;
+            if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.Host.EndsWith(".example", StringComparison.Ordinal)) return url;
+            return server.TrimEnd('/') + uri.PathAndQuery;
         }
 
         async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
@@ -69,7 +79,7 @@ namespace UnityEngine
                 }
                 using (var response = await client.SendAsync(request))
                 {
-                    data = await response.Content.ReadAsByteArrayAsync();
+                    body = await response.Content.ReadAsByteArrayAsync();
                     var received = new Dictionary<string, string>();
                     received["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                     foreach (var h in response.Headers.Concat(response.Content.Headers)) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
@@ -106,17 +116,34 @@ namespace UnityEngine
 
         public string error { get { return done ? failure : null; } }
 
-        public byte[] bytes { get { return done ? data : new byte[0]; } }
+        public byte[] bytes { get { return done ? body : new byte[0]; } }
 
         public string text
         {
             get
             {
                 if (!done) return "";
-                var s = Encoding.UTF8.GetString(data);
+                var s = Encoding.UTF8.GetString(body);
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
+
+        public string data { get { return text; } }
+
+        /// <summary>A blank texture of the image's size (from its PNG/JPEG header), named after the file so `show` tells it.</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                var tex = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]) };
+                if (done) tex.LoadImage(body);
+                return tex;
+            }
+        }
+
+        public Texture2D textureNonReadable { get { return texture; } }
+
+        public void LoadImageIntoTexture(Texture2D tex) { if (done) tex.LoadImage(body); }
 
         public Dictionary<string, string> responseHeaders { get { return headersReceived; } }
 

@@ -32,7 +32,7 @@ namespace Game.Tests
             Console.SetOut(TextWriter.Synchronized(log));
         }
 
-        protected string Log { get { return log.ToString(); } }
+        protected string Log { get { lock (Console.Out) return log.ToString(); } }
 
         static string RepositoryRoot()
         {

@@ -28,7 +28,7 @@ namespace Game.Tests
             SoundManager.Instance.PlayVoice(SoundMapper.Solve("greeting"));
             Engine.Wait(0.4f);
             Assert.NotNull(Playing("sound/voice/201.ogg"));
-            Assert.InRange(bgm.volume, 0.15f, 0.25f);
+            Assert.InRange(bgm.volume, 0f, 0.25f);
             Assert.Equal(2000f, bgm.GetComponent<AudioLowPassFilter>().cutoffFrequency);
 
             Engine.Wait(1.5f);

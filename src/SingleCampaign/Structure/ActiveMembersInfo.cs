@@ -183,7 +183,7 @@ namespace SingleCampaign.Structure {
 				//プレイヤーのuuidとactive_membersの照合
 				if(Array.IndexOf(active_member_uuids, member.uuid) == -1){
 					if(member.hp <= 0) {
-						Debug.LogWarning("hp info is zero, skip to act offline user. user= " + member.usolo_battle_user_data_id + "_" + member.level + "_" + member.hp);
+						Debug.LogWarning("hp info is zero, skip to act offline user. user= " + member.usolo_battle_user_data_id + "_" + member.role_level + "_" + member.hp);
 						continue;//フル編成されたプレイヤーはHPが0になると攻撃しない
 					}
 						

@@ -18,7 +18,7 @@ namespace SingleCampaign.Structure
 		/// Starts empty with all counts 0 and no fields marked as sent.
 		/// </summary>
 		public ObtainedItems()
-		: base(null)
+		: base((JSONObject)null)
 		{
 			this.num_bronze_treasure = 0;
 			this.num_silver_treasure = 0;
@@ -27,7 +27,7 @@ namespace SingleCampaign.Structure
 
 
 		public ObtainedItems(int num_bronze_treasure, int num_silver_treasure, int num_gold_treasure)
-		: base(null)
+		: base((JSONObject)null)
 		{
 			this.num_bronze_treasure = num_bronze_treasure;
 			this.num_silver_treasure = num_silver_treasure;
@@ -36,7 +36,7 @@ namespace SingleCampaign.Structure
 
 
 		public ObtainedItems(ObtainedItems obtainedRewards)
-		: base(null)
+		: base((JSONObject)null)
 		{
 			this.num_bronze_treasure = obtainedRewards.num_bronze_treasure;
 			this.num_silver_treasure = obtainedRewards.num_silver_treasure;

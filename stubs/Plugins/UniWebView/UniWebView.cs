@@ -77,12 +77,19 @@ public class UniWebView : MonoBehaviour
     bool shown = true;
 
     public string url { get; set; }
+    public bool loadOnStart { get; set; }
+    public bool autoShowWhenLoadComplete { get; set; }
 
     List<string> links = new List<string>();
 
     public void AddUrlScheme(string scheme)
     {
         if (!schemes.Contains(scheme)) schemes.Add(scheme);
+    }
+
+    void Start()
+    {
+        if (loadOnStart) Load(url);
     }
 
     public void Load(string aUrl) { StartCoroutine(load(aUrl)); }
@@ -98,6 +105,7 @@ public class UniWebView : MonoBehaviour
         yield return www;
         ShowPage(www.error == null ? www.text : "");
         Debug.Log("[webview] loaded " + aUrl + (www.error == null ? "" : " failed: " + www.error) + PageLinks());
+        if (autoShowWhenLoadComplete) Show();
         if (OnLoadComplete != null) OnLoadComplete(this, www.error == null, www.error);
     }
 
@@ -106,6 +114,7 @@ public class UniWebView : MonoBehaviour
         url = baseUrl;
         ShowPage(htmlString);
         Debug.Log("[webview] shows html of " + baseUrl + PageLinks());
+        if (autoShowWhenLoadComplete) Show();
         if (OnLoadComplete != null) OnLoadComplete(this, true, null);
     }
 

@@ -1,0 +1,164 @@
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using SingleCampaign;
+
+namespace Host
+{
+    public static partial class SceneTable
+    {
+        /// <summary>
+        /// The asset-bundle scene `SingleCampaign`: the camera's GameManager (battle controller, views,
+        /// samkin attack, enemy layout) and UIManager (main panel, popups, chat, stamps), the skill slots,
+        /// and the member, enemy and boss prefabs that carry the scene's classes.
+        /// </summary>
+        static partial void RegisterSingleCampaign()
+        {
+            Engine.Prefabs["SingleCampaign/Soldier"] = go =>
+            {
+                go.AddComponent<Animator>();
+                var soldier = go.AddComponent<SoldierAction>();
+                go.AddComponent<SingleCampaign.SkillAction>();
+                var job = CampaignChild(CampaignChild(CampaignChild(go, "Job"), "JobPosition"), "Job");
+                soldier.Job = job;
+                job.AddComponent<SpriteRenderer>();
+                job.AddComponent<FrameOrder>();
+                job.AddComponent<PlayerLoad>();
+            };
+            Engine.Prefabs["SingleCampaign/Enemy"] = go =>
+            {
+                go.AddComponent<Animator>();
+                go.AddComponent<EnemyActionPlayer>();
+                go.AddComponent<EnemyImageLoader>();
+            };
+            Engine.Prefabs["BossAnim_003"] = go =>
+            {
+                go.AddComponent<Animator>();
+                go.AddComponent<EnemyActionPlayer>();
+            };
+
+            Engine.Prefabs["QuestStartAnim"] = go =>
+            {
+                go.AddComponent<Animator>();
+                go.AddComponent<QuestStartAnim>();
+            };
+            foreach (var pack in new[] { "attack_buff_icon", "attack_debuff_icon", "defence_buff_icon", "defence_debuff_icon", "zenryoku_kaihou_icon" })
+            {
+                Engine.Prefabs[pack] = go =>
+                {
+                    go.AddComponent<Gemini.ImagePack>().Images = new[] { CampaignSprite(go.name + "_1"), CampaignSprite(go.name + "_2"), CampaignSprite(go.name + "_3") };
+                };
+            }
+            Engine.Prefabs["info_panel"] = go =>
+            {
+                go.AddComponent<InfoPanel>().ZenryokuKaihouIcon = new Image[] { CampaignChild(go, "Zenryoku_1").AddComponent<Image>(), CampaignChild(go, "Zenryoku_2").AddComponent<Image>() };
+            };
+
+            Engine.Scenes["SingleCampaign"] = () =>
+            {
+                var camera = new GameObject("Main Camera");
+                camera.AddComponent<Camera>().tag = "MainCamera";
+
+                var gameManager = CampaignChild(camera, "GameManager");
+                gameManager.AddComponent<BehaviourController>();
+                var view = gameManager.AddComponent<ViewManager>();
+                gameManager.AddComponent<SamkinAttackManager>();
+                var samkin = gameManager.AddComponent<SamkinAttackViewManager>();
+                samkin.joinInContainer = CampaignHidden(gameManager, "joinInContainer");
+                samkin.joinInBackground = CampaignHidden(gameManager, "joinInBackground");
+                samkin.transitContainer = CampaignHidden(gameManager, "transitContainer");
+                samkin.backgroundContainer = CampaignHidden(gameManager, "backgroundContainer");
+                samkin.unisonAttackSplashContainer = CampaignHidden(gameManager, "unisonAttackSplashContainer");
+                samkin.cardAwakingContainer = CampaignHidden(gameManager, "cardAwakingContainer");
+                samkin.unisonAttackContainer = CampaignHidden(gameManager, "unisonAttackContainer");
+                view.SABlockPopUp = CampaignHidden(gameManager, "SABlockPopUp");
+                view.QuestClearBG = CampaignHidden(gameManager, "QuestClearBG");
+                view.BlindScreen = CampaignHidden(gameManager, "BlindScreen");
+                gameManager.AddComponent<EnemyPattern>().TestJson = CampaignEnemyLayouts();
+                var contents = CampaignChild(CampaignChild(gameManager, "Canvas"), "Contents");
+                contents.AddComponent<Animator>();
+                var left = CampaignChild(contents, "Left");
+                for (int i = 1; i <= 5; i++) CampaignChild(left, "Lhs_" + i);
+                view.Right = CampaignChild(contents, "Right");
+                Engine.Written(view.Right);
+                view.OverlayContent = CampaignChild(camera, "OverlayContent");
+                Engine.Written(view.OverlayContent);
+                view.SoldierObject = Resources.Load<GameObject>("SingleCampaign/Soldier");
+                view.EnemyObject = Resources.Load<GameObject>("SingleCampaign/Enemy");
+                view.AttributeIcons = new[] { CampaignSprite("attribute_1"), CampaignSprite("attribute_2"), CampaignSprite("attribute_3") };
+                view.IncludedSceneSprites = new[] { CampaignSprite("type_icon_1"), CampaignSprite("type_icon_1_2"), CampaignSprite("type_icon_1_3") };
+
+                var uiManager = CampaignChild(camera, "UIManager");
+                uiManager.AddComponent<MainUI>();
+                uiManager.AddComponent<GetImageFromWeb>();
+                var uiCanvas = CampaignChild(uiManager, "UICanvas");
+                var popUps = CampaignChild(uiCanvas, "PopUpCanvas");
+                var skillPopUp = CampaignChild(popUps, "SkillPopUp");
+                skillPopUp.AddComponent<SkillPopUpManager>();
+                CampaignChild(popUps, "USkillCardPopUp").AddComponent<UAttackPopUpManager>();
+                var stamps = CampaignChild(uiCanvas, "StampCanvas").AddComponent<StampManager>();
+                stamps.Wrapper = CampaignHidden(stamps.gameObject, "Wrapper");
+                CampaignChild(uiCanvas, "ChatView").AddComponent<ChatViewManager>();
+                CampaignChild(uiCanvas, "ChatLog").AddComponent<ChatLogManager>();
+                CampaignChild(uiCanvas, "AutoMessage").AddComponent<AutoMessageManager>();
+                view.ContinuePopup = CampaignHidden(popUps, "ContinuePopup");
+                view.ContinuePopup.AddComponent<ContinueViewManager>();
+                CampaignChild(popUps, "ResignPopup").AddComponent<ResignViewManager>();
+                CampaignChild(popUps, "DisconnectPopup").AddComponent<DisconnectPopupManager>();
+                CampaignChild(popUps, "SuspendPopup").AddComponent<SuspendPopupManager>();
+                CampaignChild(popUps, "ErrorPopup").AddComponent<ErrorPopupManager>();
+                var infoPanel = CampaignChild(popUps, "InfoPanel");
+                infoPanel.AddComponent<InfoPanelManager>();
+                infoPanel.SetActive(false);
+                var skills = CampaignChild(uiCanvas, "Skills");
+                for (int i = 1; i <= MainUI.SKILL_SLOT_NUM; i++)
+                {
+                    var slot = CampaignChild(skills, "Skill_" + i);
+                    slot.AddComponent<Animator>();
+                    var skill = slot.AddComponent<SkillParam>();
+                    skill.SkillPopUp = skillPopUp;
+                    skill.Btn = CampaignChild(slot, "Skill_" + i + "_Btn");
+                }
+                CampaignChild(uiCanvas, "loading_tips_text").AddComponent<LoadingTipsText>().LabelText = CampaignChild(uiCanvas, "TipsLabel").AddComponent<Text>();
+            };
+        }
+
+        static GameObject CampaignChild(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        static GameObject CampaignHidden(GameObject parent, string name)
+        {
+            var child = CampaignChild(parent, name);
+            child.SetActive(false);
+            return child;
+        }
+
+        static Sprite CampaignSprite(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprite.name = name;
+            return sprite;
+        }
+
+        static string CampaignEnemyLayouts()
+        {
+            var json = new StringBuilder("[{");
+            for (int pt = 1; pt <= 8; pt++)
+            {
+                if (pt > 1) json.Append(",");
+                json.Append("\"pt" + pt + "\":[");
+                for (int i = 0; i < 4; i++)
+                {
+                    if (i > 0) json.Append(",");
+                    json.Append("{\"rext_x\":" + (100 + 120 * i) + ",\"rect_y\":" + (40 * i) + ",\"is_boss\":" + (i == 0 ? "true" : "false") + "}");
+                }
+                json.Append("]");
+            }
+            return json.Append("}]").ToString();
+        }
+    }
+}

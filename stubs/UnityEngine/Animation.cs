@@ -1,0 +1,59 @@
+// Stand-in of Unity's animation, not the engine: nothing moves. An Animator keeps the state the code
+// asked for, so GetCurrentAnimatorStateInfo(0).IsName answers; every state lasts one second of game
+// time. Animation events are not fired (the host's `send` delivers them).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal string stateName;
+
+        public float length { get { return 1f; } }
+
+        public bool IsName(string name) { return stateName == name || (stateName != null && stateName.EndsWith("." + name)); }
+    }
+
+    public class Animator : Behaviour
+    {
+        string state = "";
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public float speed { get; set; } = 1f;
+
+        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
+
+        public void Play(string stateName) { Play(stateName, -1, 0f); }
+
+        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
+
+        public bool HasState(int layerIndex, int stateID) { return true; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { stateName = state };
+        }
+
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+
+        public void SetTrigger(string name) { parameters[name] = true; }
+
+        public void SetLayerWeight(int layerIndex, float weight) { }
+
+        protected internal override string StandInView() { return state == "" || !enabled ? null : "anim \"" + state + "\""; }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool Play() { return true; }
+
+        public void Stop() { }
+    }
+}

@@ -1,0 +1,229 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SingleCampaignTests : Player
+    {
+        const string Campaign = "uniwebview://trasitionscene?scene_name=SingleCampaign&tips=1&quest_id=1";
+
+        void EnterBattle()
+        {
+            LogIn();
+            Tap(Campaign);
+            Assert.True(RunUntil(() => Engine.HasObject("QuestStartAnim(Clone)"), 20f));
+            Engine.Send("QuestStartAnim(Clone)", "TickFinish_Fire", null);
+        }
+
+        string SampleCopy()
+        {
+            var data = DataPath + "-server";
+            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return data;
+        }
+
+        void UseSkill(int slot)
+        {
+            Assert.True(Engine.Click("Skill_" + slot + "_Btn"));
+        }
+
+        [Fact]
+        public void TheLinkAsksForTheMainViewAndShowsTheTip()
+        {
+            LogIn();
+            Tap(Campaign);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?quest_id=1 cookie PHPSESSID=sample-session-0001"), 10f));
+            Assert.Contains("TipsLabel  \"1\"", Engine.Show());
+            Assert.True(RunUntil(() => Log.Contains("GET /unity_files/json/single_campaign_skill_action.json") || Log.Contains("stamp list info ... stamp01"), 10f));
+        }
+
+        [Fact]
+        public void TheReflectorJoinsTheRoomAndAsksForTheBattle()
+        {
+            LogIn();
+            Tap(Campaign);
+            Assert.True(RunUntil(() => Log.Contains("OnTrigger_InitializeFact: u-0001"), 20f));
+            Assert.Contains("[reflector] sid1 connects to /march", Log);
+            Assert.Contains("JoinMe: {\"room_id\":\"1001\",\"master_client_uuid\":\"u-0001\"", Log);
+            Assert.Contains("GET /usolo_api/initialize_fact?usolo_battle_data_id=1001", Log);
+            Assert.Contains("get_shared_storage_in_room", Log);
+        }
+
+        [Fact]
+        public void TheBattleShowsMembersLeftAndEnemiesRight()
+        {
+            EnterBattle();
+            var screen = Engine.Show();
+            Assert.Contains("u-0001 [SoldierAction, SkillAction]", screen);
+            Assert.Contains("Name  \"Friend\"", screen);
+            Assert.Contains("enemy_201 [EnemyActionPlayer, EnemyImageLoader]", screen);
+            Assert.Contains("Name  \"Orc\"", screen);
+            Assert.Contains("SPText  \"100/100\"", screen);
+        }
+
+        [Fact]
+        public void TheMasterClientSendsEnemyAndCpuAttacksOnTheTick()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/enemy_attack_fact?usolo_battle_data_id=1001&usolo_battle_enemy_data_id[]=201 "), 10f));
+            Assert.Contains("GET /usolo_api/friends_cpu_attack_fact?usolo_battle_data_id=1001&usolo_battle_user_data_id[]=502", Log);
+            Assert.Matches("LimitTimeText  \"09:[0-9][0-9]\"", Engine.Show());
+        }
+
+        [Fact]
+        public void ASkillIsSentThroughTheReflectorAndALongPressShowsItsInfo()
+        {
+            EnterBattle();
+            UseSkill(1);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=301"), 5f));
+            Engine.Send("Skill_2", "OnPress", null);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_info?usolo_battle_data_id=1001&usolo_battle_skill_data_id=302"), 5f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("SkillName  \"Slash\""), 5f));
+        }
+
+        [Fact]
+        public void AttackFactsDamageEnemiesAndMembers()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DamageNum  \"<color=#FFFFFF>80</color>\""), 10f));
+            UseSkill(1);
+            Assert.True(RunUntil(() => Engine.Show().Contains("DamageNum  \"<color=#FFFFFF>150</color>\""), 5f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("SPText  \"90/100\"") || Engine.Show().Contains("SPText  \"95/100\""), 5f));
+        }
+
+        [Fact]
+        public void DefeatingAWaveBringsTheNextOne()
+        {
+            EnterBattle();
+            UseSkill(2);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/initialize_wave_fact?usolo_battle_data_id=1001"), 10f));
+            Assert.Contains("GET /usolo_api/finalize_wave?usolo_battle_data_id=1001&usolo_battle_wave_data_id=11", Log);
+            Assert.True(RunUntil(() => Engine.Show().Contains("WaveStartAnim_0000_text  \"<size=30>2</size><size=25>/2</size>\""), 10f));
+            Assert.Contains("enemy_203 [EnemyActionPlayer", Engine.Show());
+            Assert.Contains("BronzeText  \"2\"", Engine.Show());
+            Assert.Contains("MoneyText  \"200\"", Engine.Show());
+        }
+
+        [Fact]
+        public void ClearingTheLastWaveOpensTheResultPage()
+        {
+            EnterBattle();
+            UseSkill(2);
+            Assert.True(RunUntil(() => Engine.Show().Contains("enemy_203 [EnemyActionPlayer"), 10f));
+            UseSkill(3);
+            Assert.True(RunUntil(() => Log.Contains("[webview] loaded ") && Log.Contains("usolo/result?usolo_battle_user_data_id=501&result=1"), 20f));
+        }
+    
+
+        [Fact]
+        public void ResigningEndsTheBattleInDefeat()
+        {
+            EnterBattle();
+            Engine.Send("ResignPopup", "ResignButton_OnClick", null);
+            Assert.True(RunUntil(() => Log.Contains("[reflector] -> sid1 response:resign_user"), 5f));
+            Assert.True(RunUntil(() => Log.Contains("usolo/result?usolo_battle_user_data_id=501&result=2"), 10f));
+        }
+
+        [Fact]
+        public void ALockedOnEnemyIsSharedAndTargeted()
+        {
+            EnterBattle();
+            Assert.True(Engine.Click("LockOnBtn"));
+            Assert.True(RunUntil(() => Log.Contains("\"key\":\"enemy_target\",\"version\":1,\"value\":\"{\"501\":201}\""), 5f));
+            Assert.Contains("TargetNum  \"1\"", Engine.Show());
+            UseSkill(1);
+            Assert.True(RunUntil(() => Log.Contains("usolo_battle_skill_data_id=301&target_usolo_battle_enemy_data_id=201"), 5f));
+        }
+
+        [Fact]
+        public void AChatMessageIsPostedAndShownOverTheMember()
+        {
+            EnterBattle();
+            Engine.Send("ChatView", "ChatManualInputField_OnEndEdit", "hello");
+            Engine.Send("ChatView", "Submit", null);
+            Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hello\""), 5f));
+            Assert.Contains("POST /usolo_api/chat_fact cookie PHPSESSID=sample-session-0001 body {\"501\":{\"message\":\"hello\",\"is_record_log\":true}}", Log);
+        }
+
+        [Fact]
+        public void APauseClosesTheSocketAndTheResumeJoinsAgain()
+        {
+            EnterBattle();
+            Engine.Send("GameManager", "OnApplicationPause", "true");
+            Assert.True(RunUntil(() => Log.Contains("[reflector] u-0001 left room 1001"), 5f));
+            Engine.Send("GameManager", "OnApplicationPause", "false");
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
+            Assert.True(RunUntil(() => Log.Contains("[reflector] sid2 connects to /march") && Log.Contains("joined room 1001 as entry 2"), 10f));
+        }
+    
+
+        [Fact]
+        public void PoisonTakesHpAndSpeedChangesAnEnemysInterval()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("毒でHPが減少！980"), 10f));
+            Assert.True(RunUntil(() => Log.Contains("毒でHPが減少！960"), 10f));
+            Assert.Contains("CharStatusEffect_020", Engine.Show());
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/enemy_attack_fact?usolo_battle_data_id=1001&usolo_battle_enemy_data_id[]=202 "), 10f));
+        }
+    
+
+        [Fact]
+        public void AFailedRequestThroughTheReflectorShowsTheErrorPopup()
+        {
+            var data = SampleCopy();
+            File.Delete(Path.Combine(data, "usolo_api", "skill_attack_fact.json"));
+            StartServer(data: data);
+            EnterBattle();
+            UseSkill(1);
+            Assert.True(RunUntil(() => Engine.Show().Contains("MessageText  \"エラーが発生しました。\""), 5f));
+            Assert.Contains("\"http_status_code\":\"404\"", Log);
+            Directory.Delete(data, true);
+        }
+    
+
+        [Fact]
+        public void ADefeatedPlayerIsOfferedAContinueAndRespawns()
+        {
+            var data = SampleCopy();
+            var attack = Path.Combine(data, "usolo_api", "enemy_attack_fact.json");
+            File.WriteAllText(attack, File.ReadAllText(attack).Replace("\"hp\": 920", "\"hp\": 0"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("ContinueMessageText  \"Continue the battle?\""), 10f));
+            Engine.Send("ContinuePopup", "ContinueDialog_ContinueButton_OnClicked", null);
+            Assert.True(RunUntil(() => Log.Contains("[reflector] -> sid1 response:respawn_user"), 5f));
+            Directory.Delete(data, true);
+        }
+    
+
+        [Fact]
+        public void AStampFromThePaletteIsPostedAndShown()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("stamp list info ... stamp01"), 5f));
+            Engine.Send("StampCanvas", "DispStamp", null);
+            Assert.True(Engine.Click("stamp01"));
+            Assert.True(RunUntil(() => Log.Contains("body {\"501\":{\"message\":\"stamp01\",\"is_record_log\":true}}"), 5f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("StampImage  sprite"), 5f));
+            Assert.Equal("[\"stamp01\"]", PlayerPrefs.GetString("STAMP_HISTORY"));
+        }
+    
+
+        [Fact]
+        public void TheMenusReloadFetchesTheBattleAgain()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Click("ReloadButton"), 3f));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
+            Assert.True(RunUntil(() => Log.Contains("joined room 1001 as entry 2"), 10f));
+            Assert.True(RunUntil(() => Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3, 10f));
+        }
+    }
+}
