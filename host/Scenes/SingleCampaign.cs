@@ -104,12 +104,15 @@ namespace Host
                 view.ContinuePopup = CampaignHidden(popUps, "ContinuePopup");
                 view.ContinuePopup.AddComponent<ContinueViewManager>();
                 CampaignChild(popUps, "ResignPopup").AddComponent<ResignViewManager>();
-                CampaignChild(popUps, "DisconnectPopup").AddComponent<DisconnectPopupManager>();
-                CampaignChild(popUps, "SuspendPopup").AddComponent<SuspendPopupManager>();
-                CampaignChild(popUps, "ErrorPopup").AddComponent<ErrorPopupManager>();
-                var infoPanel = CampaignChild(popUps, "InfoPanel");
+                var disconnect = CampaignChild(popUps, "DisconnectPopup").AddComponent<DisconnectPopupManager>();
+                disconnect.DisconnectPopupObject = CampaignHidden(disconnect.gameObject, "DisconnectPopupObject");
+                var suspend = CampaignChild(popUps, "SuspendPopup").AddComponent<SuspendPopupManager>();
+                suspend.SuspendPopup = CampaignHidden(suspend.gameObject, "SuspendPopupObject");
+                var error = CampaignChild(popUps, "ErrorPopup").AddComponent<ErrorPopupManager>();
+                error.PopupObject = CampaignHidden(error.gameObject, "PopupObject");
+                var infoPanel = CampaignHidden(popUps, "InfoPanel");
                 infoPanel.AddComponent<InfoPanelManager>();
-                infoPanel.SetActive(false);
+                CampaignChild(uiCanvas, "MemberInfoButton").AddComponent<Button>().onClick.AddListener(() => infoPanel.SetActive(true));
                 var skills = CampaignChild(uiCanvas, "Skills");
                 for (int i = 1; i <= MainUI.SKILL_SLOT_NUM; i++)
                 {

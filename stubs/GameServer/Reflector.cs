@@ -70,11 +70,11 @@ namespace GameServer
                     context.Response.StatusCode = 400;
                     return;
                 }
-                await reflector.Serve(await context.WebSockets.AcceptWebSocketAsync());
+                await reflector.Serve(await context.WebSockets.AcceptWebSocketAsync(), app.Lifetime.ApplicationStopping);
             });
         }
 
-        async Task Serve(WebSocket socket)
+        async Task Serve(WebSocket socket, CancellationToken stopping)
         {
             var connection = new Connection { Sid = "sid" + Interlocked.Increment(ref nextSid), Socket = socket };
             await Send(connection, "0" + JsonSerializer.Serialize(new { sid = connection.Sid, upgrades = new string[0], pingInterval = PingInterval, pingTimeout = 20000, maxPayload = 1000000 }));
@@ -83,13 +83,17 @@ namespace GameServer
             try
             {
                 string text;
-                while ((text = await Receive(socket)) != null)
+                while ((text = await Receive(socket, stopping)) != null)
                 {
                     await OnMessage(connection, text);
                 }
             }
             catch (WebSocketException)
             {
+            }
+            catch (OperationCanceledException)
+            {
+                socket.Abort();
             }
             finally
             {
@@ -117,13 +121,13 @@ namespace GameServer
             }
         }
 
-        static async Task<string> Receive(WebSocket socket)
+        static async Task<string> Receive(WebSocket socket, CancellationToken stopping)
         {
             var buffer = new byte[8192];
             var message = new List<byte>();
             while (true)
             {
-                var result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                var result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), stopping);
                 if (result.MessageType == WebSocketMessageType.Close) return null;
                 message.AddRange(buffer.Take(result.Count));
                 if (result.EndOfMessage) return Encoding.UTF8.GetString(message.ToArray());

@@ -620,7 +620,6 @@ namespace UnityEngine
                     var value = field.GetValue(c);
                     Object mapped;
                     if (value is Object && map.TryGetValue((Object)value, out mapped)) field.SetValue(c, mapped);
-                    else if (value is Events.UnityEventBase) field.SetValue(c, ((Events.UnityEventBase)value).Copy());
                     else if (value is Array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
                     {
                         var array = (Array)((Array)value).Clone();

@@ -10,15 +10,7 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        protected List<Delegate> listeners = new List<Delegate>();
-
-        /// <summary>A clone's own event, with the listeners the original had.</summary>
-        internal UnityEventBase Copy()
-        {
-            var copy = (UnityEventBase)MemberwiseClone();
-            copy.listeners = new List<Delegate>(listeners);
-            return copy;
-        }
+        protected readonly List<Delegate> listeners = new List<Delegate>();
     }
 
     [Serializable]

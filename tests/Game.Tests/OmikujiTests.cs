@@ -64,22 +64,19 @@ namespace Game.Tests
             Engine.Send("Hatsume", "RunResumeCheck", null);
             Assert.True(Object.FindObjectOfType<OmikujiCollect>().isHatsumeRun);
 
-            Engine.Send("OmikujiCollect", "TouchRun", null);
-            Assert.True(RunUntil(() => Engine.HasObject("coin_obj"), 5f));
-            Assert.True(Engine.Click("coin_obj"));
-            Assert.True(RunUntil(() => GameObject.Find("IconCoin") != null, 2f));
-
-            for (int tap = 0; tap < 100 && !Log.Contains("coin_type=2"); tap++)
+            string shown = null;
+            bool iconShown = false;
+            for (int step = 0; step < 1000 && Application.loadedLevelName == "Omikuji"; step++)
             {
-                Engine.Send("OmikujiCollect", "TouchRun", null);
-                Engine.Wait(0.2f);
+                iconShown |= GameObject.Find("IconCoin") != null;
+                if (GameObject.Find("GetCoinNum/text_getCoinNum") != null) shown = TextOf("GetCoinNum/text_getCoinNum");
+                if (step % 40 == 0) Engine.Send("OmikujiCollect", "TouchRun", null);
+                if (Engine.HasObject("coin_obj")) Engine.Click("coin_obj");
+                Engine.Wait(0.1f);
             }
-            Assert.True(RunUntil(() => GameObject.Find("GetCoinNum/text_getCoinNum") != null && TextOf("GetCoinNum/text_getCoinNum") == "+300両", 2f));
-            for (int tap = 0; tap < 300 && Application.loadedLevelName == "Omikuji"; tap++)
-            {
-                Engine.Send("OmikujiCollect", "TouchRun", null);
-                Engine.Wait(0.2f);
-            }
+            Assert.True(iconShown);
+            Assert.Equal("+300両", shown);
+            Assert.Contains("GET /gvg/collect_gvg_fortune_fact?coin_type=2", Log);
             Assert.Equal("GVG", Application.loadedLevelName);
         }
 

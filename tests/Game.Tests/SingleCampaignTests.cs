@@ -40,7 +40,7 @@ namespace Game.Tests
             Tap(Campaign);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?quest_id=1 cookie PHPSESSID=sample-session-0001"), 10f));
             Assert.Contains("TipsLabel  \"1\"", Engine.Show());
-            Assert.True(RunUntil(() => Log.Contains("GET /unity_files/json/single_campaign_skill_action.json") || Log.Contains("stamp list info ... stamp01"), 10f));
+            Assert.True(RunUntil(() => Log.Contains("GET /stamp_api/stamp_list cookie PHPSESSID=sample-session-0001"), 10f));
         }
 
         [Fact]
@@ -82,9 +82,12 @@ namespace Game.Tests
             EnterBattle();
             UseSkill(1);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=301"), 5f));
+            Engine.Wait(2.5f);
             Engine.Send("Skill_2", "OnPress", null);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_info?usolo_battle_data_id=1001&usolo_battle_skill_data_id=302"), 5f));
             Assert.True(RunUntil(() => Engine.Show().Contains("SkillName  \"Slash\""), 5f));
+            Assert.True(Engine.Click("ActivateBtn"));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=302"), 5f));
         }
 
         [Fact]
@@ -224,6 +227,55 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
             Assert.True(RunUntil(() => Log.Contains("joined room 1001 as entry 2"), 10f));
             Assert.True(RunUntil(() => Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3, 10f));
+        }
+    
+
+        [Fact]
+        public void ALostReflectorShowsTheDisconnectPopupAndReconnectReloadsTheScene()
+        {
+            var url = StartServer();
+            EnterBattle();
+            StopServer();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
+            StartServer(url.TrimEnd('/'));
+            Engine.Send("DisconnectPopup", "ReconnectButton_OnClick", null);
+            Assert.True(RunUntil(() => Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3, 20f));
+            Assert.DoesNotContain("Exception", Log);
+        }
+    
+
+        [Fact]
+        public void AResumeWithNoBattleSavedLeavesForTheCampaignPage()
+        {
+            EnterBattle();
+            Engine.Send("GameManager", "OnApplicationPause", "false");
+            Assert.True(RunUntil(() => Log.Contains("usolo/ cookie PHPSESSID=sample-session-0001"), 5f));
+            Assert.Equal("Webview", Application.loadedLevelName);
+        }
+    
+
+        [Fact]
+        public void TheMemberInfoPanelShowsEachMember()
+        {
+            EnterBattle();
+            Assert.True(Engine.Click("MemberInfoButton"));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/member_info?usolo_battle_data_id=1001"), 5f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("HpText  \"920/1,000\""), 5f));
+            Assert.Contains("AttackValueText  \"1,100\"", Engine.Show());
+        }
+    
+
+        [Fact]
+        public void AnHtmlAnswerToTheMainViewIsShownInTheWebView()
+        {
+            var data = SampleCopy();
+            File.Delete(Path.Combine(data, "usolo_api", "main_view.json"));
+            File.WriteAllText(Path.Combine(data, "usolo_api", "main_view.html"), "<html><body><h1>Maintenance</h1><a href=\"../\">Top</a></body></html>");
+            StartServer(data: data);
+            LogIn();
+            Tap(Campaign);
+            Assert.True(RunUntil(() => Application.loadedLevelName == "Webview" && Log.Contains("link ../"), 10f));
+            Directory.Delete(data, true);
         }
     }
 }
