@@ -1,6 +1,7 @@
 // Stand-in of Unity's animation, not the engine: nothing moves. An Animator keeps the state the code
 // asked for, so GetCurrentAnimatorStateInfo(0).IsName answers; every state lasts one second of game
-// time. Animation events are not fired (the host's `send` delivers them).
+// time, then moves on where the scene table gives the controller's transition. Animation events are
+// not fired (the host's `send` delivers them).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,7 +18,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         string state = "";
+        float playedAt;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        /// <summary>The controller's transitions at a state's end, as the scene table gives them.</summary>
+        public readonly Dictionary<string, string> Transitions = new Dictionary<string, string>();
 
         public float speed { get; set; } = 1f;
 
@@ -25,12 +30,22 @@ namespace UnityEngine
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
 
-        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            state = stateName;
+            playedAt = Time.time;
+        }
 
         public bool HasState(int layerIndex, int stateID) { return true; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            string next;
+            while (Time.time - playedAt >= 1f && Transitions.TryGetValue(state, out next))
+            {
+                state = next;
+                playedAt += 1f;
+            }
             return new AnimatorStateInfo { stateName = state };
         }
 
