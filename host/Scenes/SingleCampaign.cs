@@ -21,6 +21,8 @@ namespace Host
                 go.AddComponent<SingleCampaign.SkillAction>();
                 var job = CampaignChild(CampaignChild(CampaignChild(go, "Job"), "JobPosition"), "Job");
                 soldier.Job = job;
+                soldier.PowGuegeImage = CampaignChild(go, "PowGuege").AddComponent<UiEffect.GradientColor>();
+                soldier.LockBtn = CampaignChild(go, "LockBtn").AddComponent<Button>();
                 job.AddComponent<SpriteRenderer>();
                 job.AddComponent<FrameOrder>();
                 job.AddComponent<PlayerLoad>();
@@ -49,6 +51,11 @@ namespace Host
                     go.AddComponent<Gemini.ImagePack>().Images = new[] { CampaignSprite(go.name + "_1"), CampaignSprite(go.name + "_2"), CampaignSprite(go.name + "_3") };
                 };
             }
+            Engine.Prefabs["SamkinAttackEffect_S_001"] = go =>
+            {
+                go.AddComponent<Animator>();
+                go.AddComponent<SamkinAttackEffect>();
+            };
             Engine.Prefabs["info_panel"] = go =>
             {
                 go.AddComponent<InfoPanel>().ZenryokuKaihouIcon = new Image[] { CampaignChild(go, "Zenryoku_1").AddComponent<Image>(), CampaignChild(go, "Zenryoku_2").AddComponent<Image>() };
@@ -71,6 +78,20 @@ namespace Host
                 samkin.unisonAttackSplashContainer = CampaignHidden(gameManager, "unisonAttackSplashContainer");
                 samkin.cardAwakingContainer = CampaignHidden(gameManager, "cardAwakingContainer");
                 samkin.unisonAttackContainer = CampaignHidden(gameManager, "unisonAttackContainer");
+                samkin.gaugeContainer = CampaignChild(gameManager, "gaugeContainer");
+                var gaugeAnimator = samkin.gaugeContainer.AddComponent<Animator>();
+                gaugeAnimator.Transitions[SamkinAttackViewManager.STATE_OPEN] = SamkinAttackViewManager.STATE_READY;
+                gaugeAnimator.Transitions[SamkinAttackViewManager.STATE_DISMISS] = SamkinAttackViewManager.STATE_READY;
+                samkin.joinButton = CampaignChild(samkin.gaugeContainer, "joinButton");
+                samkin.joinButton.AddComponent<Button>();
+                samkin.cardButtonA = CampaignChild(samkin.gaugeContainer, "cardButtonA");
+                samkin.cardButtonA.AddComponent<Image>();
+                samkin.cardButtonA.AddComponent<Button>();
+                samkin.cardButtonB = CampaignChild(samkin.gaugeContainer, "cardButtonB");
+                samkin.cardButtonB.AddComponent<Image>();
+                samkin.cardButtonB.AddComponent<Button>();
+                samkin.cardAwakingImage = CampaignChild(samkin.cardAwakingContainer, "cardAwakingImage");
+                samkin.cardAwakingImage.AddComponent<Image>();
                 view.SABlockPopUp = CampaignHidden(gameManager, "SABlockPopUp");
                 view.QuestClearBG = CampaignHidden(gameManager, "QuestClearBG");
                 view.BlindScreen = CampaignHidden(gameManager, "BlindScreen");

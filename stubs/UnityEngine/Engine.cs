@@ -119,6 +119,7 @@ namespace UnityEngine
                 return false;
             }
             var data = new PointerEventData(null);
+            if (go.components.Any(c => c is UI.Selectable)) data.selectedObject = go;
             bool handled = false;
             foreach (var c in go.components.ToList())
             {
@@ -406,7 +407,7 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(path)) return null;
             var matches = objects.Where(g => !g.destroyed && !g.asset && PathMatches(g, path)).ToList();
-            if (matches.Count > 0) return matches.FirstOrDefault(g => g.activeInHierarchy);
+            if (matches.Count > 0) return matches.Where(g => g.activeInHierarchy).OrderBy(g => g.transform.root.gameObject.foundBlank).FirstOrDefault();
             var blank = Placeholder(path.TrimStart('/'), null);
             blank.root.gameObject.foundBlank = true;
             return blank.gameObject;

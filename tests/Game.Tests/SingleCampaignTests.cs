@@ -207,6 +207,54 @@ namespace Game.Tests
     
 
         [Fact]
+        public void AFullGaugeJoinsTheTeamAttackWhichDamagesTheEnemies()
+        {
+            var data = SampleCopy();
+            var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
+            File.WriteAllText(init, File.ReadAllText(init).Replace("\"uattack_gage\": 0,", "\"uattack_gage\": 100,"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnim\""), 5f));
+            Engine.Wait(1.1f);
+            Assert.True(Engine.Click("joinButton"));
+            Engine.Wait(0.1f);
+            Engine.Send("cardButtonB", "Down", null);
+            System.Threading.Thread.Sleep(600);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/uattack_info?usolo_battle_data_id=1001&usolo_battle_uattack_card_data_id=5012"), 5f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("Description  \"Another sample card\""), 5f));
+            Assert.True(Engine.Click("cardButtonA"));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_join?usolo_battle_data_id=1001&usolo_battle_uattack_card_data_id=5011"), 5f));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_fire?usolo_battle_data_id=1001"), 5f));
+            Assert.Contains("GET /usolo_api/samkin_attack_cpu_join?usolo_battle_data_id=1001&usolo_battle_user_data_id[]=502", Log);
+            Assert.True(RunUntil(() => Engine.Show().Contains("unisonAttackText  \"Unison Strike\""), 30f));
+            Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 10f));
+            Assert.Contains("DamageNum  \"<color=#FFFFFF>150</color>\"", Engine.Show());
+            Directory.Delete(data, true);
+        }
+
+        [Fact]
+        public void ATeamAttackWithNoFireAnswerIsAbortedAfterItsDeadline()
+        {
+            var data = SampleCopy();
+            var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
+            File.WriteAllText(init, File.ReadAllText(init).Replace("\"uattack_gage\": 0,", "\"uattack_gage\": 100,"));
+            File.Delete(Path.Combine(data, "usolo_api", "samkin_attack_fire.json"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnim\""), 5f));
+            Engine.Wait(1.1f);
+            Assert.True(Engine.Click("joinButton"));
+            Assert.True(Engine.Click("cardButtonA"));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_fire?usolo_battle_data_id=1001"), 5f));
+            Assert.Contains("joinInContainer", Engine.Show());
+            System.Threading.Thread.Sleep(10500);
+            Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 5f));
+            Assert.Contains("gaugeContainer  anim \"SamkinAttackReadyShowButtonAnim\"", Engine.Show());
+            Assert.DoesNotContain("joinInContainer", Engine.Show());
+            Directory.Delete(data, true);
+        }
+
+        [Fact]
         public void AStampFromThePaletteIsPostedAndShown()
         {
             EnterBattle();
