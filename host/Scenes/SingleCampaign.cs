@@ -39,6 +39,17 @@ namespace Host
                 go.AddComponent<EnemyActionPlayer>();
             };
 
+            foreach (var chat in new[] { "SingleCampaign/ChatMine", "SingleCampaign/ChatOther" })
+            {
+                Engine.Prefabs[chat] = go =>
+                {
+                    var frame = CampaignChild(go, "Fukidashi").AddComponent<TextFrameExpander>();
+                    frame.Message = CampaignChild(frame.gameObject, "Text").AddComponent<Text>();
+                    frame.Frame = CampaignChild(frame.gameObject, "Image");
+                    frame.Frame.AddComponent<Image>();
+                };
+            }
+
             Engine.Prefabs["QuestStartAnim"] = go =>
             {
                 go.AddComponent<Animator>();
@@ -120,10 +131,16 @@ namespace Host
                 var stamps = CampaignChild(uiCanvas, "StampCanvas").AddComponent<StampManager>();
                 stamps.Wrapper = CampaignHidden(stamps.gameObject, "Wrapper");
                 CampaignChild(uiCanvas, "ChatView").AddComponent<ChatViewManager>();
-                CampaignChild(uiCanvas, "ChatLog").AddComponent<ChatLogManager>();
-                CampaignChild(uiCanvas, "AutoMessage").AddComponent<AutoMessageManager>();
+                var chatLog = CampaignChild(uiCanvas, "ChatLog").AddComponent<ChatLogManager>();
+                chatLog.ChatMine = Resources.Load<GameObject>("SingleCampaign/ChatMine");
+                chatLog.ChatOther = Resources.Load<GameObject>("SingleCampaign/ChatOther");
+                chatLog.LogsWrapper = CampaignHidden(chatLog.gameObject, "LogsWrapper");
+                chatLog.Scroll = CampaignChild(chatLog.LogsWrapper, "Scroll");
+                var autoMessage = CampaignChild(uiCanvas, "AutoMessage").AddComponent<AutoMessageManager>();
+                autoMessage.Wrapper = CampaignHidden(autoMessage.gameObject, "Wrapper");
+                autoMessage.Scroll = CampaignChild(autoMessage.Wrapper, "Scroll");
                 view.ContinuePopup = CampaignHidden(popUps, "ContinuePopup");
-                view.ContinuePopup.AddComponent<ContinueViewManager>();
+                view.ContinuePopup.AddComponent<ContinueViewManager>().ContinuePopup = view.ContinuePopup;
                 CampaignChild(popUps, "ResignPopup").AddComponent<ResignViewManager>();
                 var disconnect = CampaignChild(popUps, "DisconnectPopup").AddComponent<DisconnectPopupManager>();
                 disconnect.DisconnectPopupObject = CampaignHidden(disconnect.gameObject, "DisconnectPopupObject");
@@ -135,9 +152,11 @@ namespace Host
                 infoPanel.AddComponent<InfoPanelManager>();
                 CampaignChild(uiCanvas, "MemberInfoButton").AddComponent<Button>().onClick.AddListener(() => infoPanel.SetActive(true));
                 var skills = CampaignChild(uiCanvas, "Skills");
+                view.SkillBtns = new GameObject[MainUI.SKILL_SLOT_NUM];
                 for (int i = 1; i <= MainUI.SKILL_SLOT_NUM; i++)
                 {
                     var slot = CampaignChild(skills, "Skill_" + i);
+                    view.SkillBtns[i - 1] = slot;
                     slot.AddComponent<Animator>();
                     var skill = slot.AddComponent<SkillParam>();
                     skill.SkillPopUp = skillPopUp;

@@ -18,7 +18,7 @@ namespace SingleCampaign
         public const int ENEMY_ACTION_INTERVAL_DOWN = StatusInfo.StatusEffectCategory_ACTION_SPEED_UP;
         public const int SKILL_ACTION_INTERVAL_UP = StatusInfo.StatusEffectCategory_ACTION_SPEED_DOWN;
         public const int SKILL_ACTION_INTERVAL_DOWN = StatusInfo.StatusEffectCategory_ACTION_SPEED_UP;
-        public const int SP_RECOVERY_INERTVAL_UP = StatusInfo.StatusEffectCategory_SP_SPEED_DOWN;
-        public const int SP_RECOVERY_INERTVAL_DOWN = StatusInfo.StatusEffectCategory_SP_SPEED_UP;
+        public const int SP_RECOVERY_INERTVAL_UP = StatusInfo.StatusEffectCategory_SP_SPEED_UP;
+        public const int SP_RECOVERY_INERTVAL_DOWN = StatusInfo.StatusEffectCategory_SP_SPEED_DOWN;
     }
 }

@@ -30,6 +30,7 @@ namespace Game.Tests
 
         void UseSkill(int slot)
         {
+            Assert.True(RunUntil(() => !GameObject.Find("Skill_" + slot).GetComponent<SingleCampaign.SkillParam>().IsWaiting, 10f));
             Assert.True(Engine.Click("Skill_" + slot + "_Btn"));
         }
 
@@ -88,6 +89,14 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Engine.Show().Contains("SkillName  \"Slash\""), 5f));
             Assert.True(Engine.Click("ActivateBtn"));
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=302"), 5f));
+        }
+
+        [Fact]
+        public void AutoModeFiresASkill()
+        {
+            PlayerPrefs.SetInt(SingleCampaign.UsoloDataStore.CLIENT_SETTING_AUTO_MODE, 1);
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id="), 15f));
         }
 
         [Fact]
@@ -152,6 +161,12 @@ namespace Game.Tests
             Engine.Send("ChatView", "Submit", null);
             Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hello\""), 5f));
             Assert.Contains("POST /usolo_api/chat_fact cookie PHPSESSID=sample-session-0001 body {\"501\":{\"message\":\"hello\",\"is_record_log\":true}}", Log);
+            Engine.Send("ChatLog", "DispLogs", null);
+            Assert.Contains("NameAndTime  \"<color=yellow>Sample</color>", Engine.Show());
+            Assert.Contains("Text  \"hello\"", Engine.Show());
+            Assert.DoesNotContain("よろしく", Engine.Show());
+            Engine.Send("AutoMessage", "DispPresetList", null);
+            Assert.Contains("Text  \"よろしく\"", Engine.Show());
         }
 
         [Fact]
@@ -178,6 +193,20 @@ namespace Game.Tests
     
 
         [Fact]
+        public void SpSpeedUpRaisesTheSpAddedEachTick()
+        {
+            var data = SampleCopy();
+            var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
+            File.WriteAllText(init, File.ReadAllText(init).Replace("\"sp\": 100,\n   \"sp_regain\": 5,\n   \"statuses\": [],", "\"sp\": 0,\n   \"sp_regain\": 5,\n   \"statuses\": [{\"status_effect\": 30, \"value\": 3, \"valid\": true, \"duration_date\": 1700000610, \"start_date\": 1700000010, \"level\": 1}],"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("SPText  \"5/100\""), 5f));
+            Assert.True(RunUntil(() => !Engine.Show().Contains("SPText  \"5/100\""), 5f));
+            Assert.Contains("SPText  \"13/100\"", Engine.Show());
+            Directory.Delete(data, true);
+        }
+
+        [Fact]
         public void AFailedRequestThroughTheReflectorShowsTheErrorPopup()
         {
             var data = SampleCopy();
@@ -202,6 +231,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Engine.Show().Contains("ContinueMessageText  \"Continue the battle?\""), 10f));
             Engine.Send("ContinuePopup", "ContinueDialog_ContinueButton_OnClicked", null);
             Assert.True(RunUntil(() => Log.Contains("[reflector] -> sid1 response:respawn_user"), 5f));
+            Assert.DoesNotContain("ContinueMessageText", Engine.Show());
             Directory.Delete(data, true);
         }
     
@@ -226,6 +256,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_join?usolo_battle_data_id=1001&usolo_battle_uattack_card_data_id=5011"), 5f));
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_fire?usolo_battle_data_id=1001"), 5f));
             Assert.Contains("GET /usolo_api/samkin_attack_cpu_join?usolo_battle_data_id=1001&usolo_battle_user_data_id[]=502", Log);
+            Assert.True(RunUntil(() => Log.Contains("GET /img/gvg/cutin/1002_kakusei.png"), 5f));
             Assert.True(RunUntil(() => Engine.Show().Contains("unisonAttackText  \"Unison Strike\""), 30f));
             Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 10f));
             Assert.Contains("DamageNum  \"<color=#FFFFFF>150</color>\"", Engine.Show());
