@@ -255,6 +255,10 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 		this.omikujiImgGet(id, target);
 	}
 
+	public void OmikujiErrorReceiver(string error) {
+		uiObjects.ErrorPopUpOpen (error);
+	}
+
 	public void CannonReceiver () {
 		StartCoroutine (this.cannonFact ());
 	}
@@ -982,16 +986,11 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 		WWW _refs = _refsContainer.GetWWW (); 
 		if(_refs.error == null)
 		{
-			// The change response is parsed again here, so its raw error string may also be shown
-			// after the mapped message.
 			json = JSONObject.Parse(_data.text);
 			Debug.Log ("refresh_fact " + json);
 			if(json == null) {
 				moveToMypage();
 				yield break;
-			}
-			if(json.GetString("error") != string.Empty){
-				uiObjects.ErrorPopUpOpen(json.GetString("error"));
 			}
 			json = JSONObject.Parse(_refs.text);
 			if(json == null) {

@@ -135,13 +135,13 @@ public class OmikujiManager : MonoBehaviour
 		if (data.GetString ("err") != string.Empty) {
 
 			OmikujiPanel.SetActive (false);
-			GameObject.Find ("UI_root_Canvas").GetComponent<UIBtnObjects> ().ErrorPopUpOpen (data.GetString ("err"));
+			Connector.OmikujiErrorReceiver (data.GetString ("err"));
 			return;
 		}
 		if (data.GetString ("error") != string.Empty) {
 
 			OmikujiPanel.SetActive (false);
-			GameObject.Find ("UI_root_Canvas").GetComponent<UIBtnObjects> ().ErrorPopUpOpen (data.GetString ("error"));
+			Connector.OmikujiErrorReceiver (data.GetString ("error"));
 			return;
 		}
 

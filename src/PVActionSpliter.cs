@@ -775,6 +775,15 @@ public class PVActionSpliter : MonoBehaviour {
             this.ActionSpliterSet();
         }
 
+        if (!lhsList.Contains(this.gameObject) && !rhsList.Contains(this.gameObject))
+        {
+            GameObject playObj = (this.attackSide == "lhs" ? MainClass.LhsBackObj : MainClass.RhsBackObj).transform.FindChild("back_obj").gameObject;
+            playObj.GetComponent<PVActionSpliter>().CurrentDelta = this.CurrentDelta = jsonHolder.DeltaData;
+            playObj.transform.FindChild("Job").transform.FindChild("JobPosition").transform.FindChild("Job").GetComponent<PVSolderLoad>().Initialize(jsonHolder.DeltaData.GetString("job_mst_id"), jsonHolder, false);
+            this.MyAnimation = playObj.GetComponent<Animator>();
+            this.effectPlayer = playObj.GetComponent<PVAttackEffectPlayer>();
+        }
+
         // Each fighter receives the same delta object and rebuilds its own flags from it. Both
         // loops assume the spliter lists line up one to one with the current user lists.
         for (int i = 0; i < lhsList.Count; i++ )

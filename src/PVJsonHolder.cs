@@ -210,6 +210,9 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 	public void OmikujiImgReceiver(string id, GameObject target) {
 		omikujiImgGet(id, target);
 	}
+	public void OmikujiErrorReceiver(string error) {
+		uiManager.ErrorPopUpOpen(error);
+	}
 	public void CannonReceiver() {
 		StartCoroutine(cannonFact());
 	}

@@ -43,7 +43,7 @@ namespace Gemini
 
         public static string GetApiServerUrl()
         {
-            return ServerUrl;
+            return ServerUrl.TrimEnd('/');
         }
 
         public static string GetApiServerDomain()

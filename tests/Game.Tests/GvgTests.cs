@@ -232,7 +232,9 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Named("DeckChangeWrapper").activeSelf, 2f));
             Engine.Click("3");
             Engine.Click("DeckChangeExecBtn");
-            Assert.True(RunUntil(() => Named("ErrorPopup").activeSelf && Label("ErrorText") == "回数オーバーです。", 2f));
+            Assert.True(RunUntil(() => Log.Split("refresh_fact {").Length == 3, 2f));
+            Assert.True(Named("ErrorPopup").activeSelf);
+            Assert.Equal("回数オーバーです。", Label("ErrorText"));
             Assert.Contains("GET /gvg/change_deck_fact?deck_data_id=3", Log);
         }
 
@@ -247,6 +249,7 @@ namespace Game.Tests
             Engine.Click("10004");
             Assert.True(RunUntil(() => Named("MessagePopup").activeSelf, 3f));
             Assert.Contains("GET /gvg/change_party_sequence_fact?target_uid=10004", Log);
+            Assert.Contains("[server] GET /img/card/icon/", Log);
             Assert.Equal("Aoi moved to the rear; Kai moved to the front.", Label("MessageText"));
             Assert.Equal("10004", Main.LhsUserList[0].name);
             Assert.True(Named("RearBtns").activeSelf);

@@ -28,6 +28,7 @@ namespace Game.Tests
             Engine.Wait(0.5f);
             Assert.Equal(2, Log.Split("GET /gvg/gvg_fortune_fact").Length);
             Assert.Contains("unity_files/gvg/omikuji_omikuji_lv05.png", Log);
+            Assert.Contains("[audio] play \"" + DataPath + "/unity_files/sound/se/101.ogg\"", Log);
             Assert.NotNull(GameObject.Find("Omikuji_Card/omikuji_img").GetComponent<SpriteRenderer>().sprite);
             Assert.True(GameObject.Find("Omikuji_Card").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("omikuji_bounce"));
             Assert.Equal("2個", TextOf("UI_root_Canvas/OmikujiCntText"));

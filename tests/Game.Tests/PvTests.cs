@@ -21,6 +21,21 @@ namespace Game.Tests
             Engine.Frame();
         }
 
+        /// <summary>A copy of the sample data with the text of one answer changed.</summary>
+        string SampleWith(string file, string from, string to)
+        {
+            var data = Path.Combine(DataPath, "server");
+            foreach (var source in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, source));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                if (!File.Exists(copy)) File.Copy(source, copy);
+            }
+            var path = Path.Combine(data, "pvp", file);
+            File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+            return data;
+        }
+
         [Fact]
         public void TheFieldIsBuiltFromTheFirstRefresh()
         {
@@ -76,6 +91,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABackLineMembersDeltaPlaysOnTheSharedBackCharacter()
+        {
+            StartServer(data: SampleWith("refresh_fact.revision=12.json", "\"uid\":\"10002\"", "\"uid\":\"10003\""));
+            OpenBattle("1");
+            Assert.True(RunUntil(() => Plays("lhs_back_obj/back_obj", "front_attack"), 5f));
+            Engine.Send("back_obj", "EndFirstAction", null);
+            Assert.True(Plays("20001", "knock_back"));
+            Assert.True(RunUntil(() => Label("message_popup/message_label") == "Ben attacked Dan: 120 damage", 4f));
+            Assert.DoesNotContain("Exception", Log);
+        }
+
+        [Fact]
         public void CommandsSendTheirRequests()
         {
             OpenBattle("6");
@@ -84,13 +111,12 @@ namespace Game.Tests
             Assert.Equal("Flame Slash", Label("skill_title_bar_text"));
             Engine.Click("SkillStartBtn");
             Assert.True(RunUntil(() => Log.Contains("[server] GET /pvp/skill_fact?id=5001"), 2f));
-            Assert.Contains("[server] GET /img/gvg/cutin/101_kakusei.png", Log);
+            Assert.True(RunUntil(() => Log.Contains("[server] GET /img/gvg/cutin/101_kakusei.png"), 2f));
             Assert.False(UI.FrontAttackBtn.isEnabled);
             Engine.Wait(3.1f);
             Engine.Click("FrontAttackBtn");
             Assert.True(RunUntil(() => Log.Contains("[server] GET /pvp/attack_fact"), 2f));
             Engine.Click("CannonBtn");
-            Engine.Click("omikuji_pop_btn");
             Engine.Click("ReloadBtn");
             Assert.False(UI.ReloadBtn.isEnabled);
             Assert.True(RunUntil(() => Log.Contains("after_action=0"), 2f));
@@ -110,16 +136,8 @@ namespace Game.Tests
         [Fact]
         public void TheSiegeModeAttackAndTheOmikujiButtonReachTheirEndpoints()
         {
-            var data = Path.Combine(DataPath, "server");
-            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            var refresh = Path.Combine(data, "pvp", "refresh_fact.json");
-            File.WriteAllText(refresh, File.ReadAllText(refresh).Replace("\"siege_mode\":1", "\"siege_mode\":2"));
-            StartServer(data: data);
+            SampleWith("refresh_fact.json", "\"siege_mode\":1", "\"siege_mode\":2");
+            StartServer(data: SampleWith("gvg_fortune_fact.json", "\"error\": \"\"", "\"error\": \"No draws left\""));
             OpenBattle("3");
             Engine.Click("FrontAttackBtn");
             Assert.True(RunUntil(() => Log.Contains("[server] GET /gvg/attack_siege_fact"), 2f));
@@ -128,6 +146,10 @@ namespace Game.Tests
             Engine.Click("omikuji_pop_btn");
             Assert.True(RunUntil(() => Log.Contains("[server] GET /pvp/gvg_fortune_info"), 2f));
             Assert.True(RunUntil(() => GameObject.Find("OmikujiText_5").GetComponent<UnityEngine.UI.Text>().text == "3個", 2f));
+            Engine.Click("UseOmikujiBtn");
+            Assert.True(RunUntil(() => UI.ErrorPopup.activeSelf, 2f));
+            Assert.Equal("No draws left", Label("ErrorPopup/error_text"));
+            Assert.True(RunUntil(() => Log.Substring(Log.IndexOf("GET /pvp/gvg_fortune_fact")).Contains("after_action=0"), 2f));
         }
 
         [Fact]
