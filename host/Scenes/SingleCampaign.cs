@@ -41,7 +41,9 @@ namespace Host
 
             Engine.Prefabs["QuestStartAnim"] = go =>
             {
-                go.AddComponent<Animator>();
+                var countdown = go.AddComponent<Animator>();
+                countdown.Play("QuestStartAnim");
+                countdown.Events["QuestStartAnim"] = new[] { "TickDown", "TickDown", "TickDown", "TickDown", "TickDown", "TickFinish_Fire" };
                 go.AddComponent<QuestStartAnim>();
             };
             foreach (var pack in new[] { "attack_buff_icon", "attack_debuff_icon", "defence_buff_icon", "defence_debuff_icon", "zenryoku_kaihou_icon" })

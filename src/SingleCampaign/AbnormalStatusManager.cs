@@ -21,8 +21,7 @@ namespace SingleCampaign
         {
             if (instance != null)
             {
-                Debug.LogWarning("already initialized AbnormalStatusManager");
-                return;
+                Destroy(instance.gameObject);
             }
 
             GameObject instanceObject =

@@ -1212,6 +1212,7 @@ namespace SingleCampaign
             if (socketClient != null) {
                 socketClient.Close();
                 socketClient = null;
+                SocketManager.Instance.ReleaseSocketClient(SOCKET_CLIENT_NAMESPACE);
             }
             socketClient = SocketManager.Instance.GetSocketClient(SOCKET_CLIENT_NAMESPACE);
             socketClient.GetUniqueUserIdFunc = reflectorUniqueUserIdCreateFunc;

@@ -411,7 +411,10 @@ namespace SingleCampaign
         public void UpdateMember(string new_member_id)
         {
             var members = UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().GetFullPlayersArray();
-            this.lhsUpdateSet(members);
+            if (!this.lhsUpdateSet(members))
+            {
+                return;
+            }
 
             //他のキャラ：参加アニメーション
             GameObject character = GameObject.Find(new_member_id);
@@ -735,9 +738,10 @@ namespace SingleCampaign
                 }
             }
 
-            // lhsInit runs again for existing clones in lhsUpdateSet, which adds the same object
-            // to LHSList again.
-            this.LHSList.Add(clone);
+            if (!this.LHSList.Contains(clone))
+            {
+                this.LHSList.Add(clone);
+            }
             soldier_param.FirstStatusEffectSet(data.statuses);
 
             // Samkin Attack
@@ -795,16 +799,16 @@ namespace SingleCampaign
 
         /// <summary> 左側の兵種キャラクタ体力情報を更新する。 </summary>
         /// <param name="list"></param>
-        void lhsUpdateSet(MemberInfo[] list)
+        bool lhsUpdateSet(MemberInfo[] list)
         {
             for (int i = 0; i < list.Length; i++)
             {
                 // A missing list or slot forces a full reload instead of a partial update. The
-                // index assumes LHSList and list have the same order and length.
-                if (this.LHSList == null || this.LHSList[i] == null)
+                // index assumes LHSList and list have the same order.
+                if (this.LHSList == null || i >= this.LHSList.Count || this.LHSList[i] == null)
                 {
                     this.controller.ForceReload();
-                    return;
+                    return false;
                 }
                 GameObject clone = this.LHSList[i];
                 SoldierAction soldier_param = clone.GetComponent<SoldierAction>();
@@ -813,6 +817,7 @@ namespace SingleCampaign
 
                 this.lhsInit(clone, soldier_param, skillAction, data);
             }
+            return true;
         }
         /// <summary> 右側の敵キャラクタ情報をセットする。 </summary>
         void rhsSet(EnemyInfo[] list)

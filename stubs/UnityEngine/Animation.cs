@@ -1,7 +1,7 @@
 // Stand-in of Unity's animation, not the engine: nothing moves. An Animator keeps the state the code
 // asked for, so GetCurrentAnimatorStateInfo(0).IsName answers; every state lasts one second of game
-// time, then moves on where the scene table gives the controller's transition. Animation events are
-// not fired (the host's `send` delivers them).
+// time, then moves on where the scene table gives the controller's transition. The events that the
+// table gives a state's clip are raised in order within that second (others come by the host's `send`).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,10 +19,14 @@ namespace UnityEngine
     {
         string state = "";
         float playedAt;
+        int raised;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         /// <summary>The controller's transitions at a state's end, as the scene table gives them.</summary>
         public readonly Dictionary<string, string> Transitions = new Dictionary<string, string>();
+
+        /// <summary>The animation events of each state's clip, in order, as the scene table gives them.</summary>
+        public readonly Dictionary<string, string[]> Events = new Dictionary<string, string[]>();
 
         public float speed { get; set; } = 1f;
 
@@ -34,6 +38,7 @@ namespace UnityEngine
         {
             state = stateName;
             playedAt = Time.time;
+            raised = 0;
         }
 
         public bool HasState(int layerIndex, int stateID) { return true; }
@@ -45,8 +50,19 @@ namespace UnityEngine
             {
                 state = next;
                 playedAt += 1f;
+                raised = 0;
             }
             return new AnimatorStateInfo { stateName = state };
+        }
+
+        void Awake() { playedAt = Time.time; }
+
+        /// <summary>Raises the events of the current clip that its time has reached, spread evenly over its second.</summary>
+        internal void RaiseEvents()
+        {
+            string[] events;
+            if (Events.Count == 0 || !Events.TryGetValue(GetCurrentAnimatorStateInfo(0).stateName, out events)) return;
+            while (raised < events.Length && Time.time - playedAt >= (float)raised / events.Length) Engine.SendMessage(gameObject, events[raised++], null);
         }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }

@@ -57,7 +57,7 @@ namespace UnityEngine
             LoadPendingLevel();
         }
 
-        /// <summary>Runs one frame: Start, Update, invokes, coroutines, LateUpdate, OnGUI, end of frame.</summary>
+        /// <summary>Runs one frame: Start, Update, invokes, coroutines, animation events, LateUpdate, OnGUI, end of frame.</summary>
         public static void Frame()
         {
             Input.BeginFrame(pressed);
@@ -69,6 +69,7 @@ namespace UnityEngine
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "Update");
             RunInvokes();
             RunCoroutines(false);
+            foreach (var a in Animators()) if (Runs(a)) a.RaiseEvents();
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "LateUpdate");
             guiDrawn.Clear();
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "OnGUI");
@@ -640,6 +641,11 @@ namespace UnityEngine
         static List<MonoBehaviour> Behaviours()
         {
             return objects.Where(g => !g.destroyed && !g.asset).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+        }
+
+        static List<Animator> Animators()
+        {
+            return objects.Where(g => !g.destroyed && !g.asset).SelectMany(g => g.components.OfType<Animator>()).ToList();
         }
 
         static bool Runs(Behaviour b) { return !b.destroyed && b.enabled && b.awoken && b.owner.activeInHierarchy; }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Text.Json.Nodes;
+using Gemini;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +15,13 @@ namespace Game.Tests
             LogIn();
             Tap(Campaign);
             Assert.True(RunUntil(() => Engine.HasObject("QuestStartAnim(Clone)"), 20f));
-            Engine.Send("QuestStartAnim(Clone)", "TickFinish_Fire", null);
+            Assert.True(RunUntil(() => !Engine.HasObject("QuestStartAnim(Clone)"), 2f));
+        }
+
+        bool EnemyAttacksKeepComing()
+        {
+            var from = Log.Length;
+            return RunUntil(() => Log.Substring(from).Split("GET /usolo_api/enemy_attack_fact").Length > 4, 15f);
         }
 
         string SampleCopy()
@@ -163,6 +171,7 @@ namespace Game.Tests
             Engine.Send("GameManager", "OnApplicationPause", "false");
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
             Assert.True(RunUntil(() => Log.Contains("[reflector] sid2 connects to /march") && Log.Contains("joined room 1001 as entry 2"), 10f));
+            Assert.True(EnemyAttacksKeepComing());
         }
     
 
@@ -275,6 +284,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
             Assert.True(RunUntil(() => Log.Contains("joined room 1001 as entry 2"), 10f));
             Assert.True(RunUntil(() => Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3, 10f));
+            Assert.True(EnemyAttacksKeepComing());
         }
     
 
@@ -291,6 +301,45 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", Log);
         }
     
+
+        [Fact]
+        public void TheAutomaticReloadAfterALostReflectorKeepsTheBattleGoing()
+        {
+            var url = StartServer();
+            EnterBattle();
+            StopServer();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
+            StartServer(url.TrimEnd('/'));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 20f));
+            Assert.True(EnemyAttacksKeepComing());
+        }
+
+        [Fact]
+        public void ASecondMemberJoiningGetsItsOwnSoldier()
+        {
+            var data = SampleCopy();
+            StartServer(data: data);
+            EnterBattle();
+            var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
+            var fact = JsonNode.Parse(File.ReadAllText(init));
+            var member = JsonNode.Parse(fact["members"][0].ToJsonString());
+            member["uuid"] = "u-0002";
+            member["name"] = "Second";
+            member["usolo_battle_user_data_id"] = 503;
+            fact["members"].AsArray().Add(member);
+            fact["new_member"]["uuid"] = "u-0002";
+            fact["new_member"]["usolo_battle_user_data_id"] = 503;
+            File.WriteAllText(init, fact.ToJsonString());
+            var second = new SocketClient("/march", new BestHTTP.SocketIO.SocketManager(new System.Uri(GlobalDefine.GetReflectorServerUrl("1001")), new BestHTTP.SocketIO.SocketOptions()));
+            second.GetUniqueUserIdFunc = () => "u-0002";
+            second.Open();
+            second.Join("1001");
+            second.EmitServer(GlobalDefine.CreateConnectionReflectorAppLoadBalancer("usolo_api/initialize_fact?usolo_battle_data_id=1001"), string.Empty);
+            Assert.True(RunUntil(() => Log.Contains("join new member : u-0002"), 10f));
+            Assert.True(RunUntil(() => Engine.Show().Contains("Name  \"Second\"") && Engine.Show().Contains("Name  \"<color=#FFD200FF>Sample</color>\""), 15f));
+            Assert.DoesNotContain("Exception", Log);
+            Directory.Delete(data, true);
+        }
 
         [Fact]
         public void AResumeWithNoBattleSavedLeavesForTheCampaignPage()
