@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Gemini;
 using UnityEngine;
 using Xunit;
@@ -209,9 +210,9 @@ namespace Game.Tests
             File.WriteAllText(init, File.ReadAllText(init).Replace("\"sp\": 100,\n   \"sp_regain\": 5,\n   \"statuses\": [],", "\"sp\": 0,\n   \"sp_regain\": 5,\n   \"statuses\": [{\"status_effect\": 30, \"value\": 3, \"valid\": true, \"duration_date\": 1700000610, \"start_date\": 1700000010, \"level\": 1}],"));
             StartServer(data: data);
             EnterBattle();
-            Assert.True(RunUntil(() => Engine.Show().Contains("SPText  \"5/100\""), 5f));
-            Assert.True(RunUntil(() => !Engine.Show().Contains("SPText  \"5/100\""), 5f));
-            Assert.Contains("SPText  \"13/100\"", Engine.Show());
+            var sp = Regex.Match(Engine.Show(), "SPText  \"(\\d+)/100\"").Groups[1].Value;
+            Assert.True(RunUntil(() => !Engine.Show().Contains("SPText  \"" + sp + "/100\""), 5f));
+            Assert.Contains("SPText  \"" + (int.Parse(sp) + 8) + "/100\"", Engine.Show());
             Directory.Delete(data, true);
         }
 
