@@ -155,7 +155,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Main.Card1.GetComponent<CardParam>().CardMstId == "106", 5f));
 
             Click("HPRefillBtn");
-            Assert.True(RunUntil(() => Log.Contains("after_action=recover"), 5f));
+            Assert.True(RunUntil(() => Main.EnemyManager.Enemies[0].EnemyStatus.textHp.text == "88,500", 5f));
             Click("NotifyBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /notification/gvg_push_call/"), 5f));
             Click("StatusBtn");
