@@ -102,6 +102,8 @@ namespace Host
                 vanguard.MainPanel = ui.ChangeVanguardPanel;
                 vanguard.FrontPanel = GvcChild(ui.ChangeVanguardPanel, "FrontPanel");
                 vanguard.BackPanel = GvcChild(ui.ChangeVanguardPanel, "BackPanel");
+                vanguard.CloseBtn = GvcUi<Button>(ui.ChangeVanguardPanel, "CloseBtn");
+                vanguard.ReloadBtn = GvcUi<Button>(ui.ChangeVanguardPanel, "ReloadBtn");
                 GvcChild(vanguard.BackPanel, "ScrollView").AddComponent<ScrollRect>().content = GvcChild(vanguard.BackPanel, "ScrollContent").AddComponent<RectTransform>();
                 vanguard.VangurdList = new GameObject[4];
                 vanguard.BackList = new GameObject[4];
@@ -121,6 +123,8 @@ namespace Host
                 deck.DeckChangeWrapper = GvcHidden("DeckChangeWrapper");
                 deck.SelectMenuWrapper = GvcChild(deck.DeckChangeWrapper, "SelectMenuWrapper");
                 deck.ConfirmWrapper = GvcChild(deck.DeckChangeWrapper, "ConfirmWrapper");
+                deck.CloseBtn = GvcUi<Button>(deck.DeckChangeWrapper, "CloseBtn").gameObject;
+                deck.ReloadBtn = GvcUi<Button>(deck.DeckChangeWrapper, "ReloadBtn").gameObject;
 
                 var chat = GvcHidden("ChatPanel");
                 var chatManager = chat.AddComponent<GVCChatManager>();

@@ -177,6 +177,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheReloadButtonRefreshesOnlyTheBattle()
+        {
+            EnterBattle();
+            Click("ReloadBtn");
+            Assert.True(RunUntil(() => Main.PlayerIsVangurad, 5f));
+            Assert.DoesNotContain("deck_list_fact", Log);
+            Assert.DoesNotContain("change_party_list_fact", Log);
+        }
+
+        [Fact]
         public void TheChatAndTheBattleLogLoadAndPost()
         {
             EnterBattle();
