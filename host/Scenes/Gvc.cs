@@ -170,7 +170,9 @@ namespace Host
             {
                 Engine.Prefabs[model] = go =>
                 {
-                    go.AddComponent<Animator>();
+                    var animator = go.AddComponent<Animator>();
+                    animator.Behaviours[model.StartsWith("gvc_boss") ? "GvcBossStandby" : "GvcPartStandby"] = ScriptableObject.CreateInstance<GvcStandbyState>();
+                    animator.Transitions["GvcBossAppear"] = "GvcBossStandby";
                     go.transform.Find("Body").gameObject.AddComponent<Canvas>();
                 };
             }

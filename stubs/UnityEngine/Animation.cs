@@ -1,8 +1,10 @@
 // Stand-in of Unity's animation, not the engine: nothing moves. An Animator keeps the state the code
 // asked for, so GetCurrentAnimatorStateInfo(0).IsName answers; every state lasts one second of game
-// time, then moves on where the scene table gives the controller's transition. Animation events are
+// time (at speed 0 it stays), then moves on where the scene table gives the controller's transition;
+// entering a state calls OnStateEnter of the behaviour the table attaches to it. Animation events are
 // not fired (the host's `send` delivers them).
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -24,6 +26,9 @@ namespace UnityEngine
         /// <summary>The controller's transitions at a state's end, as the scene table gives them.</summary>
         public readonly Dictionary<string, string> Transitions = new Dictionary<string, string>();
 
+        /// <summary>The controller's behaviour on a state, as the scene table attaches it.</summary>
+        public readonly Dictionary<string, StateMachineBehaviour> Behaviours = new Dictionary<string, StateMachineBehaviour>();
+
         public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
@@ -34,6 +39,7 @@ namespace UnityEngine
         {
             state = stateName;
             playedAt = Time.time;
+            Enter();
         }
 
         public bool HasState(int layerIndex, int stateID) { return true; }
@@ -41,12 +47,19 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             string next;
-            while (Time.time - playedAt >= 1f && Transitions.TryGetValue(state, out next))
+            while (speed > 0f && Time.time - playedAt >= 1f && Transitions.TryGetValue(state, out next))
             {
                 state = next;
                 playedAt += 1f;
+                Enter();
             }
             return new AnimatorStateInfo { stateName = state };
+        }
+
+        void Enter()
+        {
+            StateMachineBehaviour behaviour;
+            if (Behaviours.TryGetValue(state, out behaviour)) behaviour.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, 0);
         }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
@@ -57,7 +70,7 @@ namespace UnityEngine
 
         public void SetLayerWeight(int layerIndex, float weight) { }
 
-        protected internal override string StandInView() { return state == "" || !enabled ? null : "anim \"" + state + "\""; }
+        protected internal override string StandInView() { return state == "" || !enabled ? null : "anim \"" + GetCurrentAnimatorStateInfo(0).stateName + "\"" + (speed == 1f ? "" : " speed " + speed.ToString(CultureInfo.InvariantCulture)); }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

@@ -78,6 +78,8 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Named("bg_geikou") != null, 1f));
             Assert.True(Main.EnemyManager.BossHpGage.IsArtReady);
             Assert.True(RunUntil(() => Main.IsEnemyAppeared && Main.EnemyManager.Enemies[2].TargetSelectButton.interactable, 3000f));
+            Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossStandby"));
+            Assert.Equal(Main.EnemyManager.Enemies[0].SpeedForStandby * 2, Named("gvc_boss_001(Clone)").GetComponent<Animator>().speed);
             Click("TargetSelectButton3");
             Assert.Equal(3, Main.EnemyManager.GetEnemyRankOnTarget());
             Click("EnemyArtReadyBtn");
