@@ -7,8 +7,9 @@ namespace Host
         /// <summary>
         /// The Solo battle: the holder, the controller and the buttons' receiver, the five slots a
         /// side (the enemy's under "Right"), the cards the controller and the receiver share, the
-        /// battle log with its two row templates, the enrage, finish, timer and win-box objects; and
-        /// the player, boss and follower prefabs with the classes on them.
+        /// battle log with its two row templates, the front buttons and the hidden HP refill prompts,
+        /// dead UI and rear buttons, the enrage, finish, timer and win-box objects; and the player,
+        /// boss and follower prefabs with the classes on them.
         /// </summary>
         static partial void RegisterSolo()
         {
@@ -62,6 +63,14 @@ namespace Host
                 logManager.EnemyObject.SetActive(false);
                 log.SetActive(false);
                 buttons.BattleLogArea = log;
+                foreach (var hidden in new[] { buttons.HpRefill = SoloChild(ui, "HpRefill"), buttons.HpRefillDead = SoloChild(ui, "HpRefillDead"),
+                    buttons.DeadUIWrapper = SoloChild(ui, "DeadUIWrapper"), buttons.RearBtns = SoloChild(ui, "RearBtns") })
+                {
+                    hidden.SetActive(false);
+                }
+                buttons.FrontBtns = SoloChild(ui, "FrontBtns");
+                buttons.FrontAttackBtn = SoloChild(buttons.FrontBtns, "FrontAttackBtn").AddComponent<UIButton>();
+                buttons.FrontSkillBtn = SoloChild(buttons.FrontBtns, "FrontSkillBtn").AddComponent<UIButton>();
 
                 new GameObject("cutin_wrapper").AddComponent<SoloCutinReceiver>();
                 new GameObject("AngryMode").AddComponent<AngryModeAction>();

@@ -133,6 +133,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NoHpAtBootOpensTheRefillPromptInPlaceOfTheAttackButtons()
+        {
+            Refresh("\"position\": 1, \"hp\": 800", "\"position\": 1, \"hp\": 0");
+            EnterSolo();
+            Assert.True(RunUntil(() => Buttons.HpRefill.activeSelf, 3f));
+            Assert.False(Buttons.FrontAttackBtn.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
         public void EveryCommandReachesTheServer()
         {
             EnterSolo();
