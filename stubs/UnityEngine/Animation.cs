@@ -1,8 +1,10 @@
 // Stand-in of Unity's animation, not the engine: nothing moves. An Animator keeps the state the code
 // asked for, so GetCurrentAnimatorStateInfo(0).IsName answers; every state lasts one second of game
-// time, then moves on where the scene table gives the controller's transition. The events that the
+// time (at speed 0 it stays), then moves on where the scene table gives the controller's transition;
+// entering a state calls OnStateEnter of the behaviour the table attaches to it. The events that the
 // table gives a state's clip are raised in order within that second (others come by the host's `send`).
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -28,6 +30,9 @@ namespace UnityEngine
         /// <summary>The animation events of each state's clip, in order, as the scene table gives them.</summary>
         public readonly Dictionary<string, string[]> Events = new Dictionary<string, string[]>();
 
+        /// <summary>The controller's behaviour on a state, as the scene table attaches it.</summary>
+        public readonly Dictionary<string, StateMachineBehaviour> Behaviours = new Dictionary<string, StateMachineBehaviour>();
+
         public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
@@ -38,7 +43,7 @@ namespace UnityEngine
         {
             state = stateName;
             playedAt = Time.time;
-            raised = 0;
+            Enter();
         }
 
         public bool HasState(int layerIndex, int stateID) { return true; }
@@ -46,11 +51,11 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             string next;
-            while (Time.time - playedAt >= 1f && Transitions.TryGetValue(state, out next))
+            while (speed > 0f && Time.time - playedAt >= 1f && Transitions.TryGetValue(state, out next))
             {
                 state = next;
                 playedAt += 1f;
-                raised = 0;
+                Enter();
             }
             return new AnimatorStateInfo { stateName = state };
         }
@@ -65,6 +70,13 @@ namespace UnityEngine
             while (raised < events.Length && Time.time - playedAt >= (float)raised / events.Length) Engine.SendMessage(gameObject, events[raised++], null);
         }
 
+        void Enter()
+        {
+            StateMachineBehaviour behaviour;
+            raised = 0;
+            if (Behaviours.TryGetValue(state, out behaviour)) behaviour.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, 0);
+        }
+
         public void SetBool(string name, bool value) { parameters[name] = value; }
 
         public void SetInteger(string name, int value) { parameters[name] = value; }
@@ -73,7 +85,7 @@ namespace UnityEngine
 
         public void SetLayerWeight(int layerIndex, float weight) { }
 
-        protected internal override string StandInView() { return state == "" || !enabled ? null : "anim \"" + state + "\""; }
+        protected internal override string StandInView() { return state == "" || !enabled ? null : "anim \"" + GetCurrentAnimatorStateInfo(0).stateName + "\"" + (speed == 1f ? "" : " speed " + speed.ToString(CultureInfo.InvariantCulture)); }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

@@ -78,6 +78,8 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Named("bg_geikou") != null, 1f));
             Assert.True(Main.EnemyManager.BossHpGage.IsArtReady);
             Assert.True(RunUntil(() => Main.IsEnemyAppeared && Main.EnemyManager.Enemies[2].TargetSelectButton.interactable, 3000f));
+            Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossStandby"));
+            Assert.Equal(Main.EnemyManager.Enemies[0].SpeedForStandby * 2, Named("gvc_boss_001(Clone)").GetComponent<Animator>().speed);
             Click("TargetSelectButton3");
             Assert.Equal(3, Main.EnemyManager.GetEnemyRankOnTarget());
             Click("EnemyArtReadyBtn");
@@ -155,7 +157,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Main.Card1.GetComponent<CardParam>().CardMstId == "106", 5f));
 
             Click("HPRefillBtn");
-            Assert.True(RunUntil(() => Log.Contains("after_action=recover"), 5f));
+            Assert.True(RunUntil(() => Main.EnemyManager.Enemies[0].EnemyStatus.textHp.text == "88,500", 5f));
             Click("NotifyBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /notification/gvg_push_call/"), 5f));
             Click("StatusBtn");
@@ -174,6 +176,16 @@ namespace Game.Tests
 
             Click("HomeButton");
             Assert.True(RunUntil(() => Application.loadedLevelName == "Webview", 5f));
+        }
+
+        [Fact]
+        public void TheReloadButtonRefreshesOnlyTheBattle()
+        {
+            EnterBattle();
+            Click("ReloadBtn");
+            Assert.True(RunUntil(() => Main.PlayerIsVangurad, 5f));
+            Assert.DoesNotContain("deck_list_fact", Log);
+            Assert.DoesNotContain("change_party_list_fact", Log);
         }
 
         [Fact]
