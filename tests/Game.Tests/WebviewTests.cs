@@ -159,10 +159,11 @@ namespace Game.Tests
         [Fact]
         public void TheHostSelectSceneMovesOnToTheWebview()
         {
-            StartServer();
-            Engine.LoadFirstScene("HostSelect");
-            Engine.Frame();
-            Assert.Equal("Webview", Application.loadedLevelName);
+            LogIn();
+            int before = Log.Length;
+            Tap("uniwebview://trasitionscene?scene_name=HostSelect");
+            Assert.True(RunUntil(() => Log.Substring(before).Contains("[webview] loaded"), 10f));
+            Assert.Contains("[scene] HostSelect loaded", Log.Substring(before));
         }
     }
 }
