@@ -1,5 +1,5 @@
 // Stand-in of Unity's uGUI (UnityEngine.UI), not uGUI: nothing is drawn; `show` prints the texts and
-// images, and a host `click` reaches Button.onClick.
+// images, and a host `click` reaches Button.onClick and flips a Toggle.
 using System.Globalization;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -71,9 +71,14 @@ namespace UnityEngine.UI
         protected internal override string StandInView() { return interactable ? "button" : "button (disabled)"; }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public bool isOn { get; set; }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
+        }
 
         protected internal override string StandInView() { return "toggle " + (isOn ? "on" : "off"); }
     }

@@ -12,6 +12,12 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("EXAMPLE_HOSTS_URL", StartServer());
         }
 
+        public override void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EXAMPLE_HOSTS_URL", null);
+            base.Dispose();
+        }
+
         [Fact]
         public void TheIdManagerExampleShowsTheDeviceIds()
         {
@@ -56,8 +62,10 @@ namespace Game.Tests
             Engine.LoadFirstScene("SocketTest");
             Engine.Frame();
             var log = UnityEngine.Object.FindObjectOfType<SocketTestGemini>().LogText;
+            Engine.Click("ShowDumpMessageToggle");
             Engine.Send("SocketTestGemini", "JoinButton_OnClicked", null);
             Assert.True(RunUntil(() => log.text.Contains("join! uuid(XXXXXXXX-XXXX-XXXX-XXXXXXXXXXXX) / room(1003) / entry_number(1)"), 5f));
+            Assert.Contains("[dump_message] joined room 1003 as entry 1\n", log.text);
             Assert.Contains("master is me?(True)", log.text);
             Engine.Send("SocketTestGemini", "SendServerButton_OnClicked", null);
             Assert.True(RunUntil(() => log.text.Contains("XXXXXXXX-XXXX-XXXX-XXXXXXXXXXXXがinitialize_factをしました\n{\"current_time\":"), 5f));
