@@ -83,17 +83,11 @@ namespace Host
                 test.JSON = "[{\"rect\": {\"x\": 0, \"y\": 0}, \"pivot\": {\"x\": 0.5, \"y\": 0.0}, \"width\": 32, \"height\": 48},"
                     + " {\"rect\": {\"x\": 32, \"y\": 0}, \"pivot\": {\"x\": 0.5, \"y\": 0.0}, \"width\": 32, \"height\": 48}]";
                 test.Job = new GameObject("Job");
-                test.Job.AddComponent<FrameOrder>().SP_R = test.Job.AddComponent<SpriteRenderer>();
+                test.Job.AddComponent<FrameOrder>();
             };
             Engine.Scenes["TestMotion"] = () =>
             {
-                var test = new GameObject("TestMotion").AddComponent<TestMotion>();
-                test.Atk = new GameObject("atk").AddComponent<UIButton>();
-                test.Skill = new GameObject("skill").AddComponent<UIButton>();
-                test.Arts = new GameObject("arts").AddComponent<UIButton>();
-                test.Heal = new GameObject("heal").AddComponent<UIButton>();
-                test.Up = new GameObject("up").AddComponent<UIButton>();
-                test.Down = new GameObject("down").AddComponent<UIButton>();
+                new GameObject("TestMotion").AddComponent<TestMotion>();
                 new GameObject("Lancer01").AddComponent<Animator>();
             };
         }

@@ -37,7 +37,6 @@ namespace Host
                 var buttons = ui.AddComponent<SoloBtnReceiver>();
                 ui.AddComponent<SoloOmikujiManager>();
                 ui.AddComponent<SkillParamHolder>();
-                ui.AddComponent<ArtParamHolder>();
                 var cards = new GameObject[5];
                 buttons.CardCovers = new UISprite[5];
                 for (int i = 0; i < 5; i++)
