@@ -94,13 +94,13 @@ namespace UnityEngine
         /// <summary>A finger goes down at one point, is dragged to another and comes up: a frame each.</summary>
         public static void Swipe(Vector2 from, Vector2 to)
         {
-            Input.Finger(from, true, true, false);
+            Input.Finger(from, true, false);
             Frame();
-            Input.Finger(to, false, true, false);
+            Input.Finger(to, false, false);
             Frame();
-            Input.Finger(to, false, false, true);
+            Input.Finger(to, false, true);
             Frame();
-            Input.Finger(to, false, false, false);
+            Input.Finger(to, false, false);
         }
 
         /// <summary>Taps the active object by name: pointer handlers (a uGUI Button, an EventTrigger), then NGUI's OnPress/OnClick messages;
@@ -138,7 +138,7 @@ namespace UnityEngine
             }
             if (!handled && go.components.Any(c => c is Collider2D && ((Collider2D)c).enabled))
             {
-                Input.Finger(Camera.main.WorldToScreenPoint(go.transform.position), false, false, false);
+                Input.Finger(Camera.main.WorldToScreenPoint(go.transform.position), false, false);
                 Press(KeyCode.Mouse0);
                 handled = true;
             }
@@ -254,10 +254,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return ToRectTransform(go);
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
-                {
-                    if (t != null && !go.components.Any(t.IsInstanceOfType)) AddComponent(go, t);
-                }
+                if (!go.components.Any(required.m_Type0.IsInstanceOfType)) AddComponent(go, required.m_Type0);
             }
             var outer = constructingOwner;
             constructingOwner = go;
@@ -499,7 +496,6 @@ namespace UnityEngine
             }
             foreach (var root in Roots().Where(g => !g.keep && !HoldsGameObjects(g)).ToList()) DestroyNow(root);
             Application.loadedLevelName = name;
-            Time.LevelLoaded();
             Debug.Log("[scene] " + name + " loaded");
 
             var placed = new List<Component>();
@@ -655,7 +651,7 @@ namespace UnityEngine
                     if (b.started || !Runs(b)) continue;
                     b.started = true;
                     var routine = Call(b, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(b, routine, "Start");
+                    if (routine != null) StartCoroutine(b, routine);
                 }
             }
         }
@@ -725,16 +721,6 @@ namespace UnityEngine
             invokes.Add(new InvokeTimer { owner = owner, method = method, at = Time.time + time, repeat = repeat });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
         static void RunInvokes()
         {
             foreach (var timer in invokes.ToList())
@@ -748,7 +734,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.owner.activeInHierarchy)
@@ -756,7 +742,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(c);
             Step(c);
             return c;
@@ -796,7 +782,7 @@ namespace UnityEngine
             var current = c.routine.Current;
             if (current is WaitForSeconds) c.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
             else if (current is WaitForEndOfFrame) c.endOfFrame = true;
-            else if (current is IEnumerator && !(current is CustomYieldInstruction)) c.wait = StartCoroutine(c.owner, (IEnumerator)current, null);
+            else if (current is IEnumerator && !(current is CustomYieldInstruction)) c.wait = StartCoroutine(c.owner, (IEnumerator)current);
             else c.wait = current;
         }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Time
     {
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        static float levelLoadTime;
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
@@ -19,9 +18,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
         internal static void Advance(float step)
         {
@@ -32,11 +29,9 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = time; }
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -48,11 +43,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.Combine(Engine.PersistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; } = "";
 
@@ -87,16 +78,9 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
     }
 
     public enum KeyCode
@@ -122,27 +106,21 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); }
 
         static Vector3 finger;
-        static bool fingerPressed, fingerHeld, fingerLifted;
+        static bool fingerPressed, fingerLifted;
 
-        /// <summary>The left button (a finger) in the next frames: where it is, and whether it goes down, stays down or comes up.</summary>
-        internal static void Finger(Vector3 position, bool pressed, bool held, bool lifted)
+        /// <summary>The left button (a finger) in the next frames: where it is, and whether it goes down or comes up.</summary>
+        internal static void Finger(Vector3 position, bool pressed, bool lifted)
         {
             finger = position;
             fingerPressed = pressed;
-            fingerHeld = held;
             fingerLifted = lifted;
         }
 
         public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static bool anyKey { get { return down.Count > 0; } }
         public static Vector3 mousePosition { get { return finger; } }
-        public static int touchCount { get { return 0; } }
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button) || button == 0 && fingerPressed; }
-        public static bool GetMouseButton(int button) { return down.Contains(KeyCode.Mouse0 + button) || button == 0 && fingerHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && fingerLifted; }
     }
 
@@ -175,7 +153,6 @@ namespace UnityEngine
                 var key = Unescape(parts[1]);
                 var text = Unescape(parts[2]);
                 if (parts[0] == "i") values[key] = int.Parse(text);
-                else if (parts[0] == "f") values[key] = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
                 else values[key] = text;
             }
         }
@@ -203,8 +180,7 @@ namespace UnityEngine
         public static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            var lines = Values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
-                + Escape(p.Value is float ? ((float)p.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString()));
+            var lines = Values.Select(p => (p.Value is int ? "i" : "s") + "\t" + Escape(p.Key) + "\t" + Escape(p.Value.ToString()));
             File.WriteAllLines(FilePath, lines, Encoding.UTF8);
         }
 
@@ -222,13 +198,10 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
     }

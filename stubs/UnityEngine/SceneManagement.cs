@@ -1,8 +1,7 @@
-// Stand-in of Unity's scene manager, not the engine: a load is Application.LoadLevel.
+// Stand-in of Unity's scene manager, not the engine: the scripts import it and load scenes with Application.LoadLevel.
 namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
     }
 }
