@@ -254,8 +254,7 @@ namespace Game.Tests
             File.WriteAllText(init, File.ReadAllText(init).Replace("\"uattack_gage\": 0,", "\"uattack_gage\": 100,"));
             StartServer(data: data);
             EnterBattle();
-            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnim\""), 5f));
-            Engine.Wait(1.1f);
+            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnimLoop\""), 5f));
             Assert.True(Engine.Click("joinButton"));
             Engine.Wait(0.1f);
             Engine.Send("cardButtonB", "Down", null);
@@ -282,15 +281,14 @@ namespace Game.Tests
             File.Delete(Path.Combine(data, "usolo_api", "samkin_attack_fire.json"));
             StartServer(data: data);
             EnterBattle();
-            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnim\""), 5f));
-            Engine.Wait(1.1f);
+            Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnimLoop\""), 5f));
             Assert.True(Engine.Click("joinButton"));
             Assert.True(Engine.Click("cardButtonA"));
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/samkin_attack_fire?usolo_battle_data_id=1001"), 5f));
             Assert.Contains("joinInContainer", Engine.Show());
             System.Threading.Thread.Sleep(10500);
             Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 5f));
-            Assert.Contains("gaugeContainer  anim \"SamkinAttackReadyShowButtonAnim\"", Engine.Show());
+            Assert.Contains("gaugeContainer  anim \"SamkinAttackReadyShowButtonAnim", Engine.Show());
             Assert.DoesNotContain("joinInContainer", Engine.Show());
             Directory.Delete(data, true);
         }
