@@ -339,8 +339,9 @@ namespace Game.Tests
             EnterBattle();
             StopServer();
             Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
+            Engine.Wait(14f);
             StartServer(url.TrimEnd('/'));
-            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 20f));
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
             Assert.True(EnemyAttacksKeepComing());
         }
 
