@@ -139,6 +139,8 @@ namespace Game.Tests
 
             Click("RearArtBtn");
             Click("ArtBtn(Clone)");
+            var from = Log.Length;
+            Assert.True(RunUntil(() => Log.IndexOf("[server] GET /gvc/refresh_fact?revision=", from) >= 0, 10f));
             Click("ArtStartBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /gvc/art_fact?art_id=1"), 5f));
             Assert.True(RunUntil(() => Log.Contains("GET /gvc/ending/"), 20f));
