@@ -52,24 +52,12 @@ namespace Game.Tests
         /// <summary>A copy of the sample data with the text of some answers changed.</summary>
         string SampleWith(string files, string from, string to)
         {
-            var copy = DataPath + "-server";
-            foreach (var source in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(copy, Path.GetRelativePath(SampleData, source));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(source, target);
-            }
+            var copy = SampleCopy();
             foreach (var path in Directory.GetFiles(Path.Combine(copy, "gvg"), files))
             {
                 File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
             }
             return copy;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            if (Directory.Exists(DataPath + "-server")) Directory.Delete(DataPath + "-server", true);
         }
 
         [Fact]

@@ -84,13 +84,7 @@ namespace Game.Tests
         [Fact]
         public void AResumedRunStartsAtTheFirstSlipNotYetTaken()
         {
-            var data = Path.Combine(DataPath, "server");
-            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var data = SampleCopy();
             var info = Path.Combine(data, "gvg/collect_gvg_fortune_info.json");
             File.WriteAllText(info, File.ReadAllText(info).Replace("\"gvg_fortune_num\":0", "\"gvg_fortune_num\":2"));
             StartServer(data: data);

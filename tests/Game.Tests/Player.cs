@@ -67,6 +67,19 @@ namespace Game.Tests
             return url;
         }
 
+        /// <summary>A copy of the sample data that the test may change, made once a test.</summary>
+        protected string SampleCopy()
+        {
+            var data = Path.Combine(DataPath, "server");
+            foreach (var source in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, source));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                if (!File.Exists(copy)) File.Copy(source, copy);
+            }
+            return data;
+        }
+
         protected void StopServer()
         {
             server.StopAsync().Wait();

@@ -24,13 +24,7 @@ namespace Game.Tests
         /// <summary>A copy of the sample data with the text of one answer changed.</summary>
         string SampleWith(string file, string from, string to)
         {
-            var data = Path.Combine(DataPath, "server");
-            foreach (var source in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, source));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                if (!File.Exists(copy)) File.Copy(source, copy);
-            }
+            var data = SampleCopy();
             var path = Path.Combine(data, "pvp", file);
             File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
             return data;

@@ -39,13 +39,7 @@ namespace Game.Tests
         [Fact]
         public void AFailedDownloadAsksToRetryAndTheRetryDownloadsAgain()
         {
-            var data = Path.Combine(DataPath, "server");
-            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var data = SampleCopy();
             File.Move(Path.Combine(data, "unity_files/sound/voice/201.ogg"), Path.Combine(data, "201.ogg"));
             StartServer(data: data);
             Engine.LoadFirstScene("Login");

@@ -25,18 +25,6 @@ namespace Game.Tests
             return RunUntil(() => Log.Substring(from).Split("GET /usolo_api/enemy_attack_fact").Length > 4, 15f);
         }
 
-        string SampleCopy()
-        {
-            var data = DataPath + "-server";
-            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(SampleData, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            return data;
-        }
-
         void UseSkill(int slot)
         {
             Assert.True(RunUntil(() => !GameObject.Find("Skill_" + slot).GetComponent<SingleCampaign.SkillParam>().IsWaiting, 10f));
@@ -213,7 +201,6 @@ namespace Game.Tests
             var sp = Regex.Match(Engine.Show(), "SPText  \"(\\d+)/100\"").Groups[1].Value;
             Assert.True(RunUntil(() => !Engine.Show().Contains("SPText  \"" + sp + "/100\""), 5f));
             Assert.Contains("SPText  \"" + (int.Parse(sp) + 8) + "/100\"", Engine.Show());
-            Directory.Delete(data, true);
         }
 
         [Fact]
@@ -226,7 +213,6 @@ namespace Game.Tests
             UseSkill(1);
             Assert.True(RunUntil(() => Engine.Show().Contains("MessageText  \"エラーが発生しました。\""), 5f));
             Assert.Contains("\"http_status_code\":\"404\"", Log);
-            Directory.Delete(data, true);
         }
     
 
@@ -242,7 +228,6 @@ namespace Game.Tests
             Engine.Send("ContinuePopup", "ContinueDialog_ContinueButton_OnClicked", null);
             Assert.True(RunUntil(() => Log.Contains("[reflector] -> sid1 response:respawn_user"), 5f));
             Assert.DoesNotContain("ContinueMessageText", Engine.Show());
-            Directory.Delete(data, true);
         }
     
 
@@ -269,7 +254,6 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Engine.Show().Contains("unisonAttackText  \"Unison Strike\""), 30f));
             Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 10f));
             Assert.Contains("DamageNum  \"<color=#FFFFFF>150</color>\"", Engine.Show());
-            Directory.Delete(data, true);
         }
 
         [Fact]
@@ -290,7 +274,6 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 5f));
             Assert.Contains("gaugeContainer  anim \"SamkinAttackReadyShowButtonAnim", Engine.Show());
             Assert.DoesNotContain("joinInContainer", Engine.Show());
-            Directory.Delete(data, true);
         }
 
         [Fact]
@@ -369,7 +352,6 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Log.Contains("join new member : u-0002"), 10f));
             Assert.True(RunUntil(() => Engine.Show().Contains("Name  \"Second\"") && Engine.Show().Contains("Name  \"<color=#FFD200FF>Sample</color>\""), 15f));
             Assert.DoesNotContain("Exception", Log);
-            Directory.Delete(data, true);
         }
 
         [Fact]
@@ -403,7 +385,6 @@ namespace Game.Tests
             LogIn();
             Tap(Campaign);
             Assert.True(RunUntil(() => Application.loadedLevelName == "Webview" && Log.Contains("link ../"), 10f));
-            Directory.Delete(data, true);
         }
     }
 }

@@ -12,13 +12,7 @@ namespace Game.Tests
 
         public SoloTests()
         {
-            serverData = DataPath + "-server";
-            foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(serverData, Path.GetRelativePath(SampleData, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            serverData = SampleCopy();
         }
 
         static SoloMain Solo { get { return Object.FindObjectOfType<SoloMain>(); } }
@@ -54,12 +48,6 @@ namespace Game.Tests
         }
 
         bool Requested(string request) { return RunUntil(() => Log.Contains("GET " + request + " cookie"), 5f); }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            if (Directory.Exists(serverData)) Directory.Delete(serverData, true);
-        }
 
         [Fact]
         public void BootBuildsThePlayersSideTheBossAndItsFollowersBehindTheGoldenBox()
