@@ -1087,17 +1087,11 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 	    this.lastSyncTime = Time.realtimeSinceStartup;
         if(_refs.error == null)
         {
-			// The deck change response is parsed again, so its error popup can show a second time
-			// with the raw code.
 			json = JSONObject.Parse(_data.text);
 			if (json == null)
 			{
 				this.moveToMypage();
 				yield break; 
-			}
-			if (json.GetString("error") != string.Empty)
-			{
-				uiObjects.ErrorPopUpOpen (json.GetString("error"));
 			}
 		    json = JSONObject.Parse(_refs.text);
 		    if (json == null)

@@ -171,8 +171,13 @@ namespace Host
                 Engine.Prefabs[model] = go =>
                 {
                     var animator = go.AddComponent<Animator>();
-                    animator.Behaviours[model.StartsWith("gvc_boss") ? "GvcBossStandby" : "GvcPartStandby"] = ScriptableObject.CreateInstance<GvcStandbyState>();
-                    animator.Transitions["GvcBossAppear"] = "GvcBossStandby";
+                    bool isBoss = model.StartsWith("gvc_boss");
+                    string standby = isBoss ? "GvcBossStandby" : "GvcPartStandby";
+                    animator.Behaviours[standby] = ScriptableObject.CreateInstance<GvcStandbyState>();
+                    var actions = isBoss
+                        ? new[] { "GvcBossAppear", "GvcBossAttack_001", "GvcBossAttack_002", "GvcBossBuff", "GvcBossDebuff", "GvcBossRecovery", "GvcBossDamage", "GvcBossSkill", "GvcBossArt" }
+                        : new[] { "GvcPartAttack", "GvcPartBuff", "GvcPartDebuff", "GvcPartRecovery", "GvcPartDamage", "GvcPartAnger", "GvcPartSkill" };
+                    foreach (var action in actions) animator.Transitions[action] = standby;
                     go.transform.Find("Body").gameObject.AddComponent<Canvas>();
                 };
             }

@@ -62,11 +62,15 @@ namespace Host
                 logManager.EnemyObject.SetActive(false);
                 log.SetActive(false);
                 buttons.BattleLogArea = log;
-                foreach (var hidden in new[] { buttons.HpRefill = SoloChild(ui, "HpRefill"), buttons.HpRefillDead = SoloChild(ui, "HpRefillDead"),
-                    buttons.DeadUIWrapper = SoloChild(ui, "DeadUIWrapper"), buttons.RearBtns = SoloChild(ui, "RearBtns") })
-                {
-                    hidden.SetActive(false);
-                }
+                buttons.HpRefill = SoloChild(ui, "HpRefill");
+                buttons.HPRefillBtn = SoloChild(buttons.HpRefill, "HPRefillBtn").AddComponent<UIButton>();
+                buttons.HpRefill.SetActive(false);
+                buttons.HpRefillDead = SoloChild(ui, "HpRefillDead");
+                buttons.HpRefillDead.SetActive(false);
+                buttons.DeadUIWrapper = SoloChild(ui, "DeadUIWrapper");
+                buttons.DeadUIWrapper.SetActive(false);
+                buttons.RearBtns = SoloChild(ui, "RearBtns");
+                buttons.RearBtns.SetActive(false);
                 buttons.FrontBtns = SoloChild(ui, "FrontBtns");
                 buttons.FrontAttackBtn = SoloChild(buttons.FrontBtns, "FrontAttackBtn").AddComponent<UIButton>();
                 buttons.FrontSkillBtn = SoloChild(buttons.FrontBtns, "FrontSkillBtn").AddComponent<UIButton>();

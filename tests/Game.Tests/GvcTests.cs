@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Gemini;
 using UnityEngine;
@@ -32,6 +33,13 @@ namespace Game.Tests
         }
 
         void Click(string name) { Assert.True(Engine.Click(name), name); }
+
+        /// <summary>One change to a Gvc answer in a copy of the sample.</summary>
+        static void Edit(string data, string file, string from, string to)
+        {
+            var path = Path.Combine(data, "gvc", file);
+            File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+        }
 
         [Fact]
         public void TheBattleBootsWithTheAlliesThePlayersBackSlotAndTheCards()
@@ -78,12 +86,38 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Named("bg_geikou") != null, 1f));
             Assert.True(Main.EnemyManager.BossHpGage.IsArtReady);
             Assert.True(RunUntil(() => Main.IsEnemyAppeared && Main.EnemyManager.Enemies[2].TargetSelectButton.interactable, 3000f));
+            var boss = Named("gvc_boss_001(Clone)").GetComponent<Animator>();
+            Assert.True(RunUntil(() => boss.speed == Main.EnemyManager.Enemies[0].SpeedForStandby * 2, 15f));
             Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossStandby"));
-            Assert.Equal(Main.EnemyManager.Enemies[0].SpeedForStandby * 2, Named("gvc_boss_001(Clone)").GetComponent<Animator>().speed);
             Click("TargetSelectButton3");
             Assert.Equal(3, Main.EnemyManager.GetEnemyRankOnTarget());
             Click("EnemyArtReadyBtn");
             Assert.Equal("敵奥義準備中", GameObject.Find("ArtTitleBgNowActivate/SindexLabel").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void ABossEnragedWhileStandingStandsTwiceAsFastAfterItsNextAction()
+        {
+            var data = SampleCopy();
+            Edit(data, "initialize_fact.json", "{now+14}", "{now-1}");
+            Edit(data, "refresh_fact.after_action=card_throw.json", "\"is_angry\": false", "\"is_angry\": true");
+            StartServer(data: data);
+            EnterBattle();
+            var boss = Named("gvc_boss_001(Clone)").GetComponent<Animator>();
+            float speed = Main.EnemyManager.Enemies[0].SpeedForStandby;
+            Assert.True(RunUntil(() => Message == "Stone Golem struck Ren!", 30f));
+            Assert.True(Main.EnemyManager.Enemies[0].IsAnger);
+            Assert.Equal(speed, boss.speed);
+
+            Click("RearSkillBtn");
+            Click("CardListener");
+            Click("SkillStart");
+            Assert.True(RunUntil(() => Playing("back_myself", "front_skill"), 10f));
+            Engine.Send("back_myself", "PlaySkillCutin", null);
+            Engine.Send("cutin_wrapper", "CutinEnd", null);
+            Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossDamage"));
+            Assert.True(RunUntil(() => boss.speed == speed * 2, 3f));
+            Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossStandby"));
         }
 
         [Fact]
@@ -158,8 +192,17 @@ namespace Game.Tests
             Assert.Contains("GET /gvc/change_deck_fact?deck_data_id=2", Log);
             Assert.True(RunUntil(() => Main.Card1.GetComponent<CardParam>().CardMstId == "106", 5f));
 
+            Click("RearDeckChangeBtn");
+            Assert.True(RunUntil(() => Ui.DeckChangeManager.DeckChangeWrapper.activeSelf, 5f));
+            Click("3");
+            Click("ChangeBtn");
+            Assert.True(RunUntil(() => Log.Contains("GET /gvc/change_deck_fact?deck_data_id=3"), 5f));
+            Engine.Wait(1f);
+            Assert.Equal("回数オーバーです。", Label("ErrorText"));
+
+            Assert.Equal("1,200", Label("HpNumerator"));
             Click("HPRefillBtn");
-            Assert.True(RunUntil(() => Main.EnemyManager.Enemies[0].EnemyStatus.textHp.text == "88,500", 5f));
+            Assert.True(RunUntil(() => Label("HpNumerator") == "2,400", 5f));
             Click("NotifyBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /notification/gvg_push_call/"), 5f));
             Click("StatusBtn");

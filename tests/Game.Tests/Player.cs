@@ -118,6 +118,7 @@ namespace Game.Tests
             Console.SetOut(console);
             Engine.Reset();
             if (server != null) StopServer();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
             if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         }
     }

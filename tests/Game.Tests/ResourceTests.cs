@@ -28,7 +28,7 @@ namespace Game.Tests
             Assert.Equal("OggS", File.ReadAllText(Saved("unity_files/sound/bgm/1.ogg")));
             Assert.Equal("100%", ui.proNum.text);
             Assert.Equal(1f, ui.ProgressBar.value);
-            Assert.Equal("1700000000", PlayerPrefs.GetString("resourcelist_timestamp"));
+            Assert.Equal("1797191532", PlayerPrefs.GetString("resourcelist_timestamp"));
 
             var before = Log.Length;
             LogIn();

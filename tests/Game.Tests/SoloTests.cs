@@ -121,12 +121,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NoHpAtBootOpensTheRefillPromptInPlaceOfTheAttackButtons()
+        public void NoHpAtBootOpensTheRefillPromptInPlaceOfTheAttackButtonsUntilTheRefill()
         {
             Refresh("\"position\": 1, \"hp\": 800", "\"position\": 1, \"hp\": 0");
             EnterSolo();
             Assert.True(RunUntil(() => Buttons.HpRefill.activeSelf, 3f));
             Assert.False(Buttons.FrontAttackBtn.gameObject.activeInHierarchy);
+            Refresh("\"position\": 1, \"hp\": 0", "\"position\": 1, \"hp\": 800");
+            Click("HPRefillBtn");
+            Assert.True(Requested("/solo/recovery_fact?battle_num=3&solo_data_id=501"));
+            Assert.True(RunUntil(() => !Buttons.HpRefill.activeSelf && Buttons.FrontAttackBtn.gameObject.activeInHierarchy, 5f));
         }
 
         [Fact]
@@ -143,8 +147,6 @@ namespace Game.Tests
             Engine.Wait(3f);
             Click("FrontAttackBtn");
             Assert.True(Requested("/solo/attack_fact?battle_num=3&solo_data_id=501"));
-            Click("HPRefillBtn");
-            Assert.True(Requested("/solo/recovery_fact?battle_num=3&solo_data_id=501"));
             Click("SpRecoverOpenBtn");
             Assert.True(RunUntil(() => Label("num_of_solo_tickets") == "2個", 3f));
             Click("SpRecoverBtn");
