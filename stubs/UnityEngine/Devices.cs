@@ -28,7 +28,7 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+    public enum FullScreenMovieControlMode { CancelOnInput = 2, Hidden = 3 }
 
     public static class Handheld
     {

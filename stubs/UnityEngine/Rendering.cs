@@ -64,7 +64,7 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { ARGB4444 = 2, RGB24 = 3, ARGB32 = 5 }
 
     public class Texture : Object
     {

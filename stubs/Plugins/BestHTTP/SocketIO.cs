@@ -269,7 +269,6 @@ namespace BestHTTP.SocketIO
             if (!managers.Contains(manager)) managers.Add(manager);
             if (instance != null) return;
             var go = new GameObject("BestHTTP.SocketIO");
-            go.hideFlags = HideFlags.HideAndDontSave;
             DontDestroyOnLoad(go);
             instance = go.AddComponent<SocketIORunner>();
         }

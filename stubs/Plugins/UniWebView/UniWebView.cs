@@ -9,7 +9,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
-public enum UniWebViewOrientation { Portrait, LandScape }
+public enum UniWebViewOrientation { }
 
 public struct UniWebViewEdgeInsets
 {
