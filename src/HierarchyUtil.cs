@@ -3,16 +3,16 @@ using UnityEngine;
 public class HierarchyUtil
 {
 	/// <summary>
-	/// pathは/区切りでルートから、先頭の/はなくても良い。pathsはその下に続く
+	/// pathは/区切り、先頭が/ならルートから、なければどこからでも探す。pathsはその下に続く
 	/// </summary>
 	public static GameObject FindByPath(string path, params string[] paths)
 	{
-		var fullPath = path.TrimStart('/');
+		var fullPath = path;
 		foreach (var part in paths)
 		{
 			fullPath += "/" + part;
 		}
-		return GameObject.Find("/" + fullPath);
+		return GameObject.Find(fullPath);
 	}
 
 	/// <summary>

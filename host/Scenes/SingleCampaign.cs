@@ -23,6 +23,7 @@ namespace Host
                 soldier.Job = job;
                 soldier.PowGuegeImage = CampaignChild(go, "PowGuege").AddComponent<UiEffect.GradientColor>();
                 soldier.LockBtn = CampaignChild(go, "LockBtn").AddComponent<Button>();
+                CampaignChild(go, "ChatBalloonCommentContainer");
                 job.AddComponent<SpriteRenderer>();
                 job.AddComponent<FrameOrder>();
                 job.AddComponent<PlayerLoad>();

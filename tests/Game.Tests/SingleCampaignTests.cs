@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Gemini;
@@ -157,6 +158,8 @@ namespace Game.Tests
             Engine.Send("ChatView", "ChatManualInputField_OnEndEdit", "hello");
             Engine.Send("ChatView", "Submit", null);
             Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hello\""), 5f));
+            var balloon = GameObject.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.name == "MessageLabel" && t.text == "hello");
+            Assert.Equal("u-0001", balloon.gameObject.GetComponentInParent<SingleCampaign.SoldierAction>().name);
             Assert.Contains("POST /usolo_api/chat_fact cookie PHPSESSID=sample-session-0001 body {\"501\":{\"message\":\"hello\",\"is_record_log\":true}}", Log);
             Engine.Send("ChatLog", "DispLogs", null);
             Assert.Contains("NameAndTime  \"<color=yellow>Sample</color>", Engine.Show());
