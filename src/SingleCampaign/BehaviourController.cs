@@ -58,6 +58,7 @@ namespace SingleCampaign
         public LoadingTipsText TipText;
 
         private SocketClient socketClient;
+        private SocketClient listeningSocketClient;
 		private WWWClient restClient;
 
         private bool mainViewCompleted = false;
@@ -962,7 +963,7 @@ namespace SingleCampaign
 				timer.SynchronizeServerTime();
 				
 				// After server time is synced, a repeated initialize_fact for self during battle
-				// does not re-run the view setup or register the socket listeners a second time.
+				// does not re-run the view setup.
 				if (battleStageStatus != EStageStatus.InInitialize) {
 					yield break;
 				}
@@ -998,19 +999,23 @@ namespace SingleCampaign
                     SuspendPopupManager.Instance.Hide();
                 }
 
-                // These listeners are registered only on self-initialization, after the timer and
-                // views exist, so battle facts arriving earlier are not handled.
-                socketClient.AddEventListener("response:skill_attack_fact", OnTrigger_SkillAttackFact);
-                socketClient.AddEventListener("response:enemy_attack_fact", OnTrigger_EnemyAttackFact);
-                socketClient.AddEventListener("response:samkin_attack_join", OnTrigger_SamkinAttackJoin);
-                socketClient.AddEventListener("response:samkin_attack_fire", OnTrigger_SamkinAttackFire);
-                socketClient.AddEventListener("response:chat_fact", OnTrigger_PostChatMessage);
-                socketClient.AddEventListener("response:finalize_wave", OnTrigger_FinalizeWave);
-                socketClient.AddEventListener("response:initialize_wave_fact", OnTrigger_InitializeWaveFact);
-                socketClient.AddEventListener("response:continue_info", OnTrigger_ContinueInfo);
-                socketClient.AddEventListener("response:respawn_user", OnTrigger_RespawnUser);
-                socketClient.AddEventListener("response:resign_user", OnTrigger_ResignUser);
-                UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().OnPostChatMessageTiming += EmitMessageChat;
+                // These listeners are registered once per socket client, on its first
+                // self-initialization after the timer and views exist, so battle facts arriving
+                // earlier are not handled.
+                if (listeningSocketClient != socketClient) {
+                    listeningSocketClient = socketClient;
+                    socketClient.AddEventListener("response:skill_attack_fact", OnTrigger_SkillAttackFact);
+                    socketClient.AddEventListener("response:enemy_attack_fact", OnTrigger_EnemyAttackFact);
+                    socketClient.AddEventListener("response:samkin_attack_join", OnTrigger_SamkinAttackJoin);
+                    socketClient.AddEventListener("response:samkin_attack_fire", OnTrigger_SamkinAttackFire);
+                    socketClient.AddEventListener("response:chat_fact", OnTrigger_PostChatMessage);
+                    socketClient.AddEventListener("response:finalize_wave", OnTrigger_FinalizeWave);
+                    socketClient.AddEventListener("response:initialize_wave_fact", OnTrigger_InitializeWaveFact);
+                    socketClient.AddEventListener("response:continue_info", OnTrigger_ContinueInfo);
+                    socketClient.AddEventListener("response:respawn_user", OnTrigger_RespawnUser);
+                    socketClient.AddEventListener("response:resign_user", OnTrigger_ResignUser);
+                    UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().OnPostChatMessageTiming += EmitMessageChat;
+                }
 
                 bool hasBoss = false;
                 foreach (var enemy in initializeFact.enemies) {
@@ -1056,9 +1061,6 @@ namespace SingleCampaign
             Debug.Log("JoinMe: " + arg2.ToString());
             var joinInfo = new RoomJoinInfo(arg2);
             updateJoinMembersInfo(joinInfo);
-            socketClient.AddStorageChangeEventListener("enemy_target", OnTrigger_ChangeStorageInRoom_EnemyTarget);
-            socketClient.AddStorageChangeEventListener("during_samkin_attack", OnTrigger_ChangeStorageInRoom_DuringSamkinAttack);
-            socketClient.AddStorageChangeEventListener("obtained_items", OnTrigger_ChangeStorageInRoom_ObtainedItems);
             battleStageStatus = EStageStatus.InInitialize;
             socketClient.EmitServer(GlobalDefine.CreateConnectionReflectorAppLoadBalancer("usolo_api/initialize_fact?usolo_battle_data_id=" + UsoloDataStore.Instance.GetModel<MainViewInfo>().battle.usolo_battle_data_id.ToString()), string.Empty);
             var roomId = UsoloDataStore.Instance.GetModel<MainViewInfo>().battle.usolo_battle_data_id.ToString();
@@ -1225,6 +1227,9 @@ namespace SingleCampaign
             socketClient.AddEventListener("disconnect", OnTrigger_Disconnect);
             socketClient.AddEventListener("connect", OnTrigger_ReadyNetwork);
             socketClient.AddEventListener("response:initialize_fact", OnTrigger_InitializeFact);
+            socketClient.AddStorageChangeEventListener("enemy_target", OnTrigger_ChangeStorageInRoom_EnemyTarget);
+            socketClient.AddStorageChangeEventListener("during_samkin_attack", OnTrigger_ChangeStorageInRoom_DuringSamkinAttack);
+            socketClient.AddStorageChangeEventListener("obtained_items", OnTrigger_ChangeStorageInRoom_ObtainedItems);
             socketClient.Open();
             if (watchCoroutine != null) {
                 StopCoroutine(watchCoroutine);

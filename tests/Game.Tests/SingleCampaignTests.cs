@@ -332,6 +332,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChatMessageAfterAShortOutageIsLoggedOnce()
+        {
+            var url = StartServer();
+            EnterBattle();
+            StopServer();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
+            System.Threading.Thread.Sleep(4000);
+            StartServer(url.TrimEnd('/'));
+            Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(10); return Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3; }, 12f));
+            Assert.DoesNotContain("main_view?usolo_battle_data_id", Log);
+            var second = new SocketClient("/march", new BestHTTP.SocketIO.SocketManager(new System.Uri(GlobalDefine.GetReflectorServerUrl("1001")), new BestHTTP.SocketIO.SocketOptions()));
+            second.GetUniqueUserIdFunc = () => "u-0002";
+            second.Open();
+            second.Join("1001");
+            second.EmitServer(GlobalDefine.CreateConnectionReflectorAppLoadBalancer("usolo_api/chat_fact"), "{\"502\":{\"message\":\"hi\",\"is_record_log\":true}}");
+            Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hi\""), 5f));
+            Engine.Send("ChatLog", "DispLogs", null);
+            Assert.Equal(2, Engine.Show().Split("Text  \"hi\"").Length);
+            Assert.True(EnemyAttacksKeepComing());
+        }
+
+        [Fact]
         public void ASecondMemberJoiningGetsItsOwnSoldier()
         {
             var data = SampleCopy();
