@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Gemini;
@@ -157,6 +158,8 @@ namespace Game.Tests
             Engine.Send("ChatView", "ChatManualInputField_OnEndEdit", "hello");
             Engine.Send("ChatView", "Submit", null);
             Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hello\""), 5f));
+            var balloon = GameObject.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.name == "MessageLabel" && t.text == "hello");
+            Assert.Equal("u-0001", balloon.gameObject.GetComponentInParent<SingleCampaign.SoldierAction>().name);
             Assert.Contains("POST /usolo_api/chat_fact cookie PHPSESSID=sample-session-0001 body {\"501\":{\"message\":\"hello\",\"is_record_log\":true}}", Log);
             Engine.Send("ChatLog", "DispLogs", null);
             Assert.Contains("NameAndTime  \"<color=yellow>Sample</color>", Engine.Show());
@@ -325,6 +328,28 @@ namespace Game.Tests
             Engine.Wait(14f);
             StartServer(url.TrimEnd('/'));
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
+            Assert.True(EnemyAttacksKeepComing());
+        }
+
+        [Fact]
+        public void AChatMessageAfterAShortOutageIsLoggedOnce()
+        {
+            var url = StartServer();
+            EnterBattle();
+            StopServer();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
+            System.Threading.Thread.Sleep(4000);
+            StartServer(url.TrimEnd('/'));
+            Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(10); return Log.Split("OnTrigger_InitializeFact: u-0001").Length == 3; }, 12f));
+            Assert.DoesNotContain("main_view?usolo_battle_data_id", Log);
+            var second = new SocketClient("/march", new BestHTTP.SocketIO.SocketManager(new System.Uri(GlobalDefine.GetReflectorServerUrl("1001")), new BestHTTP.SocketIO.SocketOptions()));
+            second.GetUniqueUserIdFunc = () => "u-0002";
+            second.Open();
+            second.Join("1001");
+            second.EmitServer(GlobalDefine.CreateConnectionReflectorAppLoadBalancer("usolo_api/chat_fact"), "{\"502\":{\"message\":\"hi\",\"is_record_log\":true}}");
+            Assert.True(RunUntil(() => Engine.Show().Contains("MessageLabel  \"hi\""), 5f));
+            Engine.Send("ChatLog", "DispLogs", null);
+            Assert.Equal(2, Engine.Show().Split("Text  \"hi\"").Length);
             Assert.True(EnemyAttacksKeepComing());
         }
 
