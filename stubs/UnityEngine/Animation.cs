@@ -62,11 +62,11 @@ namespace UnityEngine
 
         void Awake() { playedAt = Time.time; }
 
-        /// <summary>Moves on to the next state when the current one has ended, and raises the events of the current clip that its time has reached, spread evenly over its second.</summary>
-        internal void RaiseEvents()
+        /// <summary>Each frame: moves on to the next state when the current one has ended, and raises the events of the current clip that its time has reached, spread evenly over its second.</summary>
+        internal void Advance()
         {
             string[] events;
-            if (Transitions.Count + Behaviours.Count + Events.Count == 0 || !Events.TryGetValue(GetCurrentAnimatorStateInfo(0).stateName, out events)) return;
+            if (!Events.TryGetValue(GetCurrentAnimatorStateInfo(0).stateName, out events)) return;
             while (raised < events.Length && Time.time - playedAt >= (float)raised / events.Length) Engine.SendMessage(gameObject, events[raised++], null);
         }
 

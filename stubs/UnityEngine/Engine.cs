@@ -57,7 +57,7 @@ namespace UnityEngine
             LoadPendingLevel();
         }
 
-        /// <summary>Runs one frame: Start, Update, invokes, coroutines, animation events, LateUpdate, OnGUI, end of frame.</summary>
+        /// <summary>Runs one frame: Start, Update, invokes, coroutines, animators, LateUpdate, OnGUI, end of frame.</summary>
         public static void Frame()
         {
             Input.BeginFrame(pressed);
@@ -69,7 +69,7 @@ namespace UnityEngine
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "Update");
             RunInvokes();
             RunCoroutines(false);
-            foreach (var a in Animators()) if (Runs(a)) a.RaiseEvents();
+            foreach (var a in Animators()) if (Runs(a)) a.Advance();
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "LateUpdate");
             guiDrawn.Clear();
             foreach (var b in Behaviours()) if (Runs(b) && b.started) Call(b, "OnGUI");
