@@ -33,11 +33,13 @@ namespace Host
                 go.AddComponent<Animator>();
                 go.AddComponent<EnemyActionPlayer>();
                 go.AddComponent<EnemyImageLoader>();
+                CampaignChild(go, "TargetSight");
             };
             Engine.Prefabs["BossAnim_003"] = go =>
             {
                 go.AddComponent<Animator>();
                 go.AddComponent<EnemyActionPlayer>();
+                CampaignChild(go, "TargetSight");
             };
 
             foreach (var chat in new[] { "SingleCampaign/ChatMine", "SingleCampaign/ChatOther" })

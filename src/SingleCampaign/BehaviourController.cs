@@ -999,9 +999,9 @@ namespace SingleCampaign
                     SuspendPopupManager.Instance.Hide();
                 }
 
-                // These listeners are registered once per socket client, on its first
+                // The response listeners are registered once per socket client, on its first
                 // self-initialization after the timer and views exist, so battle facts arriving
-                // earlier are not handled.
+                // earlier are not handled; the chat timing is subscribed once per members model.
                 if (listeningSocketClient != socketClient) {
                     listeningSocketClient = socketClient;
                     socketClient.AddEventListener("response:skill_attack_fact", OnTrigger_SkillAttackFact);
@@ -1014,6 +1014,7 @@ namespace SingleCampaign
                     socketClient.AddEventListener("response:continue_info", OnTrigger_ContinueInfo);
                     socketClient.AddEventListener("response:respawn_user", OnTrigger_RespawnUser);
                     socketClient.AddEventListener("response:resign_user", OnTrigger_ResignUser);
+                    UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().OnPostChatMessageTiming -= EmitMessageChat;
                     UsoloDataStore.Instance.GetModel<ActiveMembersInfo>().OnPostChatMessageTiming += EmitMessageChat;
                 }
 

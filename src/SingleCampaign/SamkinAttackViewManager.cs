@@ -1799,7 +1799,7 @@ namespace SingleCampaign
                 return;
             }
             for(int i = 0; i < layer.childCount; i++) {
-                SoldierAction instance = NullSafeUtil.GetComponent<SoldierAction>(NullSafeUtil.GetIndexPointedObject(layer.gameObject, new int[] { i, 0 }), true);
+                SoldierAction instance = NullSafeUtil.GetComponent<SoldierAction>(NullSafeUtil.GetIndexPointedObject(layer.gameObject, new int[] { i + 1, 0 }), true);
                 if(instance == null) {
                     continue;
                 }
@@ -1816,7 +1816,7 @@ namespace SingleCampaign
                 return;
             }
             for(int i = 0; i < layer.childCount; i++) {
-                SoldierAction instance = NullSafeUtil.GetComponent<SoldierAction>(NullSafeUtil.GetIndexPointedObject(layer.gameObject, new int[] { i, 0 }), true);
+                SoldierAction instance = NullSafeUtil.GetComponent<SoldierAction>(NullSafeUtil.GetIndexPointedObject(layer.gameObject, new int[] { i + 1, 0 }), true);
                 if(instance == null) {
                     continue;
                 }

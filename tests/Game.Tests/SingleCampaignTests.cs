@@ -82,6 +82,7 @@ namespace Game.Tests
             UseSkill(1);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=301"), 5f));
             Engine.Wait(2.5f);
+            Assert.DoesNotContain("\n  enemy_201", Engine.Show());
             Engine.Send("Skill_2", "OnPress", null);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/skill_info?usolo_battle_data_id=1001&usolo_battle_skill_data_id=302"), 5f));
             Assert.True(RunUntil(() => Engine.Show().Contains("SkillName  \"Slash\""), 5f));
@@ -239,7 +240,16 @@ namespace Game.Tests
         {
             var data = SampleCopy();
             var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
-            File.WriteAllText(init, File.ReadAllText(init).Replace("\"uattack_gage\": 0,", "\"uattack_gage\": 100,"));
+            var fact = JsonNode.Parse(File.ReadAllText(init).Replace("\"uattack_gage\": 0,", "\"uattack_gage\": 100,"));
+            for (var id = 503; id <= 505; id++)
+            {
+                var member = JsonNode.Parse(fact["members"][1].ToJsonString());
+                member["uuid"] = "cpu-0" + id;
+                member["usolo_battle_user_data_id"] = id;
+                member["uattack_gage"] = 0;
+                fact["members"].AsArray().Add(member);
+            }
+            File.WriteAllText(init, fact.ToJsonString());
             StartServer(data: data);
             EnterBattle();
             Assert.True(RunUntil(() => Engine.Show().Contains("anim \"SamkinAttackReadyShowButtonAnimLoop\""), 5f));
@@ -255,6 +265,7 @@ namespace Game.Tests
             Assert.Contains("GET /usolo_api/samkin_attack_cpu_join?usolo_battle_data_id=1001&usolo_battle_user_data_id[]=502", Log);
             Assert.True(RunUntil(() => Log.Contains("GET /img/gvg/cutin/1002_kakusei.png"), 5f));
             Assert.True(RunUntil(() => Engine.Show().Contains("unisonAttackText  \"Unison Strike\""), 30f));
+            Assert.True(RunUntil(() => Engine.Show().Split("ActionAnimator  anim \"idle\"").Length == 6, 10f));
             Assert.True(RunUntil(() => Log.Contains("\"is_during\":false"), 10f));
             Assert.Contains("DamageNum  \"<color=#FFFFFF>150</color>\"", Engine.Show());
         }
@@ -321,14 +332,20 @@ namespace Game.Tests
         [Fact]
         public void TheAutomaticReloadAfterALostReflectorKeepsTheBattleGoing()
         {
-            var url = StartServer();
+            var data = SampleCopy();
+            var init = Path.Combine(data, "usolo_api", "initialize_fact.json");
+            File.WriteAllText(init, File.ReadAllText(init).Replace("\"category\": 1,", "\"category\": 3,"));
+            var url = StartServer(data: data);
             EnterBattle();
             StopServer();
             Assert.True(RunUntil(() => Engine.Show().Contains("DisconnectPopupObject"), 10f));
             Engine.Wait(14f);
-            StartServer(url.TrimEnd('/'));
+            StartServer(url.TrimEnd('/'), data);
             Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/main_view?usolo_battle_data_id=1001"), 5f));
             Assert.True(EnemyAttacksKeepComing());
+            UseSkill(2);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/initialize_wave_fact"), 10f));
+            Assert.Equal(2, Log.Split("POST /usolo_api/chat_fact").Length);
         }
 
         [Fact]
