@@ -93,6 +93,7 @@ namespace Host
                 ui.ErrorPopup = GvcHidden("ErrorPopup");
                 ui.MessagePopup = GvcHidden("MessagePopup");
                 ui.HpRefill = GvcHidden("HpRefill");
+                ui.HPRefillBtn = GvcUi<Button>(ui.HpRefill, "HPRefillBtn");
                 ui.ComboFailure = GvcHidden("ComboFailure");
                 ui.GreyOutObject = GvcHidden("GreyOutObject");
                 ui.CList = GvcHidden("CList");

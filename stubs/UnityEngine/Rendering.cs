@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         Material ownMaterial;
 
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
 
@@ -20,14 +19,13 @@ namespace UnityEngine
                 if (ownMaterial == null) ownMaterial = new Material { name = name };
                 return ownMaterial;
             }
-            set { ownMaterial = value; }
         }
 
         public Material[] materials { get { return new[] { material }; } }
 
         protected internal override string StandInView()
         {
-            return enabled && ownMaterial != null && ownMaterial.mainTexture != null ? "material texture \"" + ownMaterial.mainTexture.name + "\"" : null;
+            return ownMaterial != null && ownMaterial.mainTexture != null ? "material texture \"" + ownMaterial.mainTexture.name + "\"" : null;
         }
     }
 
@@ -38,7 +36,6 @@ namespace UnityEngine
 
         protected internal override string StandInView()
         {
-            if (!enabled) return null;
             return "sprite " + (sprite == null ? "none" : "\"" + sprite.name + "\"") + " alpha " + color.a.ToString("0.00", CultureInfo.InvariantCulture);
         }
     }

@@ -14,21 +14,19 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float step)
         {
             frameCount++;
-            deltaTime = step * timeScale;
+            deltaTime = step;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
             time = deltaTime = 0f;
-            timeScale = 1f;
             frameCount = 0;
         }
     }

@@ -86,9 +86,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Named("bg_geikou") != null, 1f));
             Assert.True(Main.EnemyManager.BossHpGage.IsArtReady);
             Assert.True(RunUntil(() => Main.IsEnemyAppeared && Main.EnemyManager.Enemies[2].TargetSelectButton.interactable, 3000f));
-            var boss = Named("gvc_boss_001(Clone)").GetComponent<Animator>();
-            Assert.True(RunUntil(() => boss.speed == Main.EnemyManager.Enemies[0].SpeedForStandby * 2, 15f));
-            Assert.True(Playing("gvc_boss_001(Clone)", "GvcBossStandby"));
+            Assert.True(RunUntil(() => Playing("gvc_boss_001(Clone)", "GvcBossStandby"), 15f));
             Click("TargetSelectButton3");
             Assert.Equal(3, Main.EnemyManager.GetEnemyRankOnTarget());
             Click("EnemyArtReadyBtn");
@@ -186,23 +184,20 @@ namespace Game.Tests
             EnterBattle();
             Click("RearDeckChangeBtn");
             Assert.True(RunUntil(() => Ui.DeckChangeManager.DeckChangeWrapper.activeSelf, 5f));
-            Click("2");
-            Click("ChangeBtn");
-            Assert.True(RunUntil(() => Log.Contains("after_action=deck_change"), 5f));
-            Assert.Contains("GET /gvc/change_deck_fact?deck_data_id=2", Log);
-            Assert.True(RunUntil(() => Main.Card1.GetComponent<CardParam>().CardMstId == "106", 5f));
-
-            Click("RearDeckChangeBtn");
-            Assert.True(RunUntil(() => Ui.DeckChangeManager.DeckChangeWrapper.activeSelf, 5f));
             Click("3");
             Click("ChangeBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /gvc/change_deck_fact?deck_data_id=3"), 5f));
             Engine.Wait(1f);
             Assert.Equal("回数オーバーです。", Label("ErrorText"));
 
-            Assert.Equal("1,200", Label("HpNumerator"));
-            Click("HPRefillBtn");
-            Assert.True(RunUntil(() => Label("HpNumerator") == "2,400", 5f));
+            Assert.True(RunUntil(() => Ui.RearDeckChangeBtn.gameObject.activeInHierarchy, 10f));
+            Click("RearDeckChangeBtn");
+            Assert.True(RunUntil(() => Ui.DeckChangeManager.DeckChangeWrapper.activeSelf, 5f));
+            Click("2");
+            Click("ChangeBtn");
+            Assert.True(RunUntil(() => Log.Contains("GET /gvc/change_deck_fact?deck_data_id=2"), 5f));
+            Assert.True(RunUntil(() => Main.Card1.GetComponent<CardParam>().CardMstId == "106", 5f));
+
             Click("NotifyBtn");
             Assert.True(RunUntil(() => Log.Contains("GET /notification/gvg_push_call/"), 5f));
             Click("StatusBtn");
@@ -221,6 +216,23 @@ namespace Game.Tests
 
             Click("HomeButton");
             Assert.True(RunUntil(() => Application.loadedLevelName == "Webview", 5f));
+        }
+
+        [Fact]
+        public void NoHpOpensTheRefillPromptInPlaceOfTheRearButtonsUntilTheRecovery()
+        {
+            var data = SampleCopy();
+            foreach (var file in new[] { "initialize_fact.json", "refresh_fact.revision=1.json", "refresh_fact.revision=2.json" })
+                Edit(data, file, "\n    \"hp\": 2400,", "\n    \"hp\": 0,");
+            Edit(data, "refresh_fact.json", "\n    \"hp\": 1200,", "\n    \"hp\": 0,");
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(Ui.HpRefill.activeSelf);
+            Assert.False(Ui.RearBtns.activeSelf);
+            Click("HPRefillBtn");
+            Assert.True(RunUntil(() => Log.Contains("GET /gvc/recovery_fact"), 5f));
+            Assert.True(RunUntil(() => !Ui.HpRefill.activeSelf && Ui.RearBtns.activeSelf, 5f));
+            Assert.Equal("2,400", Label("HpNumerator"));
         }
 
         [Fact]

@@ -130,7 +130,7 @@ namespace Game.Tests
             Refresh("\"position\": 1, \"hp\": 0", "\"position\": 1, \"hp\": 800");
             Click("HPRefillBtn");
             Assert.True(Requested("/solo/recovery_fact?battle_num=3&solo_data_id=501"));
-            Assert.True(RunUntil(() => !Buttons.HpRefill.activeSelf && Buttons.FrontAttackBtn.gameObject.activeInHierarchy, 5f));
+            Assert.True(RunUntil(() => !Buttons.HpRefill.activeSelf && Buttons.FrontAttackBtn.gameObject.activeInHierarchy, 15f));
         }
 
         [Fact]

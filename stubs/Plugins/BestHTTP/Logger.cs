@@ -12,7 +12,7 @@ namespace BestHTTP
 
 namespace BestHTTP.Logger
 {
-    public enum Loglevels : byte { All, Information, Warning, Error, Exception, None }
+    public enum Loglevels : byte { All, Information, Warning, Error, Exception }
 
     public interface ILogger
     {
