@@ -162,7 +162,7 @@ namespace Host
                 {
                     var slot = CampaignChild(skills, "Skill_" + i);
                     view.SkillBtns[i - 1] = slot;
-                    slot.AddComponent<Animator>();
+                    slot.AddComponent<Animator>().Transitions["Timer"] = "idle";
                     var skill = slot.AddComponent<SkillParam>();
                     skill.SkillPopUp = skillPopUp;
                     skill.Btn = CampaignChild(slot, "Skill_" + i + "_Btn");

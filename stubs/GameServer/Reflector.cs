@@ -26,7 +26,7 @@ namespace GameServer
         const int PingInterval = 25000;
 
         // Facts whose answer the room hears under another name.
-        static readonly Dictionary<string, string> Announced = new Dictionary<string, string> { { "resign_fact", "resign_user" }, { "continue_fact", "respawn_user" }, { "samkin_attack_cpu_join", "samkin_attack_join" } };
+        static readonly Dictionary<string, string> Announced = new Dictionary<string, string> { { "resign_fact", "resign_user" }, { "continue_fact", "respawn_user" }, { "samkin_attack_cpu_join", "samkin_attack_join" }, { "friends_cpu_attack_fact", "skill_attack_fact" } };
 
         readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
         readonly HttpClient http = new HttpClient();

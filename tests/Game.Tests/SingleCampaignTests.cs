@@ -91,6 +91,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASkillSlotFiresAgainOnlyAfterItsCooldown()
+        {
+            const string Request = "GET /usolo_api/skill_attack_fact?usolo_battle_data_id=1001&usolo_battle_skill_data_id=301";
+            EnterBattle();
+            UseSkill(1);
+            Assert.True(RunUntil(() => Log.Contains(Request), 5f));
+            Engine.Wait(1f);
+            Assert.True(Engine.Click("Skill_1_Btn"));
+            Engine.Wait(5f);
+            Assert.Equal(2, Log.Split(Request).Length);
+            Assert.True(Engine.Click("Skill_1_Btn"));
+            Assert.True(RunUntil(() => Log.Split(Request).Length == 3, 5f));
+        }
+
+        [Fact]
+        public void AnAutoDrivenMembersAttackIsShown()
+        {
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("cpu-0002 [SoldierAction, SkillAction]  anim \"SC_job_attack\"") && Engine.Show().Contains("DamageNum  \"<color=#FFFFFF>50</color>\""), 10f));
+        }
+
+        [Fact]
         public void AutoModeFiresASkill()
         {
             PlayerPrefs.SetInt(SingleCampaign.UsoloDataStore.CLIENT_SETTING_AUTO_MODE, 1);

@@ -1,6 +1,6 @@
 // Replacement of iTween, written from the game's calls: a tween is a component on its target that
 // moves, scales or counts a value over game time (linear; the ease type is not followed), sending
-// "onupdate" with each value and "oncomplete" at the end.
+// "onupdate" with each value.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -94,11 +94,6 @@ public class iTween : MonoBehaviour
             return;
         }
         Destroy(this);
-        if (args.Contains("oncomplete"))
-        {
-            var receiver = args["oncompletetarget"] as GameObject ?? gameObject;
-            receiver.SendMessage((string)args["oncomplete"], args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
-        }
     }
 
     void Begin()
@@ -131,10 +126,6 @@ public class iTween : MonoBehaviour
         else if (kind == Kind.Move) transform.position = (Vector3)value;
         else if (kind == Kind.Scale) transform.localScale = (Vector3)value;
 
-        if (args.Contains("onupdate"))
-        {
-            var receiver = args["onupdatetarget"] as GameObject ?? gameObject;
-            receiver.SendMessage((string)args["onupdate"], value, SendMessageOptions.DontRequireReceiver);
-        }
+        if (args.Contains("onupdate")) gameObject.SendMessage((string)args["onupdate"], value, SendMessageOptions.DontRequireReceiver);
     }
 }
