@@ -251,6 +251,8 @@ namespace Game.Tests
             StartServer(data: data);
             EnterBattle();
             Assert.True(RunUntil(() => Engine.Show().Contains("ContinueMessageText  \"Continue the battle?\""), 10f));
+            // The CPU member's attack of the same tick also finds the player down and asks again: the tap comes after that answer.
+            Engine.Wait(0.5f);
             Engine.Send("ContinuePopup", "ContinueDialog_ContinueButton_OnClicked", null);
             Assert.True(RunUntil(() => Log.Contains("[reflector] -> sid1 response:respawn_user"), 5f));
             Assert.DoesNotContain("ContinueMessageText", Engine.Show());
