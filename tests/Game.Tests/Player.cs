@@ -83,6 +83,7 @@ namespace Game.Tests
         protected void StopServer()
         {
             server.StopAsync().Wait();
+            server.DisposeAsync().AsTask().Wait();
             server = null;
         }
 
