@@ -765,9 +765,8 @@ public class ActionSpliter : MonoBehaviour {
 		} else {//up-hp list start
 			var recoverd=Main.AffectListGenerate(currentDelta.GetObject("recovered_user_list"));
 			for(int i=0,c=recoverd.Count;i<c;i++){
-                // Recovered uids are read only as strings. A numeric uid in this list returns null
-                // here.
-                if (recoverd[i].GetString("uid").ToString()==myUID){
+                // Recovered uids may arrive as a string or a number, so both forms are read.
+                if ((recoverd[i].GetString("uid") ?? recoverd[i].GetNumber("uid").ToString())==myUID){
 					Debug.Log("recover!:"+myUID);
 					EfList.IsRecovered=true;
 				}
