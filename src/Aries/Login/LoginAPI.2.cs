@@ -243,14 +243,14 @@ namespace Aries.Login {
             // Unityによっては、supportsSparseTexturesフィールドが無い場合があるので直接アクセスしない
             try {
                 // Reflection lets this compile against Unity versions without the property. Only
-                // MissingFieldException is caught, so other reflection exceptions still propagate.
+                // MissingMemberException is caught, so other reflection exceptions still propagate.
                 requestBody.supportsSparseTextures = (bool)typeof(SystemInfo)
                                                      .InvokeMember("supportsSparseTextures",
                                                                    System.Reflection.BindingFlags
                                                                    .GetProperty,
                                                                    null, new SystemInfo(),
                                                                    null);
-            } catch (MissingFieldException) {
+            } catch (MissingMemberException) {
                 // Reported as unsupported when the property is absent.
                 requestBody.supportsSparseTextures = false;
             }
