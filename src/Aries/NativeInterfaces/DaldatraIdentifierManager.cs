@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 namespace Aries.NativeInterfaces
 {
@@ -14,6 +15,14 @@ namespace Aries.NativeInterfaces
         private static DaldatraIdentifierManager instance;
 		private bool isFetching = false;
         private MonoBehaviour callbackGameObject;
+        private readonly List<MonoBehaviour> waitingCallbacks = new List<MonoBehaviour>();
+
+        private MonoBehaviour[] TakeWaitingCallbacks()
+        {
+            var taken = this.waitingCallbacks.ToArray();
+            this.waitingCallbacks.Clear();
+            return taken;
+        }
 
 		void Awake ()
 		{
@@ -71,10 +80,16 @@ namespace Aries.NativeInterfaces
             }
 
             // Duplicate access check.
-            if (this.isFetching) { return; }
+            if (this.isFetching)
+            {
+                if (targetCallbackManager != null)
+                {
+                    this.waitingCallbacks.Add(targetCallbackManager);
+                }
+                return;
+            }
 
-            // While a fetch is pending, later calls return before storing their callback, so only
-            // the first caller hears the result.
+            // While a fetch is pending, later callers are queued and hear the same result.
             this.isFetching = true;
 
             this.callbackGameObject = targetCallbackManager;
@@ -125,9 +140,17 @@ namespace Aries.NativeInterfaces
             this.uuid = resultPairs[0];
             this.ttid = resultPairs[1];
 
+            var waiting = this.TakeWaitingCallbacks();
             if (this.callbackGameObject != null)
             {
                 this.callbackGameObject.SendMessage("OnSuccessFetchUUID", this);
+            }
+            foreach (var callback in waiting)
+            {
+                if (callback != null)
+                {
+                    callback.SendMessage("OnSuccessFetchUUID", this);
+                }
             }
         }
 
@@ -151,9 +174,17 @@ namespace Aries.NativeInterfaces
             errorInfo.ErrorMessage = errorInfoPairs [1];
             Debug.Log ("OnFailFetchUUID : " + errorInfo.ErrorMessage);
 
+            var waiting = this.TakeWaitingCallbacks();
             if (this.callbackGameObject != null)
             {
                 this.callbackGameObject.SendMessage("OnFailFetchUUID", errorInfo);
+            }
+            foreach (var callback in waiting)
+            {
+                if (callback != null)
+                {
+                    callback.SendMessage("OnFailFetchUUID", errorInfo);
+                }
             }
         }
 	}
