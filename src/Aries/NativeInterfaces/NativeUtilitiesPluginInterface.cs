@@ -200,9 +200,9 @@ namespace Aries.NativeInterfaces {
 
         private static int _getFreeStorageSize() {
             AndroidJavaClass jc = new AndroidJavaClass(androidPackageName);
-            // Free storage is in bytes, so narrowing to int overflows on devices with more than
-            // about 2 GB free.
-            return (int) jc.CallStatic<Int64>("getFreeStorageSize");
+            // Free storage is in bytes, so values above int.MaxValue (about 2 GB) are capped at
+            // int.MaxValue.
+            return (int) Math.Min(jc.CallStatic<Int64>("getFreeStorageSize"), int.MaxValue);
         }
 
         private static void _setClipBoard(String text) {
