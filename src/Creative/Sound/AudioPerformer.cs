@@ -16,6 +16,7 @@ namespace Creative.Sound
         private float playbackOffset;
         private float truncateTime;
         private float lastPlayedBackPosition;
+        private bool playbackStarted;
 
         public event Action<AudioPerformer> Finished;
         public event Action<AudioPerformer> Released;
@@ -101,10 +102,11 @@ namespace Creative.Sound
         {
             get
             {
-                // True while playing within the last TruncateTime seconds. With length 10, time
-                // 9.7 and TruncateTime 0.5, the remainder 0.3 ≤ 0.5 gives true. With TruncateTime
-                // 0, it is true only at the very end.
-                return IsPerforming && (audioSource.clip.length - audioSource.time) <= TruncateTime;
+                // True while playing within the last TruncateTime seconds, or once started playback
+                // has run out by itself. With length 10, time 9.7 and TruncateTime 0.5, the
+                // remainder 0.3 ≤ 0.5 gives true. With TruncateTime 0, it is true only at the very end.
+                return (IsPerforming && (audioSource.clip.length - audioSource.time) <= TruncateTime)
+                    || (playbackStarted && IsReadyToPlay && !audioSource.isPlaying);
             }
         }
 
@@ -165,6 +167,7 @@ namespace Creative.Sound
             }
 
             audioSource.Pause();
+            playbackStarted = false;
             // Reads the position after pausing and keeps it for Resume.
             lastPlayedBackPosition = audioSource.time;
         }
@@ -182,6 +185,8 @@ namespace Creative.Sound
 
         public void Stop()
         {
+            playbackStarted = false;
+
             if (!IsPerforming)
             {
                 return;
@@ -200,6 +205,7 @@ namespace Creative.Sound
             playbackOffset = 0f;
             truncateTime = 0f;
             lastPlayedBackPosition = 0f;
+            playbackStarted = false;
         }
 
         private void Update()
@@ -222,6 +228,8 @@ namespace Creative.Sound
                 }
                 return;
             }
+
+            playbackStarted = audioSource.isPlaying;
         }
     }
 }
