@@ -58,10 +58,9 @@ namespace Gemini
                 return data;
             }
 
-            // The IV prefix length is taken from the key length, which matches the 16-byte IV
-            // Encrypt wrote only for a 16-byte key. Data shorter than the key makes the copy
-            // throw.
-            byte[] iv = new byte[key.Length];
+            // The IV prefix is the 16-byte block Encrypt wrote, whatever the key length. Data
+            // shorter than 16 bytes makes the copy throw.
+            byte[] iv = new byte[16];
             Array.Copy(data, iv, iv.Length);
 
             byte[] encryptedData = new byte[data.Length - iv.Length];
