@@ -43,8 +43,10 @@ namespace Gemini
 		 
         private void Setup(string clientId, string accountBaseName)
         {
+			#if UNITY_ANDROID && !UNITY_EDITOR
             AndroidJavaClass lobi = new AndroidJavaClass("jp.co.daldatra.android.lobi.LobiExpandPlugin");
             lobi.CallStatic("Setup",clientId,accountBaseName);
+			#endif
         }
 		#endif
 		
