@@ -443,7 +443,7 @@ namespace Gemini
 
         public void Exception(string division, string msg, Exception ex)
         {
-            throw ex;
+            logger.Exception(division, msg, ex);
         }
     }
 }
