@@ -40,6 +40,11 @@ namespace Gemini
         // NameSpace は、 GeminiManager.NameSpaceTypes に定義した種類を使用すること
         public SocketClient GetSocketClient(string nameSpace)
         {
+            if (nameSpace == null)
+            {
+                nameSpace = "/";
+            }
+
             // 生成済みのインスタンスを取得
             if (this.socketClientsDictionary.ContainsKey(nameSpace))
             {
