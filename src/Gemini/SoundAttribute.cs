@@ -50,7 +50,12 @@ namespace Gemini
 
 			foreach (string key in new string[] {"bgm", "se", "voice"})
 			{
-				foreach (KeyValuePair<string, JSONValue> pair in jsonArray[0].Obj.GetObject(key))
+				JSONObject group = jsonArray[0].Obj.GetObject(key);
+				if (group == null)
+				{
+					continue;
+				}
+				foreach (KeyValuePair<string, JSONValue> pair in group)
 				{
 					if (pair.Value.Type == JSONValueType.Object)
 					{
