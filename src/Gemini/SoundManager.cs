@@ -207,6 +207,16 @@ namespace Gemini
 		private string lastPlayedBackNameOfBGM;
 
 		/// <summary>
+		/// ボイスで下げる前のBGMの音量. BGM volumes before voice ducking.
+		/// </summary>
+		private Dictionary<AudioSource, float> volumesBeforeDucking = new Dictionary<AudioSource, float>();
+
+		/// <summary>
+		/// 実行中のダッキングの数. Number of duckings in progress.
+		/// </summary>
+		private int duckingCount;
+
+		/// <summary>
 		/// 最後に再生したBGMの名前. The name of the last-played BGM.
 		/// </summary>
 		public string LastPlayedBackNameOfBGM {
@@ -678,6 +688,13 @@ namespace Gemini
 			float fadingTime = performer.AudioSource.clip.length;
 			float transitionDuration = fadeDuration;
 			float updatingInterval = 0.05f;
+			if (duckingCount++ == 0)
+			{
+				foreach (PlayingBackSound saving in playingBackBGM.Values)
+				{
+					volumesBeforeDucking[saving.AudioPerformer.AudioSource] = saving.AudioPerformer.AudioSource.volume;
+				}
+			}
 			float countStartTime = UnityEngine.Time.time;
 			while (UnityEngine.Time.time - countStartTime < transitionDuration)
 			{
@@ -712,6 +729,18 @@ namespace Gemini
 					playingBack.AudioPerformer.AudioSource.volume = Mathf.Clamp01(playingBack.AudioPerformer.AudioSource.volume + delta);
 				}
 				yield return new WaitForSeconds(updatingInterval);
+			}
+
+			if (--duckingCount == 0)
+			{
+				foreach (KeyValuePair<AudioSource, float> saved in volumesBeforeDucking)
+				{
+					if (saved.Key != null)
+					{
+						saved.Key.volume = saved.Value;
+					}
+				}
+				volumesBeforeDucking.Clear();
 			}
 
 			DetachLowPassFilter ();
