@@ -223,7 +223,10 @@ Debug.Log("TEXTDATA : " + t);
                 }
             }
         }
-        // Buttons past the deck count are not touched and keep their earlier state.
+        // Buttons past the deck count are hidden so no stale deck can be picked.
+        for (int i = deckDataList.Length; i < BtnList.Count; i++) {
+            BtnList[i].SetActive(false);
+        }
         for (int i = 0; i < deckDataList.Length; i++) {
             BtnList[i].transform.FindChild("NowUsing").GetComponent<Image>().color = new Color(1, 1, 1, 0);
             BtnList[i].transform.FindChild("DeckName").GetComponent<Text>().text = deckDataList[i].Obj.GetString("deck_name");
