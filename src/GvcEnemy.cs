@@ -130,9 +130,9 @@ public abstract class GvcEnemy : MonoBehaviour
 		int attribute = (int)memberData.GetObject ("enemy_data").GetNumber ("attribute");
 		this.SetAttribute (attribute);
 		
-		// Read as int here but as long in Refresh; HP beyond int range is cut short only at init.
-		int hp = (int)memberData.GetObject ("gvc_enemy_data").GetNumber ("hp");
-		int hpMax = (int)memberData.GetObject ("gvc_enemy_data").GetNumber ("hp_max");
+		// Read as long, the same as in Refresh.
+		long hp = (long)memberData.GetObject ("gvc_enemy_data").GetNumber ("hp");
+		long hpMax = (long)memberData.GetObject ("gvc_enemy_data").GetNumber ("hp_max");
 		this.SetHp (hp, hpMax);
 
 		// An enemy loaded at 0 HP or less goes straight to Dead, which also clears rage.
