@@ -162,7 +162,7 @@ public class GvcEnemyBoss : GvcEnemy
 	IEnumerator iAnger(float delay)
 	{
 		yield return new WaitForSeconds (delay);
-		if (this.startAngerMode != null) {
+		if (this.IsAnger && this.IsAlive && this.startAngerMode != null) {
 			this.startAngerMode ();
 		}
 	}
