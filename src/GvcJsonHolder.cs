@@ -632,7 +632,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		var _data = _container.GetWWW();
 		Debug.Log(_data.text);
 
-		JSONObject json = JSONObject.Parse(_data.text);
+		JSONObject json = JSONObject.Parse(_data.text) ?? new JSONObject();
 		if (json.GetString("error") != string.Empty)
 		{
 			this.MainClass.LoadOff();
@@ -658,7 +658,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		var _data = _container.GetWWW();
 		Debug.Log(_data.text);
 
-		JSONObject json = JSONObject.Parse(_data.text);
+		JSONObject json = JSONObject.Parse(_data.text) ?? new JSONObject();
 		if (json.GetString("error") != string.Empty)
 		{
 			this.MainClass.LoadOff();
@@ -678,7 +678,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		yield return StartCoroutine(_container.WaitForResponse());
 		var _data = _container.GetWWW();
 		
-		JSONObject json = JSONObject.Parse(_data.text);
+		JSONObject json = JSONObject.Parse(_data.text) ?? new JSONObject();
 		// On error the skill button is re-enabled before the refresh still runs.
 		if (json.GetString("error") != string.Empty)
 		{
@@ -698,7 +698,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		yield return StartCoroutine(_container.WaitForResponse());
 		var _data = _container.GetWWW();
 		
-		JSONObject json = JSONObject.Parse(_data.text);
+		JSONObject json = JSONObject.Parse(_data.text) ?? new JSONObject();
 		// Unlike the other actions, this one checks for null so that a missing key is not treated
 		// as an error.
 		if (json.GetString("error") != null && (json.GetString("error").Equals(string.Empty) == false))
@@ -837,7 +837,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 	float pollingTime = 5f;
 	/// <summary>
 	/// Polling loop that runs until the battle ends, the response cannot be parsed or a stage
-	/// change forces a reboot. On a transport error it logs and loops again at once, with no wait.
+	/// change forces a reboot. On a transport error it logs and waits one polling interval.
 	/// </summary>
 	IEnumerator autoSync(){
 		while (true){
@@ -929,6 +929,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 				}
 			} else {
 				Debug.Log(_data.error);
+				yield return new WaitForSeconds(pollingTime);
 			}
 		}
 	}
@@ -1195,7 +1196,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		yield return StartCoroutine(_container.WaitForResponse());
 		var _data = _container.GetWWW();
 		
-		JSONObject json = JSONObject.Parse(_data.text);
+		JSONObject json = JSONObject.Parse(_data.text) ?? new JSONObject();
 		Debug.Log("changed");
 		if ( json.GetString("error") != string.Empty )
 		{
