@@ -131,8 +131,7 @@ public class GvcSkillAction : MonoBehaviour
 
 		SkillAttr = attribute;
 		nameText.text = SkillParam.SkillName;
-		// The card is blanked only when SP covers the cost, yet the server call and SP deduction
-		// below happen regardless.
+		// The card is blanked, and the skill used, only when SP covers the cost.
 		if (SkillParam.SkillCost <= uiObjects.MainInstance.Sp)
 		{
 			UsedCardDataId = SkillParam.SkillDataId;
@@ -162,6 +161,10 @@ public class GvcSkillAction : MonoBehaviour
 
 				}
 			}
+		}
+		else
+		{
+			return;
 		}
 
 		SoundManager.Instance.PlaySE(SoundMapper.Solve("SE_TAP_04"));
