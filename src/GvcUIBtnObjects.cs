@@ -936,8 +936,8 @@ public class GvcUIBtnObjects : MonoBehaviour
       MainInstance.IsAnimation = false;
         MessagePopup.SetActive(false);
     
-    // When the original y is exactly 0, the restore is skipped.
-    if ( baseY != 0f )
+    // When the popup is already at the original y, the restore is skipped.
+    if ( MessagePopup.transform.localPosition.y != baseY )
     {
       Vector3 pos = MessagePopup.transform.localPosition;
       MessagePopup.transform.localPosition = new Vector3( pos.x, baseY );
