@@ -278,6 +278,9 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 			yield return StartCoroutine (_container.WaitForResponse ());
 			WWW _data = _container.GetWWW ();
 			this.sceneData = JSONObject.Parse (_data.text);
+			if (this.sceneData == null) {
+				yield break;
+			}
 			
 			Debug.Log ("sceneDataReceiver " + this.sceneData);
 			
@@ -627,7 +630,7 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 		Debug.Log (_data.text);
 		
 		JSONObject json = JSONObject.Parse (_data.text);
-		if(json.GetString("error") != string.Empty){
+		if(json != null && json.GetString("error") != string.Empty){
 			MainClass.LoadOff ();
 			Debug.Log (json.GetString("error"));
 			uiObjects.ErrorPopUpOpen(json.GetString("error"));
@@ -857,7 +860,7 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 	/// "after_action=&lt;action&gt;", or "after_action=0" when action is empty. For example,
 	/// revision 12 and gvg_data_id 34 after an attack give
 	/// "?revision=12&amp;gvg_data_id=34&amp;after_action=attack", with artInfo and siegeInfo
-	/// appended as they stand. The loading overlay is cleared only when the request itself
+	/// appended as they stand. The loading overlay is cleared whether or not the request itself
 	/// succeeds. is_from_skill is not read here.
 	/// </summary>
 	private IEnumerator syncStatus(string action, bool is_from_skill) {
@@ -914,6 +917,7 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 			
 		} else {
 			Debug.Log (_data.error);
+			MainClass.LoadOff ();
 		}
 	}
 
