@@ -269,6 +269,7 @@ public class Main : MonoBehaviour
         {
             if (Context == null)
             {
+                yield return null;
                 continue;
             }
 
@@ -352,7 +353,7 @@ public class Main : MonoBehaviour
         lhs_art = Context.GetObject("lhs").GetObject("art");
         rhs_art = Context.GetObject("rhs").GetObject("art");
 
-        if(lhs_art.GetString("art_effect") == string.Empty) {
+        if(rhs_art.GetString("art_effect") == string.Empty) {
             ArtManager.setRightArtsTimer(false, null);
             Debug.Log("Art is null");
         } else {
