@@ -58,7 +58,7 @@ public class ObjEdit : MonoBehaviour {
             // Each call adds one new icon per boss, so calling again makes duplicates.
             GameObject StatusIcon = Object.Instantiate(StatuIcons);
             GameObject BossObject = GameObject.Find("BossAnim_" + i.ToString("000")).transform.gameObject;
-            StatusIcon.transform.SetParent(BossObject.transform);
+            StatusIcon.transform.SetParent(BossObject.transform, false);
             // The icon is placed at Name's position plus (65, 81), e.g. Name at (10, 20) puts the
             // icon at (75, 101).
             StatusIcon.GetComponent<RectTransform>().anchoredPosition = new Vector2( (BossObject.transform.FindChild("Name").transform.GetComponent<RectTransform>().anchoredPosition.x+65),( BossObject.transform.FindChild("Name").transform.GetComponent<RectTransform>().anchoredPosition.y+81));
