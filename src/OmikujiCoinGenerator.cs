@@ -33,12 +33,14 @@ public class OmikujiCoinGenerator : MonoBehaviour {
     /// X positions of the counter, indexed by draw number minus one, for draws 1 to 6.
     /// </summary>
     private float[] posGetGoinNum = new float[] { -56f, 24f, 104f, 184f, 263.5f, 350f }; // 1, 2, 3, 4, 5, 6 回目
+    private float posGetCoinNumBaseY;
     private Coroutine hideCoroutine;
 
 	// Use this for initialization
 	void Start () {
         textGetCoinNum = objGetCoinNum.transform.FindChild("text_getCoinNum").GetComponent<Text>();
         aniGetCoinNum = objGetCoinNum.GetComponent<Animator>();
+        posGetCoinNumBaseY = objGetCoinNum.transform.localPosition.y;
 
         // コイン取得アイコン非表示
         CoinGetIconHide();
@@ -178,7 +180,7 @@ public class OmikujiCoinGenerator : MonoBehaviour {
             aniGetCoinNum.Play("GetCoinNum", 0, 0f);
 
             // nowOmikujiNum must be 1 to 6; the default 0 indexes -1 and throws.
-            Vector3 posGetCoinNum = new Vector3(posGetGoinNum[nowOmikujiNum -1], objGetCoinNum.transform.position.y - 40f, objGetCoinNum.transform.position.z);
+            Vector3 posGetCoinNum = new Vector3(posGetGoinNum[nowOmikujiNum -1], posGetCoinNumBaseY - 40f, objGetCoinNum.transform.localPosition.z);
             objGetCoinNum.transform.localPosition = posGetCoinNum;
 
             // A new display restarts the 2 second hide timer instead of being hidden early by the
