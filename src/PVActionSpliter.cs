@@ -622,14 +622,17 @@ public class PVActionSpliter : MonoBehaviour {
         }
 
         Debug.Log("special_charactor_effect:" + currentDelta.GetString("special_charactor_effect"));
-        List<Boomlagoon.JSON.JSONObject> attacked_list = Main.AffectListGenerate(this.currentDelta.GetObject("attacked_user_list"));
+        List<Boomlagoon.JSON.JSONObject> attacked_list = this.currentDelta.GetObject("attacked_user_list") == null ? new List<Boomlagoon.JSON.JSONObject>() : Main.AffectListGenerate(this.currentDelta.GetObject("attacked_user_list"));
 
        
         // AttackTarget is cut from the text of the first attacked entry, at characters 8 to 12. It
-        // is later used as a GameObject name by analyzeAttackDelta and AppearMeteor. The attacked
-        // list must have at least one entry, and its text must be at least 13 characters long.
-        string TargetData = attacked_list[0].ToString();
-        AttackTarget = TargetData.Substring(8, 5);
+        // is later used as a GameObject name by analyzeAttackDelta and AppearMeteor. It is only
+        // set when the attacked list has an entry whose text is at least 13 characters long.
+        string TargetData = attacked_list.Count > 0 ? attacked_list[0].ToString() : string.Empty;
+        if (TargetData.Length >= 13)
+        {
+            AttackTarget = TargetData.Substring(8, 5);
+        }
         
 
 
