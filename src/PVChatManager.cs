@@ -88,7 +88,7 @@ public class PVChatManager : MonoBehaviour {
 
 		// Drops the oldest shown bubbles until the oldest one matches the last entry of the new
 		// batch, which treats the batch as newest-first.
-		while (chats.Count > 0 && _delta [_delta.Length - 1].Obj.GetString ("insert_date") != chats [0].Date){
+		while (chats.Count > 0 && _delta.Length > 0 && _delta [_delta.Length - 1].Obj.GetString ("insert_date") != chats [0].Date){
 			Destroy(chatObjects[0]);
 			chatObjects.RemoveAt(0);
 			chats.RemoveAt(0);
