@@ -225,6 +225,11 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 			yield return StartCoroutine(_container.WaitForResponse());
 			WWW	_data	= _container.GetWWW();
 			sceneData = JSONObject.Parse(_data.text);
+			if (sceneData == null || sceneData.GetObject("result") == null) {
+				Debug.Log(_data.error);
+				sceneData = null;
+				yield break;
+			}
 
 			// The job ids come back as JSON values and are turned into ints through their string
 			// form.
@@ -421,7 +426,7 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 			} else {
 				Debug.Log(_data.error);
 				// On a failed first refresh the view is not initialized and context stays unset,
-				// so the poll relies on it being set elsewhere.
+				// so the poll asks without a revision until a response sets it.
 				StartCoroutine(autoSync());
 			}
 		}
@@ -465,7 +470,7 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 		WWW	_data = _container.GetWWW();
 		Debug.Log(_data.text);
 		JSONObject json = JSONObject.Parse(_data.text);
-		if (json.GetString("error") != string.Empty) {
+		if (json != null && json.GetString("error") != string.Empty) {
 			MainClass.LoadOff();
 			Debug.Log(json.GetString("error"));
 			uiManager.ErrorPopUpOpen(json.GetString("error"));
@@ -571,9 +576,12 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 
 		while (true) {
 			// Sends the last known revision so the server can answer with only what changed since
-			// then; context must already be set, which BootSync does before starting this loop.
-			double con_rev = ContextData.GetObject("general").GetNumber("revision");
-			string post_param = "?revision=" + con_rev;
+			// then; while context is still unset the request carries no revision.
+			string post_param = string.Empty;
+			if (ContextData != null) {
+				double con_rev = ContextData.GetObject("general").GetNumber("revision");
+				post_param = "?revision=" + con_rev;
+			}
 			RequestContainer _container = HTTPClient.CreateContainer("http://" + host + "/" + battle_type + "/refresh_fact" + post_param, false);
 			yield return StartCoroutine(_container.WaitForResponse());
 			WWW	_data = _container.GetWWW();
@@ -626,12 +634,11 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 				}
 				MainClass.AutoRefresh();
 				
-				// The wait runs only after a successful response, so on a request error the loop
-				// retries at once with no pause between attempts.
 				yield return new WaitForSeconds(pollingTime);
 				
 			} else {
 				Debug.Log(_data.error);
+				yield return new WaitForSeconds(pollingTime);
 			}
 		}
 	}
@@ -651,8 +658,6 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 		yield return StartCoroutine(_container.WaitForResponse());
 		WWW	_data = _container.GetWWW();
 		if (_data.error == null) {
-			// The loading overlay is cleared only on a successful response; on a request error it
-			// stays on.
 			MainClass.LoadOff();
 			JSONObject json = JSONObject.Parse(_data.text);
 			if (json == null) {
@@ -671,6 +676,7 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 			if (_delta == null) {
 				Debug.Log("[[[[[[detla_null]]]]]");
 				Debug.Log(_data.url);
+				delta = null;
 			} else {
 				JSONValue _delta0 = _delta[0];
 				delta = _delta0.Obj;
@@ -679,6 +685,7 @@ public class PVJsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder {
 			Debug.Log("success");
 			MainClass.AutoRefresh();
 		} else {
+			MainClass.LoadOff();
 			Debug.Log(_data.error);
 		}
 	}
