@@ -139,7 +139,7 @@ public class PVMain : MonoBehaviour
 
 		SingletonMonoBehaviour<HistoryManager>.Instance.PushUnitySceneHistory( Application.loadedLevelName );
 
-		var BattleStatus = SingletonMonoBehaviour<PersistentDataManager>.Instance.FindData<Dictionary<string, string>>("ReceivedParameter")["battle_status"];
+		var BattleStatus = battleStatus;
 
         if (BattleStatus == null)
         {
