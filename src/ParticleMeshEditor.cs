@@ -73,7 +73,7 @@ public class ParticleMeshEditor : MonoBehaviour {
 			// dispIndex is 1-based, rows count from the top, and xTile and yTile must be nonzero.
 			// Example: a 4x4 grid with dispIndex 6 gives gy 2 and gx 2, so u runs 0.25 to 0.5 and
 			// v runs 0.5 to 0.75.
-			int gy = (int)Mathf.Floor((dispIndex - 1) / yTile) + 1;
+			int gy = (int)Mathf.Floor((dispIndex - 1) / xTile) + 1;
 			int gx = (dispIndex) % xTile;
 			if (gx == 0)
 			{
