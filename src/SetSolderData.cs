@@ -201,13 +201,12 @@ public class SetSolderData : MonoBehaviour
         foreach (KeyValuePair<string, JSONValue> pair in lhs)
         {
             JSONObject hero = pair.Value.Obj; // slot番号が"slot0"->heroが入る
-            // Any party_sequence other than 1 is put in the back group here. setVanguard instead
-            // drops values other than 1 and 2, so the back counts can differ.
+            // Only party_sequence 1 and 2 are kept, matching setVanguard, so the back counts agree.
             if (hero.GetObject("gvg_user_data").GetNumber("party_sequence") == 1)
             {
                 lhsVan.Add(hero);
             }
-            else
+            else if (hero.GetObject("gvg_user_data").GetNumber("party_sequence") == 2)
             {
                 lhsBack.Add(hero);
             }
@@ -220,7 +219,7 @@ public class SetSolderData : MonoBehaviour
             {
                 rhsVan.Add(hero);
             }
-            else
+            else if (hero.GetObject("gvg_user_data").GetNumber("party_sequence") == 2)
             {
                 rhsBack.Add(hero);
             }
