@@ -98,9 +98,10 @@ namespace SingleCampaign {
 								createdCharacter.transform.parent = Scroll.transform;
 								var target = createdCharacter.transform.FindChild ("NameAndTime");
 								var fukidashiFrame = createdCharacter.transform.FindChild ("Fukidashi");
-								// Needs the member's character object to exist in the scene, found
-								// by uuid, so it can borrow the job icon.
-								var jobIcon = GameObject.Find (Logs [i].Member.uuid + "/Job/JobPosition/Job").GetComponent<PlayerLoad> ().IconImg;
+								// Looks up the member's character object in the scene, found by
+								// uuid, to borrow the job icon; no icon when it is gone.
+								var jobObject = GameObject.Find (Logs [i].Member.uuid + "/Job/JobPosition/Job");
+								var jobIcon = jobObject != null ? jobObject.GetComponent<PlayerLoad> ().IconImg : null;
 								// 自分の場合、名前を黄色に
 								var name = ChatLog.Member.name;
 								var time = ChatLog.ReceivedTime.ToString("HH:mm"); 
