@@ -1023,6 +1023,11 @@ namespace SingleCampaign
             {
                 this.playController.Play("AbnormalRecover");
             }
+
+            if (IsFinal)
+            {
+                StartCoroutine(waitAnimation(this.playController, action));
+            }
         }
 
         //ターゲット選択されている数値に変更があったよーという
@@ -1328,7 +1333,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (target_action.IsFinal && i == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1343,7 +1351,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (target_action.IsFinal && i == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1358,7 +1369,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (target_action.IsFinal && i == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1373,7 +1387,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (target_action.IsFinal && i == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1427,7 +1444,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (speaker.IsFinal && status_idx == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1442,7 +1462,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (speaker.IsFinal && status_idx == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1457,7 +1480,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (speaker.IsFinal && status_idx == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1472,7 +1498,10 @@ namespace SingleCampaign
                         }
                         else
                         {
-                            this.SpliceEffects();
+                            if (speaker.IsFinal && status_idx == statuses.Length - 1)
+                            {
+                                this.SpliceEffects();
+                            }
                             continue;
                         }
                     }
@@ -1525,6 +1554,11 @@ namespace SingleCampaign
                     continue;
                 }
                 EnemyActionPlayer target_action = target_enemy.GetComponent<EnemyActionPlayer>();
+                target_action.IsFinal = false;
+                if (i + 1 == enemys.Length)
+                {
+                    target_action.IsFinal = true;
+                }
                 if (effect.enemies[i].damage > 0)
                 {
                     target_action.DamageNum.text = effect.enemies[i].damage.ToString();
