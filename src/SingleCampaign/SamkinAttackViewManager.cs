@@ -2259,7 +2259,7 @@ namespace SingleCampaign
                 cardattack.members = applyCardAttackEffectToMembers(activeMembers, cardattack.effects, members);
                 cardattack.enemies = applyCardAttackEffectToEnemies(activeEnemies, cardattack.effects, enemies);
                 if(enough && last) {
-                    for(int j = 0; j < fireInfo.enemies.Length; j++) {
+                    for(int j = 0; j < cardattack.enemies.Length; j++) {
                         (cardattack.enemies[j] as SamkinCardAttackEnemyInfo).IsLastCardAttack = true;
                     }
                 }
