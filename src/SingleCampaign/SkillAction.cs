@@ -769,8 +769,7 @@ namespace SingleCampaign
                         }
                     }
                     // Records members actually reached, so the chat message excludes those skipped
-                    // or not found. Note that the callbacks are delayed, so this list is read
-                    // before any of them have run.
+                    // or not found.
                     buffTarget.Add(target.usolo_battle_user_data_id);
                 });
                 //実際に食らうターゲットの数だけ呼びます
@@ -870,6 +869,7 @@ namespace SingleCampaign
 			}
 
 			// シャウトメッセージ
+            StartCoroutine(waitEffect(WAIT_MULTI_ACTION * targets.Length, () => {
             if (buffTarget.Count > 0)
             {
                 var list = new List<double>();
@@ -885,6 +885,7 @@ namespace SingleCampaign
                     members.PostAutoChatMessage(8, list.ToArray());
                 }
 			}
+            }));
 		}
 			
 		/// <summary>
@@ -1220,6 +1221,7 @@ namespace SingleCampaign
 			}
 
             // シャウトメッセージ
+            StartCoroutine(waitEffect(WAIT_MULTI_ACTION * targets.Length, () => {
             if (recoverHitMember.Count > 0)
             {
                 var list = new List<double>();
@@ -1234,6 +1236,7 @@ namespace SingleCampaign
                     members.PostAutoChatMessage(7, list.ToArray());
                 }
             }
+            }));
 		}
 			
 		/// <summary>
@@ -1249,6 +1252,12 @@ namespace SingleCampaign
             code += "_" + info.level.ToString("D3");
 
             List<double> recoverHitMember = new List<double>();
+
+            //ターゲットがいないとき
+            if (targets.Length == 0 && enemies.Length == 0)
+            {
+                SpliceEffectList();
+            }
 
             //人が状態異常を回復するパターン
             for (int i = 0; i < targets.Length; i++) {
@@ -1298,6 +1307,7 @@ namespace SingleCampaign
             }
 
             // シャウトメッセージ
+            StartCoroutine(waitEffect(WAIT_MULTI_ACTION * targets.Length, () => {
             if (recoverHitMember.Count > 0)
             {
                 var list = new List<double>();
@@ -1312,6 +1322,7 @@ namespace SingleCampaign
                     members.PostAutoChatMessage(7, list.ToArray());
                 }
             }
+            }));
         }
 
 		//スプライス数を減らす処理
