@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Gemini;
 
 namespace SingleCampaign
@@ -54,26 +55,25 @@ namespace SingleCampaign
                     Gemini.SoundManager.Instance.StopBGM(this.LastPlayedBackNameOfBGM);
                 }
 
-                // Each channel is stopped by catalog name through StopBGM, the same call used for
-                // the BGM channel.
+                // Each channel is stopped by catalog name through the stop call of that channel.
                 foreach (var value_ in Gemini.SoundManager.Instance.PlayingBackBGM.Values)
                 {
                     Gemini.SoundManager.Instance.StopBGM(value_.CatalogItem.Name);
                 }
 
-                foreach (var value_ in Gemini.SoundManager.Instance.PlayingBackSE.Values)
+                foreach (var value_ in new List<PlayingBackSound>(Gemini.SoundManager.Instance.PlayingBackSE.Values))
                 {
-                    Gemini.SoundManager.Instance.StopBGM(value_.CatalogItem.Name);
+                    Gemini.SoundManager.Instance.StopSE(value_.CatalogItem.Name);
                 }
 
-                foreach (var value_ in Gemini.SoundManager.Instance.PlayingBackPriorSE.Values)
+                foreach (var value_ in new List<PlayingBackSound>(Gemini.SoundManager.Instance.PlayingBackPriorSE.Values))
                 {
-                    Gemini.SoundManager.Instance.StopBGM(value_.CatalogItem.Name);
+                    Gemini.SoundManager.Instance.StopPriorSE(value_.CatalogItem.Name);
                 }
 
-                foreach (var value_ in Gemini.SoundManager.Instance.PlayingBackVoice.Values)
+                foreach (var value_ in new List<PlayingBackSound>(Gemini.SoundManager.Instance.PlayingBackVoice.Values))
                 {
-                    Gemini.SoundManager.Instance.StopBGM(value_.CatalogItem.Name);
+                    Gemini.SoundManager.Instance.StopVoice(value_.CatalogItem.Name);
                 }
             }
         }
