@@ -85,11 +85,13 @@ namespace SingleCampaign
         {
             // The 130x130 size is only a starting size, because LoadImage resizes the texture to
             // the decoded PNG.
+            string fullPath = Aries.FileManager.FileManager.GetPersistentDataPath(path);
+            if (!File.Exists(fullPath)) { return null; }
             Texture2D stampTexture = new Texture2D(
                 (int)StampManager.STAMP_SIZE.x, 
                 (int)StampManager.STAMP_SIZE.y);
             using (FileStream fs = new FileStream(
-                Aries.FileManager.FileManager.GetPersistentDataPath(path), 
+                fullPath, 
                 FileMode.Open, 
                 FileAccess.Read))
             {
@@ -312,14 +314,11 @@ namespace SingleCampaign
                     }
                 }
 
-                // Removes indices 3 and above, keeping the first three, which are the oldest
-                // entries.
-                for (int i = JSONStampHistory.Length - 1; i >= 0; i--)
+                // Removes the oldest entries from the front, keeping the last three, which are
+                // the newest entries.
+                while (JSONStampHistory.Length > STAMP_HISTORY_LENGTH - 1)
                 {
-                    if (STAMP_HISTORY_LENGTH - 1 <= i)
-                    {
-                        JSONStampHistory.Remove(i);
-                    }
+                    JSONStampHistory.Remove(0);
                 }
             }
 
