@@ -48,9 +48,9 @@ namespace SingleCampaign.Structure {
 		}
 
 		public void UpdateEnemiesInfo(EnemyInfo[] enemies){
-			// When nothing is tracked yet, the whole set is replaced, and dead enemies in it are
+			// When no set exists yet, the whole set is replaced, and dead enemies in it are
 			// kept.
-			if(active_enemies == null || active_enemies.Count <= 0){
+			if(active_enemies == null){
 				SetActiveEnemies(enemies);
 				return;
 			}
