@@ -5,11 +5,11 @@ namespace SingleCampaign.Structure
 	public class MemberDetail : JsonBasedModel
 	{
 		/// <summary>
-		/// Members are matched by hp in list merges, so two members with equal hp merge into one.
+		/// Members are matched by uuid in list merges.
 		/// </summary>
-		[IdentityField]		public double				   hp;
+							public double				   hp;
 							public double				   sp;
-							public string				   uuid;
+		[IdentityField]		public string				   uuid;
 							public string			       name;
 									public int usolo_battle_user_data_id;
 							public double   			   attack;

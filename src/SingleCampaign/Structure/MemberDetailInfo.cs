@@ -5,7 +5,7 @@ namespace SingleCampaign.Structure
 	public class MemberDetailInfo : JsonBasedModel
 	{
 		/// <summary>
-		/// Merged by the hp identity of MemberDetail.
+		/// Merged by the uuid identity of MemberDetail.
 		/// </summary>
 		public MemberDetail[]     members;
 		
