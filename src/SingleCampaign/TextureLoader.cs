@@ -100,6 +100,7 @@ namespace SingleCampaign
             // The image is decoded again from the raw bytes into a new ARGB4444 texture; Apply
             // with true makes it no longer readable.
             var texture2d = new Texture2D(resTexture.width, resTexture.height, TextureFormat.ARGB4444, false);
+            Texture2D.Destroy(resTexture);
             texture2d.LoadImage(response.bytes);
             texture2d.Compress(false);
             texture2d.Apply(false, true);
@@ -164,6 +165,10 @@ namespace SingleCampaign
         private void addTextureToCache(Texture2D texture)
         {
             cachedTextureList = cachedTextureList ?? new LinkedList<Texture2D>();
+            if (texture == invisibleSmallTexture)
+            {
+                return;
+            }
 
             var foundTexture = findCachedTexture(texture.name);
             if (foundTexture != null)
