@@ -599,7 +599,7 @@ public class SoloJsonHolder : MonoBehaviour, IJsonHolder  {
 			if (_delta != null && _delta.Length > 0) {
 				delta_array = _delta;
 				delta = delta_array[0].Obj;
-				spliceDelta();
+				MainClass.ExeActionSpliter(false,false);
 			} else if (delta_array.Length > 0) {
 				delta = delta_array[0].Obj;
 				spliceDelta();
