@@ -93,9 +93,7 @@ public class WWWClient
 	{
 		var headerDictionary = new Dictionary<string, string>();
 		var session_id = Aries.Login.LoginManager.Instance().GetSessionId();
-		// This dictionary sends the raw session id as the whole Cookie value, without the
-		// PHPSESSID= prefix used by getHeaders.
-		headerDictionary.Add("Cookie", session_id);
+		headerDictionary.Add("Cookie", "PHPSESSID=" + session_id);
 		return headerDictionary;
 	}
 	
