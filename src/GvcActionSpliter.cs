@@ -764,7 +764,7 @@ public class GvcActionSpliter : MonoBehaviour
 
             for (int i = 0; i < recoveredList.Count; i++)
             {
-                if (recoveredList[i].GetString("uid").ToString() == myUID)
+                if ((recoveredList[i].GetString("uid") ?? recoveredList[i].GetNumber("uid").ToString()) == myUID)
                 {
                     EfList.IsRecovered = true;
                 }

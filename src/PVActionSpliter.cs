@@ -884,7 +884,7 @@ public class PVActionSpliter : MonoBehaviour {
             List<Boomlagoon.JSON.JSONObject> recover_list = PVMain.AffectListGenerate(this.currentDelta.GetObject("recovered_user_list"));
             for (int i = 0; i < recover_list.Count; i++)
             {
-                if (recover_list[i].GetString("uid").ToString() == this.myUID)
+                if ((recover_list[i].GetString("uid") ?? recover_list[i].GetNumber("uid").ToString()) == this.myUID)
                 {
                     Debug.Log("recover!:" + this.myUID);
                     this.EfList.IsRecovered = true;

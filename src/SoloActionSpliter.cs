@@ -887,7 +887,7 @@ public class SoloActionSpliter : MonoBehaviour {
 			
 			for(int i = 0; i < recovered.Length; ++i)
 			{
-				if(recovered[i].Obj.GetString("uid").ToString () == myUID){
+				if((recovered[i].Obj.GetString("uid") ?? recovered[i].Obj.GetNumber("uid").ToString ()) == myUID){
 					Debug.Log ("recover!:"+myUID);
 					EfList.IsRecovered = true;
 				}
