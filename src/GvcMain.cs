@@ -499,7 +499,7 @@ public class GvcMain : MonoBehaviour
 		this.lhs_art = this.Context.GetObject("lhs").GetObject("art");
 		this.rhs_art = this.Context.GetObject("rhs").GetObject("art");
 
-		if (this.lhs_art.GetString("art_effect") == string.Empty)
+		if (this.rhs_art.GetString("art_effect") == string.Empty)
 		{
 			this.ArtManager.setRightArtsTimer(false, null);
 			Debug.Log("Art is null");

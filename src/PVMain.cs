@@ -189,7 +189,10 @@ public class PVMain : MonoBehaviour
 	{
 		while (true) {
 
-			if (Context == null) continue;
+			if (Context == null) {
+				yield return null;
+				continue;
+			}
 
 			if (!IsAnimation) {
 				ModeChange ();
@@ -271,9 +274,7 @@ public class PVMain : MonoBehaviour
 		lhs_art = Context.GetObject ("lhs").GetObject ("art");
 		rhs_art = Context.GetObject ("rhs").GetObject ("art");
 
-		// The timer shown is the right-hand side's art, but whether it is shown is decided from
-		// the left-hand art's art_effect being empty.
-		if (lhs_art.GetString("art_effect") == string.Empty) {
+		if (rhs_art.GetString("art_effect") == string.Empty) {
 			uiManager.setRightArtsTimer(false, null);
             Debug.Log("Art is null");
 		} else {
