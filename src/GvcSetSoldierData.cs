@@ -132,7 +132,6 @@ public class GvcSetSoldierData : MonoBehaviour {
 
 	private void checkVanguardDef(JSONObject lhs)
 	{
-		// Unlike setVanguard, any party_sequence other than 1 counts as back row here.
 		List<JSONObject> VglistT = new List<JSONObject>();//新リスト[vangurd]
 		List<JSONObject> BglistT = new List<JSONObject>();//新リスト[back gurd]
 		
@@ -140,7 +139,7 @@ public class GvcSetSoldierData : MonoBehaviour {
 			JSONObject l = pair.Value.Obj;
 			if (l.GetObject("gvc_user_data").GetNumber("party_sequence") == 1) {
 				VglistT.Add(l);
-			}else{
+			}else if (l.GetObject("gvc_user_data").GetNumber("party_sequence") == 2) {
 				BglistT.Add(l);
 			}
 		}
