@@ -777,9 +777,8 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 
 	/// <summary>
 	/// Polls refresh_fact_v2 forever, without the loading overlay, and stops only when leaving the
-	/// scene. After a successful reply it waits pollingTime seconds, which the scene data can
-	/// change at runtime. A transport error skips the wait, so the next request starts on the next
-	/// frame.
+	/// scene. After each reply or transport error it waits pollingTime seconds, which the scene
+	/// data can change at runtime.
 	/// </summary>
 	private IEnumerator autoSync () {
 		while(true) {
@@ -846,11 +845,10 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 				var deadModeManager = GameObject.Find("Dead_mode").GetComponent<DeadModeManager>();
 				deadModeManager.PerformDeadStatus();
 				
-				// The wait sits inside the success branch only, so failed requests are retried
-				// with no delay.
 				yield return new WaitForSeconds (this.pollingTime);
 			} else {
 				Debug.Log (_data.error);
+				yield return new WaitForSeconds (this.pollingTime);
 			}
 		}
 	}
@@ -895,14 +893,13 @@ public class JsonHolder : MonoBehaviour, IJsonHolder, IOmikujiHolder
 				this.MoveToTopPage();
 				yield break;
 			}
-			// A null delta leaves the previous delta in place here, whereas autoSync and the fact
-			// refreshes set it to null. A non-empty delta array only ever has its first entry
-			// kept.
+			// A non-empty delta array only ever has its first entry kept.
 			JSONArray _delta = json.GetArray ("delta");
 			if(_delta == null)
 			{
 				Debug.Log ("[[[[[[detla_null]]]]]");
 				Debug.Log (_data.url);
+				delta = null;
 			}
 			else if(_delta.Length > 0)
 			{

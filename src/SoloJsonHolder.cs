@@ -933,8 +933,8 @@ public class SoloJsonHolder : MonoBehaviour, IJsonHolder  {
 	#region Auto Sync Process
 
 	/// <summary>
-	/// Polls refresh_fact with the last known revision for as long as the scene lives. The wait of
-	/// pollingTime seconds only follows a successful response.
+	/// Polls refresh_fact with the last known revision for as long as the scene lives, waiting
+	/// pollingTime seconds after each response or transport error.
 	/// </summary>
 	private IEnumerator autoSync(){
 		while(true){
@@ -1004,6 +1004,7 @@ public class SoloJsonHolder : MonoBehaviour, IJsonHolder  {
 				yield return new WaitForSeconds (pollingTime);
 			}else{
 				Debug.Log(_data.error);
+				yield return new WaitForSeconds (pollingTime);
 			}
 		}
 	}
