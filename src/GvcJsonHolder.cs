@@ -963,8 +963,6 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		this.lastSyncTime = Time.realtimeSinceStartup;
 		if(_data.error == null)
 		{
-            // The loading overlay is cleared only on transport success. A failed request logs and
-            // leaves the overlay up.
             MainClass.LoadOff();
 			
 			JSONObject json = JSONObject.Parse(_data.text);
@@ -1011,6 +1009,7 @@ public partial class GvcJsonHolder : MonoBehaviour, IJsonHolder
 		else
 		{
 			Debug.Log(_data.error);
+			MainClass.LoadOff();
 		}
 	}
 	
