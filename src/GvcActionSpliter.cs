@@ -568,7 +568,7 @@ public class GvcActionSpliter : MonoBehaviour
             effectPlayer = GameObject.Find(myUID).GetComponent<GvcAttackEffectPlayer>();
         }
         //攻撃された対象を切り出す
-        List<JSONObject> attacked_list = Main.AffectListGenerate(currentDelta.GetObject("attacked_user_list"));
+        List<JSONObject> attacked_list = currentDelta.GetObject("attacked_user_list") == null ? new List<JSONObject>() : Main.AffectListGenerate(currentDelta.GetObject("attacked_user_list"));
 
         Debug.Log("special_charactor_effect:" + currentDelta.GetString("special_charactor_effect"));
         int attacktype = 0;
