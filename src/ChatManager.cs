@@ -106,7 +106,7 @@ public class ChatManager : MonoBehaviour
 
         // Drops the oldest rows until the oldest shown date matches the date of the last reply
         // entry; if nothing matches, every row is removed.
-        while (chats.Count > 0 && _delta[_delta.Length - 1].Obj.GetString("insert_date") != chats[0].Date)
+        while (chats.Count > 0 && _delta.Length > 0 && _delta[_delta.Length - 1].Obj.GetString("insert_date") != chats[0].Date)
         {
             Destroy(chatObjects[0]);
             chatObjects.RemoveAt(0);

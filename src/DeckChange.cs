@@ -107,8 +107,10 @@ public class DeckChange : MonoBehaviour {
                 }
             }
         }
-        // Only the first list.Length buttons are reset. A spare button in the last pair keeps
-        // whatever state it already had.
+        // Buttons past the deck count are hidden so no stale deck can be picked.
+        for (int i = list.Length; i < this.BtnList.Count; i++) {
+            this.BtnList[i].SetActive(false);
+        }
         for (int i = 0; i < list.Length; i++) {
             //色と数値のリセット
             this.BtnList[i].transform.FindChild("NowUsing").GetComponent<UnityEngine.UI.Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
