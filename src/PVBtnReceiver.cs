@@ -1403,8 +1403,7 @@ public class PVBtnReceiver : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The card ID is recorded as used only when its cost fits the current SP. The SP deduction
-	/// below runs either way.
+	/// The skill is used only when its cost fits the current SP.
 	/// </summary>
 	public void SkillStart() {
 		UnityEngine.UI.Text cutinNameText = GameObject.Find ("cutin_name_text").GetComponent<UnityEngine.UI.Text> ();
@@ -1416,6 +1415,8 @@ public class PVBtnReceiver : MonoBehaviour {
 
 		if (this.SkillParam.SkillCost <= main_instance.SP) {
 			UsedCardDataId = this.SkillParam.SkillDataId;
+		} else {
+			return;
 		}
 
 		SoundManager.Instance.PlaySE (SoundMapper.Solve ("SE_TAP_04"));

@@ -171,6 +171,10 @@ public class SkillAction : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            return;
+        }
 
         Gemini.SoundManager.Instance.PlaySE(Gemini.SoundMapper.Solve("SE_TAP_04"));
         connector.SkillActionReceiver(SkillParam.SkillDataId);              // カードスキル発動をサーバに知らせる

@@ -825,8 +825,7 @@ public class SoloBtnReceiver : MonoBehaviour
 
 		Debug.Log( main_instance.SP );
 
-		// The cutin and animation only play when SP covers the cost. The skill request is still
-		// sent to SoloConnector and SP is still cut back in either case.
+		// The skill is used only when SP covers the cost.
 		if( SkillParam.SkillCost <= main_instance.SP )
 		{
 			UsedCardDataId = SkillParam.SkillDataId;
@@ -834,6 +833,10 @@ public class SoloBtnReceiver : MonoBehaviour
 			// is started.
 			playerCharacter.GetComponent<Animator>().Play("front_solo_skill");
 			SoloConnector.GetSkillCutin(CutinCore,SkillParam.SkillMstId);
+		}
+		else
+		{
+			return;
 		}
 
 		SoloConnector.SkillActionReceiver(SkillParam.SkillDataId);
