@@ -75,6 +75,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABossWithHpBeyondTheIntRangeStartsAliveWithThatHp()
+        {
+            var data = SampleCopy();
+            Edit(data, "initialize_fact.json", "\"hp\": 90000,", "\"hp\": 3000000000,");
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(Main.EnemyManager.Enemies[0].IsAlive);
+            Assert.Equal(3000000000L, Main.EnemyManager.Enemies[0].CurrentHp);
+        }
+
+        [Fact]
         public void TheBossAndItsPartsStandAttackRageAndCanBeTargeted()
         {
             EnterBattle();

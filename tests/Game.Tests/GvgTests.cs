@@ -304,6 +304,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AReloadThatCannotReachTheServerTakesTheLoadingIconDown()
+        {
+            EnterBattle();
+            StopServer();
+            Engine.Click("ReloadBtn");
+            Assert.True(Main.LoadingIcon.activeSelf);
+            Assert.True(RunUntil(() => !Main.LoadingIcon.activeSelf, 35f));
+        }
+
+        [Fact]
+        public void AHealedPlayerWithANumericUidPlaysTheHeal()
+        {
+            StartServer(data: SampleWith("refresh_fact_v2.revision=101.json", "\"uid\": \"10003\"", "\"uid\": 10003"));
+            EnterBattle();
+            Assert.True(RunUntil(() => Playing("back_obj", "back_attack"), 10f));
+            Engine.Send("back_obj", "EndFirstAction", null);
+            Assert.True(Playing("10003", "healing"));
+        }
+
+        [Fact]
         public void ArtsTakenAwayByARefreshDisableTheArtButton()
         {
             StartServer(data: SampleWith("refresh_fact_v2*.json", "\"art\": [", "\"art\": [], \"old_art\": ["));

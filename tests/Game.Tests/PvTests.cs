@@ -97,6 +97,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArtReadyDeltaWithoutAttackedUsersShowsItsMessage()
+        {
+            StartServer(data: SampleWith("refresh_fact.revision=15.json", "\"attacked_user_list\":{\"0\":{\"uid\":\"20001\",\"damage\":0,\"is_kill\":false}},", ""));
+            OpenBattle("1");
+            Assert.True(RunUntil(() => Label("message_popup/message_label") == "Aki is preparing Iron Wall", 40f));
+        }
+
+        [Fact]
+        public void AnAttackWhileTheServerIsDownClearsTheLoadingIcon()
+        {
+            OpenBattle("6");
+            var main = GameObject.Find("GameManager").GetComponent<PVMain>();
+            StopServer();
+            Engine.Click("FrontAttackBtn");
+            Assert.True(main.LoadingIcon.activeSelf);
+            Assert.True(RunUntil(() => !main.LoadingIcon.activeSelf, 70f));
+        }
+
+        [Fact]
         public void CommandsSendTheirRequests()
         {
             OpenBattle("6");

@@ -442,6 +442,41 @@ namespace Game.Tests
     
 
         [Fact]
+        public void AnAilmentRecoveryInAnEnemyAttackLetsTheNextEffectPlay()
+        {
+            var data = SampleCopy();
+            var fact = Path.Combine(data, "usolo_api", "enemy_attack_fact.json");
+            File.WriteAllText(fact, File.ReadAllText(fact).Replace("\"effects\": [", "\"effects\": [{\"attribute\": 1, \"category\": 5, \"level\": 1, \"members\": [], \"enemies\": [{\"usolo_battle_enemy_data_id\": 201, \"hp\": 300, \"damage\": 0}]},"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Engine.Show().Contains("DamageNum  \"<color=#FFFFFF>80</color>\""), 10f));
+        }
+
+        [Fact]
+        public void AnEmptyAilmentRecoveryInASkillLetsTheWaveEnd()
+        {
+            var data = SampleCopy();
+            var fact = Path.Combine(data, "usolo_api", "skill_attack_fact.usolo_battle_skill_data_id=302.json");
+            File.WriteAllText(fact, File.ReadAllText(fact).Replace("\"effects\": [", "\"effects\": [{\"attribute\": 1, \"category\": 5, \"level\": 1, \"members\": [], \"enemies\": []},"));
+            StartServer(data: data);
+            EnterBattle();
+            UseSkill(2);
+            Assert.True(RunUntil(() => Log.Contains("GET /usolo_api/initialize_wave_fact?usolo_battle_data_id=1001"), 10f));
+        }
+
+        [Fact]
+        public void AStampWithNoImageLeavesTheOthersInThePalette()
+        {
+            var data = SampleCopy();
+            File.WriteAllText(Path.Combine(data, "stamp_api", "stamp_list.json"), "[\"stamp00\", \"stamp01\"]");
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("stamp list info ... stamp01"), 5f));
+            Engine.Send("StampCanvas", "DispStamp", null);
+            Assert.True(Engine.Click("stamp01"));
+        }
+
+        [Fact]
         public void AnHtmlAnswerToTheMainViewIsShownInTheWebView()
         {
             var data = SampleCopy();

@@ -109,6 +109,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstActionOfACardRefillsRefreshPlays()
+        {
+            Refresh("\"card_list\": [", "\"card_list\": [], \"old_card_list\": [");
+            Refresh("\"delta\": [", "\"old_delta\": [");
+            EnterSolo();
+            Assert.True(RunUntil(() => Buttons.CardRefill.activeSelf, 3f));
+            Refresh("\"old_delta\": [", "\"delta\": [");
+            Click("CardRefill");
+            Assert.True(Requested("/solo/charge_fact?battle_num=3&solo_data_id=501"));
+            Assert.True(RunUntil(() => Playing("lhs_1/10001", "front_attack"), 3f));
+        }
+
+        [Fact]
         public void EnrageShowsItsBackgroundAndALossEndsOnTheSoloPage()
         {
             Refresh("\"is_incensed\": false", "\"is_incensed\": true");

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Creative.Sound;
 using Gemini;
@@ -34,6 +35,34 @@ namespace Game.Tests
             Engine.Wait(1.5f);
             Assert.Equal(1f, bgm.volume, 3);
             Assert.Null(bgm.GetComponent<AudioLowPassFilter>());
+        }
+
+        [Fact]
+        public void AnSEThatPlayedToItsEndGivesItsSourceBack()
+        {
+            LogIn();
+            SoundManager.Instance.PlaySE(SoundMapper.Solve("button"));
+            Engine.Frame();
+            Assert.NotNull(Playing("sound/se/101.ogg"));
+
+            Engine.Wait(1.5f);
+            Assert.Empty(SoundManager.Instance.PlayingBackSE);
+            Assert.Empty(Object.FindObjectsOfType<AudioPerformer>());
+        }
+
+        [Fact]
+        public void AnAttributeFileWithoutAVoiceGroupStillGivesTheBGMItsOffset()
+        {
+            var data = SampleCopy();
+            var file = Path.Combine(data, "unity_files", "json", "sound_attribute.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace(", \"voice\": {}", ""));
+            StartServer(data: data);
+            LogIn();
+            SoundManager.Instance.PlayBGM(SoundMapper.Solve("title"));
+            Engine.Frame();
+            var bgm = Playing("sound/bgm/1.ogg");
+            Assert.NotNull(bgm);
+            Assert.Equal(0.5f, bgm.GetComponent<AudioPerformer>().PlaybackOffset);
         }
 
         [Fact]
