@@ -149,7 +149,8 @@ namespace Game.Tests
         [Fact]
         public void TheSiegeModeAttackAndTheOmikujiButtonReachTheirEndpoints()
         {
-            SampleWith("refresh_fact.json", "\"siege_mode\":1", "\"siege_mode\":2");
+            foreach (var file in Directory.GetFiles(Path.Combine(SampleCopy(), "pvp"), "refresh_fact*.json"))
+                SampleWith(Path.GetFileName(file), "\"siege_mode\":1", "\"siege_mode\":2");
             StartServer(data: SampleWith("gvg_fortune_fact.json", "\"error\": \"\"", "\"error\": \"No draws left\""));
             OpenBattle("3");
             Engine.Click("FrontAttackBtn");
