@@ -21,12 +21,14 @@ namespace Game.Tests
             Engine.Frame();
         }
 
-        /// <summary>A copy of the sample data with the text of one answer changed.</summary>
-        string SampleWith(string file, string from, string to)
+        /// <summary>A copy of the sample data with the text of the answers that match a file pattern changed.</summary>
+        string SampleWith(string files, string from, string to)
         {
             var data = SampleCopy();
-            var path = Path.Combine(data, "pvp", file);
-            File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+            foreach (var path in Directory.GetFiles(Path.Combine(data, "pvp"), files))
+            {
+                File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+            }
             return data;
         }
 
@@ -149,8 +151,7 @@ namespace Game.Tests
         [Fact]
         public void TheSiegeModeAttackAndTheOmikujiButtonReachTheirEndpoints()
         {
-            foreach (var file in Directory.GetFiles(Path.Combine(SampleCopy(), "pvp"), "refresh_fact*.json"))
-                SampleWith(Path.GetFileName(file), "\"siege_mode\":1", "\"siege_mode\":2");
+            SampleWith("refresh_fact*.json", "\"siege_mode\":1", "\"siege_mode\":2");
             StartServer(data: SampleWith("gvg_fortune_fact.json", "\"error\": \"\"", "\"error\": \"No draws left\""));
             OpenBattle("3");
             Engine.Click("FrontAttackBtn");
