@@ -26,11 +26,13 @@ namespace Game.Tests
             return GameObject.Find(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
         }
 
-        /// <summary>What the server answers from now on to /solo/refresh_fact: the sample with one edit.</summary>
+        /// <summary>What the server answers from now on to /solo/refresh_fact: the sample with one edit.
+        /// It is written beside the answer and moved over it, so a poll never reads it half-written.</summary>
         void Refresh(string from, string to)
         {
             var file = Path.Combine(serverData, "solo", "refresh_fact.json");
-            File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
+            File.WriteAllText(file + ".new", File.ReadAllText(file).Replace(from, to));
+            File.Move(file + ".new", file, true);
         }
 
         void EnterSolo(bool boots = true)
