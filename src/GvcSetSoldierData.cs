@@ -18,6 +18,8 @@ public class GvcSetSoldierData : MonoBehaviour {
 	private GvcMain mainClass;
 
 	public SolParam PlayerSodierInitParam;
+	// Soldier objects already renamed in this update, so a swap doesn't rename one back.
+	private HashSet<Transform> changedSol = new HashSet<Transform>();
 
 	void Start () {
 		mainClass = GameObject.Find("GameManager").GetComponent<GvcMain>();
@@ -147,9 +149,9 @@ public class GvcSetSoldierData : MonoBehaviour {
 		listSort(VglistT);
 		listSort(BglistT);
 				
-		// Slots are compared by index, so each new list needs at least as many entries as the
-		// stored one or the lookup throws.
-		for(int i=0;i<LHSVangurdList.Count;i++)
+		// Slots are compared by index; slots beyond a shorter new list keep their member.
+		changedSol.Clear();
+		for(int i=0;i<LHSVangurdList.Count && i<VglistT.Count;i++)
 		{
 			if (LHSVangurdList[i].Uid != (int)VglistT[i].GetObject("user_data").GetNumber("uid")) {
 				// The same SolParam instance is overwritten in place, so anything holding a
@@ -164,7 +166,7 @@ public class GvcSetSoldierData : MonoBehaviour {
 				updateParam(bkParam,VglistT[i]);
 			}
 		}
-		for(int i=0;i<LHSBackList.Count;i++)
+		for(int i=0;i<LHSBackList.Count && i<BglistT.Count;i++)
 		{
 			if (LHSBackList[i].Uid != (int)BglistT[i].GetObject("user_data").GetNumber("uid")) {
 				SolParam bkParam = LHSBackList[i];
@@ -208,7 +210,7 @@ public class GvcSetSoldierData : MonoBehaviour {
 			{
 				// Soldier objects are named by uid; renaming below lets the next update find the
 				// new occupant.
-				if(n.name == target_uid)
+				if(n.name == target_uid && changedSol.Add(n))
 				{
 					Debug.Log("child:"+n);
 					mainClass.ChangePosition(new_uid);
@@ -250,7 +252,7 @@ public class GvcSetSoldierData : MonoBehaviour {
 		var parentTrans = LhsBack;
 		foreach(Transform child in parentTrans.transform)
 		{
-			if(child.name == target_uid)
+			if(child.name == target_uid && changedSol.Add(child))
 			{
 				mainClass.ChangePosition(new_uid);
 				child.name = new_uid;

@@ -20,6 +20,8 @@ public class SetSolderData : MonoBehaviour
 
     public List<SolParam> LHSBackList = new List<SolParam>();    //LHSのサーバーから送られる後列
     public List<SolParam> RHSBackList = new List<SolParam>();    //RHSのサーバーから送られる後列
+    // Fighter objects already renamed in this update, so a swap doesn't rename one back.
+    private HashSet<Transform> changedSol = new HashSet<Transform>();
 
     void Start ()
     {
@@ -230,9 +232,10 @@ public class SetSolderData : MonoBehaviour
         listSort(lhsBack);
         listSort(rhsBack);
 
-        // Slots are paired by index after both sides are sorted by rank. If the server sends fewer
-        // front members than the stored list holds, lhsVan[i] goes out of range.
-        for (int i = 0; i < LHSVangurdList.Count; i++)
+        // Slots are paired by index after both sides are sorted by rank. Slots beyond a shorter
+        // new list keep their member.
+        changedSol.Clear();
+        for (int i = 0; i < LHSVangurdList.Count && i < lhsVan.Count; i++)
         {
             if (LHSVangurdList[i].Uid != (int)lhsVan[i].GetObject("user_data").GetNumber("uid"))
             {
@@ -244,7 +247,7 @@ public class SetSolderData : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < LHSBackList.Count; i++)
+        for (int i = 0; i < LHSBackList.Count && i < lhsBack.Count; i++)
         {
             if (LHSBackList[i].Uid != (int)lhsBack[i].GetObject("user_data").GetNumber("uid"))
             {
@@ -254,7 +257,7 @@ public class SetSolderData : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < RHSVangurdList.Count; i++)
+        for (int i = 0; i < RHSVangurdList.Count && i < rhsVan.Count; i++)
         {
             if (RHSVangurdList[i].Uid != (int)rhsVan[i].GetObject("user_data").GetNumber("uid"))
             {
@@ -264,7 +267,7 @@ public class SetSolderData : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < RHSBackList.Count; i++)
+        for (int i = 0; i < RHSBackList.Count && i < rhsBack.Count; i++)
         {
             if (RHSBackList[i].Uid != (int)rhsBack[i].GetObject("user_data").GetNumber("uid"))
             {
@@ -318,7 +321,7 @@ public class SetSolderData : MonoBehaviour
         {
             foreach (Transform child in solList[i].transform)
             {
-                if (child.name == target_uid)
+                if (child.name == target_uid && changedSol.Add(child))
                 {
                     Debug.Log("child:" + child);
                     // ChangePosition runs before the rename, while the child still carries the old
@@ -358,7 +361,7 @@ public class SetSolderData : MonoBehaviour
         // unlike the front row.
         foreach (Transform child in back.transform)
         {
-            if (child.name == target_uid)
+            if (child.name == target_uid && changedSol.Add(child))
             {
                 mainClass.ChangePosition(new_uid);    //ソルを移動
                 child.name = new_uid;

@@ -84,7 +84,9 @@ namespace Gemini
 				CroPro.SendEvent();
 				CroPro.SendConfig(LoginDataStore.Instance.Uid);
 				
+				#if UNITY_IOS || (UNITY_ANDROID && !UNITY_EDITOR)
 				LobiService.Instance.Setup();
+				#endif
 				SoundConfig.Instance.SynchronizeSettings();
 
 				if (LoginDataStore.Instance.InitalizeChatSdkInfo != null)

@@ -144,6 +144,7 @@ public class BoxingPacker
             }
             return;
         }
+        throw new NotSupportedException();
 	}
 
 

@@ -1242,6 +1242,9 @@ namespace SingleCampaign
                     }));
                 }
             }
+            // The last member whose object is found is final and continues the chain.
+            int last_idx = members.Length - 1;
+            while (last_idx > 0 && GameObject.Find(members[last_idx].uuid) == null) last_idx--;
             for (int member_idx = 0; member_idx < members.Length; member_idx++)
             {
                 var left = GameObject.Find(effect.members[member_idx].uuid);
@@ -1252,8 +1255,7 @@ namespace SingleCampaign
                 var one = left.GetComponent<SoldierAction>();
                 one.DamageNum.text = members[member_idx].damage.ToString();
                 one.IsFinal = false;
-                // Only the member at the last index is final and continues the chain.
-                if (member_idx + 1 == members.Length)
+                if (member_idx == last_idx)
                 {
                     one.IsFinal = true;
                 }
@@ -1407,6 +1409,9 @@ namespace SingleCampaign
         {
             var members = effect.members;
 
+            // The last member whose object is found is final and continues the chain.
+            int last_idx = members.Length - 1;
+            while (last_idx > 0 && GameObject.Find(members[last_idx].uuid) == null) last_idx--;
             // 影響を受けたキャラごとの処理.
             for (int member_idx = 0; member_idx < members.Length; member_idx++)
             {
@@ -1421,7 +1426,7 @@ namespace SingleCampaign
                 var speaker = own.GetComponent<SoldierAction>();
                 speaker.DamageNum.text = effect.members[member_idx].damage.ToString();
                 speaker.IsFinal = false;
-                if (member_idx + 1 == members.Length)
+                if (member_idx == last_idx)
                 {
                     speaker.IsFinal = true;
                 }

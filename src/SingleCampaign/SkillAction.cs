@@ -84,9 +84,9 @@ namespace SingleCampaign
                 //この場合、スキルカードの発動だとすれば、次の次のターンのスキルアニメーションを発動させずに次にとっておく
                 Debug.Log("matemate");
                 // Up to two overlapping set-ups are parked in reserveSkillData, with the latest
-                // one winning, and played once the current queue drains. A third call while
-                // effects remain discards both the running queue and the reservation and starts
-                // this skill fresh.
+                // one winning, and played once the current queue drains, which starts the count
+                // again. A third call while effects remain discards both the running queue and
+                // the reservation and starts this skill fresh.
                 if (this.pushCount < 2) {
                     this.isSkillActivating = true;
                     this.reserveSkillData = skillinfo;
@@ -453,6 +453,7 @@ namespace SingleCampaign
                 //詠唱スキルカードで次の次のターンを終えたあと、ここに攻撃順番が来たら詠唱していたスキルカードを発動させる
                 if (isSkillActivating) {
                     this.ReleaseSkillwaiting();
+                    pushCount = 0;
                     if (reserveSkillData != null) {
                         this.SkillSetUp(reserveSkillData);
                     }

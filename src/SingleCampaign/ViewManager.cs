@@ -221,9 +221,9 @@ namespace SingleCampaign
                     this.investigateIsSamkinAttack(tmp, tmp.GetComponent<SoldierAction>());
                 }
 
-                // A QuestStartAnim child still under the overlay means the countdown from an
+                // A QuestStartAnim clone still under the overlay means the countdown from an
                 // earlier start has not finished, so the start flag stays false.
-                if ((this.OverlayContent.transform.FindChild("QuestStartAnim") != null))
+                if ((this.OverlayContent.transform.FindChild("QuestStartAnim(Clone)") != null))
                 {
                     this.IsFinishedQuestStartAnim = false;
                 }

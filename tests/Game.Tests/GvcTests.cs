@@ -247,6 +247,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AlliesSwappingSlotsKeepTheirNamesAndAnEmptiedRearLetsThePollGoOn()
+        {
+            var data = SampleCopy();
+            Edit(data, "refresh_fact.json", "\"member_rank\": 1,\n       \"party_sequence\": 1", "\"member_rank\": 9,\n       \"party_sequence\": 1");
+            Edit(data, "refresh_fact.json", "\"member_rank\": 2,\n       \"party_sequence\": 1", "\"member_rank\": 1,\n       \"party_sequence\": 1");
+            Edit(data, "refresh_fact.json", "\"member_rank\": 9,", "\"member_rank\": 2,");
+            Edit(data, "refresh_fact.json", "\"member_rank\": 4,\n       \"party_sequence\": 2", "\"member_rank\": 4,\n       \"party_sequence\": 1");
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Split("GET /gvc/refresh_fact?revision=3&gvc_data_id=7").Length > 2, 25f));
+            Assert.Equal(new[] { "10003", "10002" }, Main.LhsUserList.Select(g => g.name));
+        }
+
+        [Fact]
         public void TheReloadButtonRefreshesOnlyTheBattle()
         {
             EnterBattle();

@@ -332,5 +332,18 @@ namespace Game.Tests
             Assert.True(RunUntil(() => !Named("FrontArtCanBadge").activeSelf, 7f));
             Assert.True(Object.FindObjectOfType<UIBtnObjects>().IsArtBtnDisabled);
         }
+
+        [Fact]
+        public void FightersSwappingSlotsKeepTheirNamesAndAnEmptiedRearLetsThePollGoOn()
+        {
+            var data = SampleWith("refresh_fact_v2.json", "\"member_rank\": 2,", "\"member_rank\": 9,");
+            var path = Path.Combine(data, "gvg", "refresh_fact_v2.json");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("\"member_rank\": 3,", "\"member_rank\": 2,").Replace("\"member_rank\": 9,", "\"member_rank\": 3,").Replace("\"party_sequence\": 2", "\"party_sequence\": 1"));
+            StartServer(data: data);
+            EnterBattle();
+            Assert.True(RunUntil(() => Log.Contains("GET /gvg/refresh_fact_v2?revision=103&gvg_data_id=1"), 25f));
+            Assert.Equal(new[] { "10001", "10003", "10002" }, Main.LhsUserList.Select(g => g.name));
+            Assert.Equal(new[] { "20001", "20003", "20002" }, Main.RhsUserList.Select(g => g.name));
+        }
     }
 }

@@ -38,5 +38,12 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Application.loadedLevelName == "Webview", 10f));
             Assert.Equal("sample-session-0001", LoginManager.Instance().GetSessionId());
         }
+
+        [Fact]
+        public void ARequestValueThePackerCannotWriteFailsInsteadOfBeingLeftOut()
+        {
+            var args = new System.Collections.Generic.Dictionary<string, object> { { "at", System.DateTime.Now } };
+            Assert.Throws<System.NotSupportedException>(() => new MsgPack.BoxingPacker().Pack(args));
+        }
     }
 }
