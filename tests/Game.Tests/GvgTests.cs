@@ -336,9 +336,9 @@ namespace Game.Tests
         [Fact]
         public void FightersSwappingSlotsKeepTheirNamesAndAnEmptiedRearLetsThePollGoOn()
         {
-            var data = SampleWith("refresh_fact_v2.json", "\"member_rank\": 2,", "\"member_rank\": 9,");
+            var data = SampleCopy();
             var path = Path.Combine(data, "gvg", "refresh_fact_v2.json");
-            File.WriteAllText(path, File.ReadAllText(path).Replace("\"member_rank\": 3,", "\"member_rank\": 2,").Replace("\"member_rank\": 9,", "\"member_rank\": 3,").Replace("\"party_sequence\": 2", "\"party_sequence\": 1"));
+            File.WriteAllText(path, File.ReadAllText(path).Replace("\"member_rank\": 2,", "\"member_rank\": 9,").Replace("\"member_rank\": 3,", "\"member_rank\": 2,").Replace("\"member_rank\": 9,", "\"member_rank\": 3,").Replace("\"party_sequence\": 2", "\"party_sequence\": 1"));
             StartServer(data: data);
             EnterBattle();
             Assert.True(RunUntil(() => Log.Contains("GET /gvg/refresh_fact_v2?revision=103&gvg_data_id=1"), 25f));
